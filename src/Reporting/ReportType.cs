@@ -1,0 +1,11 @@
+namespace MimeRo.Reporting
+{
+    /// <summary>
+    /// How multiple charts in a report are arranged.
+    /// </summary>
+    public enum ReportType
+    {
+        SmallMultiples,
+        ScaleGroup
+    }
+}

@@ -1,0 +1,12 @@
+namespace MimeRo.Standards
+{
+    /// <summary>
+    /// Connector drawn between compared values to show a difference.
+    /// </summary>
+    public enum DifferenceDeviationShape
+    {
+        Line,
+        ArrowOpen,
+        ArrowTriangle
+    }
+}

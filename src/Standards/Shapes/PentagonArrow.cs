@@ -1,0 +1,13 @@
+using Microsoft.Office.Core;
+using Microsoft.Office.Interop.Excel;
+using MimeRo.Helpers;
+
+namespace MimeRo.Standards.Shapes
+{
+    /// <summary>
+    /// Deviation shape for the PentagonArrow case in ShapeFactory.
+    /// </summary>
+    internal class PentagonArrow
+    {
+    }
+}

@@ -1,0 +1,11 @@
+namespace MimeRo.VisualizationLogic
+{
+    /// <summary>
+    /// Direction the category axis runs.
+    /// </summary>
+    public enum ChartOrientation
+    {
+        Horizontal,
+        Vertical
+    }
+}
