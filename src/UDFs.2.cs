@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.Reflection;
 
-using MimeRo.Functions;
 using Microsoft.Win32;
 
 namespace MimeRo

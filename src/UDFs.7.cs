@@ -4,14 +4,10 @@ using System.Globalization;
 using System.Linq;
 using AddinExpress.MSO;
 using MimeRo.Constants;
-using MimeRo.Constants.ChartConstant;
-using MimeRo.Constants.ManageCapsConstant;
-using MimeRo.Constants.ManageCapsConstant.Enums;
+using static MimeRo.Constants.ChartConstant;
 using MimeRo.DataParsing;
 using MimeRo.DataParsing.UDFDataHandling;
-using MimeRo.ExcelUtils;
 using MimeRo.Helpers;
-using MimeRo.Localization;
 using MimeRo.VisualizationLogic;
 
 namespace MimeRo

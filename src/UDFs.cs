@@ -7,8 +7,6 @@ using System.Windows.Forms;
 using AddinExpress.MSO;
 using Microsoft.Office.Core;
 using Excel = Microsoft.Office.Interop.Excel;
-using SAPBIN = Interop.SAPbinFormatLib;
-using SAPBEx = Interop.SapBExObjectModelLib;
 using System.IO.Compression;
 using LogicNP.CryptoLicensing;
 using System.Data.SqlClient;

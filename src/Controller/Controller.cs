@@ -256,6 +256,16 @@ namespace MimeRo.Controller
             return sourceData.visualizationsData.Count > 1 & isDataOk;
         }
 
+        /// <summary>
+        /// Selects the inserted charts by their shape names and groups them into a small-multiples
+        /// report, which is left selected.
+        /// </summary>
+        private static SmallMultiples ProduceAReport(List<string> chartNames, Range selection)
+        {
+            WorksheetHelpers.GetActiveWorksheet().Shapes.Range(chartNames.ToArray()).Select();
+            return ReportHelpers.CreateSmallMultiples(true, selection);
+        }
+
         private static bool ShouldSelectInsertedChart(List<string> chartNames)
         {
             return chartNames.Count == 1 && AddinModule.CurrentInstance.visualizations.Count > 0 && lastInsertedChart != null;

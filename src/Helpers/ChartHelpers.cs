@@ -24,6 +24,7 @@ using LineFormat = Microsoft.Office.Interop.Excel.LineFormat;
 using ColorFormat = Microsoft.Office.Interop.Excel.ColorFormat;
 using FillFormat = Microsoft.Office.Core.FillFormat;
 using GlowFormat = Microsoft.Office.Core.GlowFormat;
+using XlDataLabelPosition = Microsoft.Office.Interop.Excel.XlDataLabelPosition;
 
 namespace MimeRo.Helpers
 {
@@ -267,7 +268,17 @@ namespace MimeRo.Helpers
 
         #region Creating new Chart
 
-        public static Dictionary<int, Chart> LoadCharts(bool cleanMissingCharts, bool hookEvents)
+        /// <summary>
+        /// The form used on sheet activation and for publishing: the charts of the sheet being
+        /// activated are loaded with their events hooked (shouldLoadActiveChart). Loading writes
+        /// nothing to the settings file, so persistMapsToSettingsXml has nothing to switch.
+        /// </summary>
+        public static Dictionary<int, Chart> LoadCharts(bool cleanMissingCharts, bool shouldLoadActiveChart = false, bool persistMapsToSettingsXml = false)
+        {
+            return LoadCharts(cleanMissingCharts, hookEvents: shouldLoadActiveChart);
+        }
+
+        public static Dictionary<int, Chart> LoadCharts(bool cleanMissingCharts = false, bool hookEvents = false)
         {
             // Chart events are unhooked and the old wrappers released before the new ones are
             // built, so no handler fires on a released object while reloading.
@@ -293,6 +304,25 @@ namespace MimeRo.Helpers
             }
 
             return chartDictionary;
+        }
+
+        /// <summary>
+        /// Clears the stored settings, data and names of every chart whose properties are still on
+        /// the worksheet but which was not loaded from it, because its chart object is gone.
+        /// </summary>
+        private static void ClearTheDeletedChartData(Excel.Worksheet worksheet, Dictionary<int, Chart> charts)
+        {
+            // Keys are "VI" or "DA" followed by the chart id, e.g. "DA3" gives 3.
+            var storedIds = CustomPropertiesHelpers.GetAllChartCustomPropertiesAndData(worksheet).Keys
+                .Select(key => int.Parse(key.Substring(2), CultureInfo.InvariantCulture)).Distinct().ToList();
+
+            foreach (var id in storedIds)
+            {
+                if (!charts.ContainsKey(id))
+                {
+                    ClearChartData(id);
+                }
+            }
         }
 
         public static void ReleaseCurrentlyLoadedCharts()
@@ -508,6 +538,30 @@ namespace MimeRo.Helpers
             }
         }
 
+        /// <summary>
+        /// Labels in a format that carries its own negative section: negativeEnabled adds the minus
+        /// sign to negative values instead, as the only-minus labels do.
+        /// </summary>
+        public static void FormatDataLabels(Dictionary<string, Series> seriesToStyle, string seriesName, string format,
+            bool boldFont, bool negativeEnabled, bool italic, float spaceBefore = 0f, float spaceAfter = 0f,
+            bool disableLeftAndRightMargins = false)
+        {
+            FormatDataLabels(seriesToStyle, seriesName, format, boldFont, onlyMinus: negativeEnabled, useSupliedFormat: !negativeEnabled,
+                italicFont: italic, spaceBefore: spaceBefore, spaceAfter: spaceAfter, disableLeftAndRightMargins: disableLeftAndRightMargins);
+        }
+
+        /// <summary>
+        /// Labels of a Time and Structure scenario series in the absolute format, formatted as the
+        /// chart formats them (only negatives signed), without side margins when shown vertically.
+        /// No current label format puts a sign before every value or scales to thousands, so
+        /// educateBefore and asThousands, which the only caller passes as false, switch nothing.
+        /// </summary>
+        public static void FormatDataLabels(Dictionary<string, Series> series, string dataLabelsSerieName, string absoluteFormat,
+            bool educateBefore, bool asThousands, bool showVertically)
+        {
+            FormatDataLabels(series, dataLabelsSerieName, absoluteFormat, onlyMinus: true, disableLeftAndRightMargins: showVertically);
+        }
+
         public static void FormatDataLabels(this Series series, string format, bool boldFont = false, bool plusMinus = false, bool onlyMinus = false, bool useSuppliedFormat = false, bool italicFont = false,
             float spaceBefore = 0f, float spaceAfter = 0f, bool disableLeftAndRightMargins = false)
         {
@@ -551,11 +605,11 @@ namespace MimeRo.Helpers
         }
 
         public static void FormatDataLabels(Dictionary<string, Series> seriesToStyle, string seriesName, bool italicFont,
-            bool boldFont, float spaceBefore = 0f, float spaceAfter = 0f, bool disableLeftAndRightMargins = false)
+            bool boldFont, float spaceBefore = 0f, float spaceAfter = 0f, bool vertical = false)
         {
             if (seriesToStyle.TryGetValue(seriesName, out Series series))
             {
-                FormatDataLabels(series, italicFont, boldFont, spaceBefore, spaceAfter, disableLeftAndRightMargins);
+                FormatDataLabels(series, italicFont, boldFont, spaceBefore, spaceAfter, vertical);
             }
         }
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Microsoft.Office.Interop.Excel;
 
 namespace MimeRo.Helpers
@@ -33,6 +34,59 @@ namespace MimeRo.Helpers
             }
 
             return GetCustomPropertyValue(worksheet, propertyName);
+        }
+
+        /// <summary>
+        /// Returns the next free id of a counter property. The property holds the last id handed
+        /// out, as IncresePropertyCount stores it, so the next one is that plus one; a missing
+        /// property gives 0.
+        /// </summary>
+        private static int GetCount(Worksheet worksheet, string propertyName)
+        {
+            var value = GetCustomPropertyValue(propertyName, worksheet);
+            return value == null ? 0 : int.Parse(value, CultureInfo.InvariantCulture) + 1;
+        }
+
+        /// <summary>
+        /// Returns the value of the named property on the worksheet, or null when it has none.
+        /// </summary>
+        public static string GetCustomPropertyValue(Worksheet worksheet, string propertyName)
+        {
+            var property = GetCustomProperty(worksheet, propertyName);
+            return property?.Value?.ToString();
+        }
+
+        private static CustomProperty GetCustomProperty(Worksheet worksheet, string propertyName)
+        {
+            foreach (CustomProperty customProperty in worksheet.CustomProperties)
+            {
+                if (customProperty.Name == propertyName)
+                {
+                    return customProperty;
+                }
+            }
+
+            return null;
+        }
+
+        /// <summary>
+        /// Returns name and value of every property whose whole name matches the pattern, read from
+        /// the given worksheet or, for null, the active one.
+        /// </summary>
+        private static Dictionary<string, string> GetAllProperties(Worksheet worksheet, string namePattern)
+        {
+            var properties = new Dictionary<string, string>();
+            worksheet = worksheet ?? WorksheetHelpers.GetActiveWorksheet();
+
+            foreach (CustomProperty customProperty in worksheet.CustomProperties)
+            {
+                if (Regex.IsMatch(customProperty.Name, "^(" + namePattern + ")$"))
+                {
+                    properties[customProperty.Name] = customProperty.Value?.ToString();
+                }
+            }
+
+            return properties;
         }
 
         internal static Dictionary<string, string> GetAllChartCustomPropertiesAndData(Worksheet worksheet = null)

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Forms;
 using Microsoft.Office.Interop.Excel;
-using MimeRo.DB;
 using Axis = Microsoft.Office.Interop.Excel.Axis;
 using ComboBox = System.Windows.Forms.ComboBox;
 
@@ -386,11 +385,11 @@ namespace MimeRo.Helpers
             };
         }
 
-        internal static string ReverseDecimalScaleIfNeeded(string format, bool displayZeroValueAsEmpty = true)
+        internal static string ReverseDecimalScaleIfNeeded(string format, bool ignoreErrors = true)
         {
             string result = String.Empty;
 
-            if(displayZeroValueAsEmpty)
+            if(ignoreErrors)
             {
                 // A format with four sections that ends in ";" has its trailing empty section
                 // dropped. A format that still ends in ";" then gets "''" added so that the zero

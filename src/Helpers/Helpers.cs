@@ -274,6 +274,14 @@ namespace MimeRo.Helpers
                    || AddinModule.CurrentInstance.IsStaticExportDocument;
         }
 
+        /// <summary>
+        /// True while the active document is open in Protected View, where it cannot be edited.
+        /// </summary>
+        internal static bool IsWorkbookProtected()
+        {
+            return AddinModule.CurrentInstance.ExcelApp.ActiveProtectedViewWindow != null;
+        }
+
         public static Range GetVisibleRange(dynamic selection)
         {
             // if there are multiple split panels, we need the active one

@@ -53,7 +53,7 @@ namespace MimeRo.Helpers {
         /// Works in place: the same labels array is changed and returned. Pass start and end as -1
         /// to have them found from the first and last non-blank labels.
         /// </summary>
-        public static object[,] LabelsDensity(object[,] labels, VisualizationLogic.LabelDensity density, int minIndex, int maxIndex, object missingValue, int start = -1, int end = -1) {
+        public static object[,] LabelsDensity(object[,] labels, VisualizationLogic.LabelDensity density, int minIndex, int maxIndex, object missingValue = null, int start = -1, int end = -1) {
             int numberOfRows = GetNumberOfRows(labels);
             switch (density) {
                 case VisualizationLogic.LabelDensity.None:
@@ -185,7 +185,7 @@ namespace MimeRo.Helpers {
             return false;
         }
 
-        public static object[,] CalculateLogaritmicYValues(object[,] values, double offset) {
+        public static object[,] CalculateLogaritmicYValues(object[,] values, double offset = 0.5) {
             DataParsing.UDFDataHandling.DataHandler dataHandler = DataParsing.UDFDataHandling.DataHandlerFactory.CreateDataHandlerFromValues(values);
             object[,] array = dataHandler.GetArray();
             for (int i = 0; i < dataHandler.Count; i++) {
@@ -364,7 +364,7 @@ namespace MimeRo.Helpers {
             return baseColumn == null || (baseColumn[0, 0] != null && baseColumn[0, 0].ToString().Trim() == "#NA");
         }
 
-        internal static double GetDoubleValueOrDefault(object value, double defaultValue) {
+        internal static double GetDoubleValueOrDefault(object value, double defaultValue = 0) {
             double? num = value as double?;
             if (num == null) {
                 return defaultValue;
@@ -435,6 +435,20 @@ namespace MimeRo.Helpers {
                 LogHelper.Write(DebugLogger.LogOutput.Exceptions, Helpers.FormatExceptionMessage(e));
                 return null;
             }
+        }
+
+        /// <summary>
+        /// The worksheet of the given sheet's workbook whose code name is codeName, or null when
+        /// that workbook has none.
+        /// </summary>
+        public static Worksheet GetWorksheetByCodeName(dynamic sheet, string codeName) {
+            Workbook workbook = sheet.Parent;
+            foreach (Worksheet worksheet in workbook.Worksheets) {
+                if (worksheet.CodeName == codeName) {
+                    return worksheet;
+                }
+            }
+            return null;
         }
 
         public static bool IsNotRegularWorksheet() {

@@ -16,6 +16,15 @@ namespace MimeRo.Helpers
   {
     partial class ReportHelpers
       {
+        /// <summary>
+        /// The form used for publishing. Loading shows no message, so showMessage has nothing to
+        /// switch; missing reports are kept, as in the other loads that are not sheet activation.
+        /// </summary>
+        public static Dictionary<int, Report> LoadReports(bool showMessage, bool cleanMissingReports = false)
+          {
+            return LoadReports(cleanMissingReports);
+          }
+
         public static Dictionary<int, Report> LoadReports(bool cleanMissingReports)
           {
             // Drop the COM references held by the previous load before rebuilding, so reports from
@@ -287,6 +296,49 @@ namespace MimeRo.Helpers
         private static List<Chart> GetAllVisualizationsInReport(int reportId)
           {
             return AddinModule.CurrentInstance.visualizations.Values.Where(chart => chart.ReportId == reportId).ToList();
+          }
+
+        /// <summary>
+        /// Returns the group shape that holds the report's charts, reached from the first chart's
+        /// shape, or null when the charts are not grouped.
+        /// </summary>
+        private static Shape GetShapeFromVisualizations(List<Chart> visualizations)
+          {
+            ChartObject chartObject = null;
+            ShapeRange shapeRange = null;
+            try
+              {
+                chartObject = visualizations[0].chart.Parent;
+                shapeRange = chartObject.ShapeRange;
+                return shapeRange.ParentGroup;
+              }
+            catch(Exception)
+              {
+                // ParentGroup throws for a shape that is not in a group.
+                return null;
+              }
+            finally
+              {
+                Helpers.ReleaseComObject(shapeRange);
+                Helpers.ReleaseComObject(chartObject);
+              }
+          }
+
+        /// <summary>
+        /// Returns the chart shapes among the members of a group, leaving out its title.
+        /// </summary>
+        public static dynamic GetChartsInGroup(ShapeRange group)
+          {
+            GroupShapes groupItems = group.GroupItems;
+            List<object> chartNames = new();
+            for(int i = 1; i <= groupItems.Count; i++)
+              {
+                Shape shape = groupItems.Item(i);
+                if(shape.HasChart == Microsoft.Office.Core.MsoTriState.msoTrue)
+                    chartNames.Add(shape.Name);
+                Helpers.ReleaseComObject(shape);
+              }
+            return groupItems.Range(chartNames.ToArray());
           }
 
         /// <summary>

@@ -5,7 +5,7 @@ using System.Text;
 using Microsoft.Office.Interop.Excel;
 using Series = Microsoft.Office.Interop.Excel.Series;
 using Chart = MimeRo.VisualizationLogic.Chart;
-using MimeRo.DataParsing.VisualizationData.ChartDataHandlers.VisualizationData;
+using static MimeRo.DataParsing.VisualizationData.ChartDataHandlers.VisualizationData;
 using MimeRo.Helpers;
 using MimeRo.Logging;
 using MimeRo.Constants;

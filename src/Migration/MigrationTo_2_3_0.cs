@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using MimeRo.DataParsing.ColumnTypes;
-using MimeRo.DataParsing.DataForVisualizations;
 using MimeRo.Helpers;
 using MimeRo.Logging;
 using MimeRo.VisualizationLogic;

@@ -1,8 +1,6 @@
 using System;
 using Microsoft.Office.Interop.Excel;
 using System.Collections.Generic;
-using MimeRo.ApplicationLogic;
-using MimeRo.DataHandling;
 using MimeRo.ExcelHandlers;
 using MimeRo.Helpers;
 using MimeRo.Helpers.Sorters;
@@ -10,7 +8,7 @@ using MimeRo.Localizations;
 using MimeRo.Logging;
 using MimeRo.Reporting.CategoriesAndLegends;
 using MimeRo.VisualizationLogic;
-using Ratio = MimeRo.VisualizationLogic.Ratio;
+using Ratio = MimeRo.Reporting.Ratio;
 using Chart = MimeRo.VisualizationLogic.Chart;
 using Rectangle = System.Drawing.Rectangle;
 using System.Linq;

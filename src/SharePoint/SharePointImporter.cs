@@ -2,7 +2,6 @@ using System.Linq;
 using MimeRo.Helpers;
 using MimeRo.Managers;
 using Excel = Microsoft.Office.Interop.Excel;
-using MimeRo.Resources;
 using MimeRo.Logging;
 
 namespace MimeRo.SharePoint
@@ -41,6 +40,56 @@ namespace MimeRo.SharePoint
             }
 
             return false;
+        }
+
+        /// <summary>
+        /// Undoes what publishing did to the add-in's names on each published worksheet: every name
+        /// that the publisher pointed at its export sheet gets back the formula kept in its comment,
+        /// with the shortened parts expanded, the scenario names pointed at their wrapped variants
+        /// again, and the temporary sheet name (kept on the export sheet) replaced by the
+        /// worksheet's own name.
+        /// </summary>
+        public static void ImportWorkbook()
+        {
+            Excel.Workbook workbook = WorkbookHelpers.GetActiveWorkbook();
+            if (workbook == null)
+            {
+                return;
+            }
+
+            foreach (Excel.Worksheet worksheet in workbook.Worksheets)
+            {
+                // The publisher marks each published worksheet and names its export sheet after it.
+                if (WorksheetHelpers.GetName(worksheet, "ZBI_SharePoint") == null)
+                {
+                    continue;
+                }
+
+                string exportSheetName = worksheet.Name.Substring(0, System.Math.Min(29, worksheet.Name.Length)) + "_C";
+                Excel.Worksheet exportSheet = workbook.Worksheets.OfType<Excel.Worksheet>().FirstOrDefault(ws => ws.Name == exportSheetName);
+                Excel.Name publishedName = WorksheetHelpers.GetName(exportSheet, "ZBI_SharePoint_WorksheetName");
+                string publishedPrefix = publishedName == null ? null : publishedName.Value.Substring(1) + "!";
+
+                foreach (Excel.Name name in worksheet.Names)
+                {
+                    if (!IsRalteTraName(name) || string.IsNullOrEmpty(name.Comment))
+                    {
+                        continue;
+                    }
+
+                    string value = ExpandNameValueString(name.Comment)
+                        .Replace("_PreviousYearNW", "_PreviousYear")
+                        .Replace("_ActualNW", "_Actual")
+                        .Replace("_TargetNW", "_Target")
+                        .Replace("_ForecastNW", "_Forecast");
+                    if (publishedPrefix != null)
+                    {
+                        value = value.Replace(publishedPrefix, "'" + WorksheetHelpers.GetWorksheetName(worksheet) + "'!");
+                    }
+
+                    name.RefersToLocal = value;
+                }
+            }
         }
 
         private static string ExpandNameValueString(string value)

@@ -7,13 +7,13 @@ using Microsoft.Office.Core;
 using Microsoft.Office.Interop.Excel;
 using MimeRo.Constants;
 using MimeRo.Helpers;
-using MimeRo.Helpers.Exports.Powerpoint;
 using MimeRo.Logging;
 using MimeRo.Standards.Shapes;
 using MimeRo.VisualizationLogic;
 using DataLabel = Microsoft.Office.Interop.Excel.DataLabel;
 using Chart = Microsoft.Office.Interop.Excel.Chart;
 using Shape = Microsoft.Office.Interop.Excel.Shape;
+using XlDataLabelPosition = Microsoft.Office.Interop.Excel.XlDataLabelPosition;
 
 namespace MimeRo.Standards
 {

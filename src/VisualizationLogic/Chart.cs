@@ -10,19 +10,20 @@ using Microsoft.Office.Interop.Excel;
 using DataTable = System.Data.DataTable;
 using SystemApplication = System.Windows.Application;
 using MimeRo.Constants;
-using MimeRo.DataParsing.BIProvider;
 using MimeRo.ExcelHandlers;
 using MimeRo.Forms;
 using MimeRo.Helpers;
 using MimeRo.Logging;
 using MimeRo.src.VisualizationLogic.DifferenceHighlight;
+using MimeRo.DataParsing.VisualizationData;
 using MimeRo.DataParsing.VisualizationData.ChartDataHandlers;
-using MimeRo.Helpers.XmlParsing;
 using MimeRo.Migration;
 using MimeRo.Standards;
 using MimeRo.VisualizationLogic.DifferenceHighlight;
 using MimeRo.VisualizationLogic.Insertion;
 using MimeRo.VisualizationLogic.SeriesConstructors;
+using Style = MimeRo.Standards.Style;
+using Scenario = MimeRo.Standards.Scenario;
 
 namespace MimeRo.VisualizationLogic
 { public abstract partial class Chart { protected bool saveProperties; public List<DifferenceHighlight.DifferenceHighlight> differenceHighlights; public int id { get; } public DifferenceHighlightConstructor differenceHighlightConstructor; private double categoriesFontSize; protected string ChartMax => name + "Max"; protected string ChartMin => name + "Min"; protected string BaseColumn => name + "BaseColumn"; protected string ComparisonColumn1 => name + "ComparisonColumn1"; protected string ComparisonColumn2 => name + "ComparisonColumn2"; protected string ComparisonColumn3 => name + "ComparisonColumn3"; protected string CategoriesColumn => name + "CategoriesColumn"; protected string CategoriesClass1 => name + "CategoriesClass1"; protected string CategoriesClass2 => name + "CategoriesClass2"; protected string Segment1 => name + "Segment1"; protected string Segment2 => name + "Segment2"; protected string Segment3 => name + "Segment3"; public readonly string name; public Microsoft.Office.Interop.Excel.Chart chart;
@@ -442,7 +443,7 @@ namespace MimeRo.VisualizationLogic
             // The count runs along the series direction: selection rows when data is row-oriented,
             // otherwise columns. Header and in-column title lines are then subtracted. For
             // example, 12 rows with headers and a title in the column give 10.
-            int rowsCount = data.Orientation == Orientation.Rows ? fullSelection.Rows.Count : fullSelection.Columns.Count;
+            int rowsCount = data.Orientation == VisualizationDataOrganizer.CategoriesLocation.Rows ? fullSelection.Rows.Count : fullSelection.Columns.Count;
             if (data.HasHeaders)
             {
                rowsCount--;
@@ -1355,6 +1356,26 @@ namespace MimeRo.VisualizationLogic
                 return;
             }
             TryToDeleteChart();
+        }
+
+        /// <summary>
+        /// Subscribes the resize, mouse-down and deactivate handlers to the Excel chart's events.
+        /// </summary>
+        public void HookEvents()
+        {
+            chart.Resize += ChartOnResize;
+            chart.MouseDown += ChartOnMouseDown;
+            chart.Deactivate += ChartEventsDeactivate;
+        }
+
+        /// <summary>
+        /// Removes the handlers that HookEvents subscribed.
+        /// </summary>
+        public void UnhookEvents()
+        {
+            chart.Resize -= ChartOnResize;
+            chart.MouseDown -= ChartOnMouseDown;
+            chart.Deactivate -= ChartEventsDeactivate;
         }
 
         protected virtual bool SupportsHighlights

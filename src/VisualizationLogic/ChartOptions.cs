@@ -13,6 +13,7 @@ namespace MimeRo.VisualizationLogic
         Multiple,
         ContributionDeviation,
         ContributionBridge,
-        MultiplesWithArrows
+        MultiplesWithArrows,
+        ContributionDependency
     }
 }

@@ -6,6 +6,7 @@ namespace MimeRo.VisualizationLogic
     public enum ChartOrientation
     {
         Horizontal,
-        Vertical
+        Vertical,
+        VerticalDown
     }
 }

@@ -16,6 +16,7 @@ namespace MimeRo.VisualizationLogic
         VarianceArea,
         PartToWhole,
         PlusMinus,
-        Butterfly
+        Butterfly,
+        CreateTimelineChart
     }
 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using MimeRo.Constants;
 using MimeRo.Helpers;
-using MimeRo.Extensions;
 using MimeRo.Helpers.Sorters;
 using MimeRo.Localizations;
 using MimeRo.Standards;
@@ -15,7 +14,7 @@ using MimeRo.DataParsing.VisualizationData.ChartDataHandlers;
 using MimeRo.VisualizationLogic.DifferenceHighlight;
 using MimeRo.VisualizationLogic.SeriesConstructors;
 using Axis = Microsoft.Office.Interop.Excel.Axis;
-using Segment = MimeRo.Constants.ChartConstant.Segment;
+using Segment = MimeRo.VisualizationLogic.Segment;
 using XlTickLabelPosition = Microsoft.Office.Interop.Excel.XlTickLabelPosition;
 using MsoTriState = Microsoft.Office.Core.MsoTriState;
 using MsoChartElementType = Microsoft.Office.Core.MsoChartElementType;
@@ -608,13 +607,13 @@ namespace MimeRo.VisualizationLogic
             {
                 // kpiMeaning swaps the colours, so an increase is drawn in the negative colour
                 // when a rise in the KPI is bad.
-                defaultPositiveColor = kpiMeaning == KpiMeaning.Positive ? Style.positive : Style.negative;
-                defaultNegativeColor = kpiMeaning == KpiMeaning.Positive ? Style.negative : Style.positive;
+                defaultPositiveColor = kpiMeaning == KpiMeaning.PositiveIsGood ? Style.positive : Style.negative;
+                defaultNegativeColor = kpiMeaning == KpiMeaning.PositiveIsGood ? Style.negative : Style.positive;
             }
             else
             {
-                defaultPositiveColor = kpiMeaning == KpiMeaning.Positive ? Style.goodColor : Style.badColor;
-                defaultNegativeColor = kpiMeaning == KpiMeaning.Positive ? Style.badColor : Style.goodColor;
+                defaultPositiveColor = kpiMeaning == KpiMeaning.PositiveIsGood ? Style.goodColor : Style.badColor;
+                defaultNegativeColor = kpiMeaning == KpiMeaning.PositiveIsGood ? Style.badColor : Style.goodColor;
             }
             var lighterPositiveColor = !useSeriesColors && Style.previousYear.lighter ? StyleHelpers.GetLighterColor(defaultPositiveColor) : defaultPositiveColor;
             var lighterNegativeColor = !useSeriesColors && Style.previousYear.lighter ? StyleHelpers.GetLighterColor(defaultNegativeColor) : defaultNegativeColor;

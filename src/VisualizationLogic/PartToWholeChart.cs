@@ -11,9 +11,12 @@ using MimeRo.Helpers;
 using MimeRo.Localizations;
 using MimeRo.Standards;
 using MimeRo.Standards.Colors;
-using MimeRo.Standards.Scenario;
+using static MimeRo.Standards.Scenario;
 using MimeRo.VisualizationLogic.SeriesConstructors;
 using Style = MimeRo.Standards.Style;
+using Scenario = MimeRo.Standards.Scenario;
+using FillFormat = Microsoft.Office.Interop.Excel.FillFormat;
+using ColorFormat = Microsoft.Office.Interop.Excel.ColorFormat;
 
 namespace MimeRo.VisualizationLogic
 {

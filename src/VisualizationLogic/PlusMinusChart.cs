@@ -10,6 +10,8 @@ using MimeRo.Localizations;
 using MimeRo.VisualizationLogic.SeriesConstructors;
 using MimeRo.Helpers.Sorters;
 using Axis = Microsoft.Office.Interop.Excel.Axis;
+using Style = MimeRo.Standards.Style;
+using Scenario = MimeRo.Standards.Scenario;
 
 namespace MimeRo.VisualizationLogic
 {
@@ -23,7 +25,7 @@ namespace MimeRo.VisualizationLogic
         {
         }
 
-        public PlusMinusChart(Dictionary<string, string> properties, Dictionary<string, string> dataProperties, Chart chart, int id, bool hookEvents) :
+        public PlusMinusChart(Dictionary<string, string> properties, Dictionary<string, string> dataProperties, Microsoft.Office.Interop.Excel.Chart chart, int id, bool hookEvents) :
             base(properties, dataProperties, chart, id)
         {
             // Property saving is switched off while events are hooked and the constructor is
@@ -304,8 +306,8 @@ namespace MimeRo.VisualizationLogic
         {
             // When a decrease is good, the positive and negative colours are swapped, so a bar's
             // colour shows whether its change is good or bad rather than its sign.
-            Color positiveColor = kpiMeaning == KpiMeaning.GoodIsIncrease ? Style.positive : Style.negative;
-            Color negativeColor = kpiMeaning == KpiMeaning.GoodIsIncrease ? Style.negative : Style.positive;
+            Color positiveColor = kpiMeaning == KpiMeaning.PositiveIsGood ? Style.positive : Style.negative;
+            Color negativeColor = kpiMeaning == KpiMeaning.PositiveIsGood ? Style.negative : Style.positive;
 
             Dictionary <string, Series> series = GetSeries();
             StyleApplicator.ApplyColorToSeries(series, "PositivePreviousYear", positiveColor, Style.previousYear);

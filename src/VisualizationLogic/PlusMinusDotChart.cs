@@ -10,8 +10,6 @@ using System.Drawing;
 using MimeRo.VisualizationLogic.DifferenceHighlight;
 using MimeRo.Standards;
 using MimeRo.ExcelHandlers;
-using MimeRo.VisualizationLogic.SeriesConstructors.PlusMinusSeriesConstructors;
-using MimeRo.Configurations;
 
 namespace MimeRo.VisualizationLogic
 {
@@ -44,7 +42,7 @@ namespace MimeRo.VisualizationLogic
 
         public PlusMinusDotChart(Dictionary<String, String> properties,
             Dictionary<string, string> dataProperties,
-            Chart chart, int id, bool hookEvents) :
+            Microsoft.Office.Interop.Excel.Chart chart, int id, bool hookEvents) :
             base(properties, dataProperties, chart, id)
         {
             // Property setters persist custom properties while saveProperties is true. It is
@@ -384,8 +382,8 @@ namespace MimeRo.VisualizationLogic
         {
             // For lower-is-better KPIs the positive and negative colours swap, so an increase is
             // shown in the bad colour.
-            Color kpiPositiveColor = this.kpiMeaning == KpiMeaning.HigherIsBetter ? this.Style.positive : this.Style.negative;
-            Color kpiNegativeColor = this.kpiMeaning == KpiMeaning.HigherIsBetter ? this.Style.negative : this.Style.positive;
+            Color kpiPositiveColor = this.kpiMeaning == KpiMeaning.PositiveIsGood ? this.Style.positive : this.Style.negative;
+            Color kpiNegativeColor = this.kpiMeaning == KpiMeaning.PositiveIsGood ? this.Style.negative : this.Style.positive;
 
             Dictionary<string, Series> sc = GetSeries();
 
@@ -771,8 +769,8 @@ namespace MimeRo.VisualizationLogic
                     // HasOutliers is set before the series are built, which also persists it when
                     // saving is enabled.
                     HasOutliers = true;
-                    Color kpiPositiveColor = this.kpiMeaning == KpiMeaning.HigherIsBetter ? this.Style.positive : this.Style.negative;
-                    Color kpiNegativeColor = this.kpiMeaning == KpiMeaning.HigherIsBetter ? this.Style.negative : this.Style.positive;
+                    Color kpiPositiveColor = this.kpiMeaning == KpiMeaning.PositiveIsGood ? this.Style.positive : this.Style.negative;
+                    Color kpiNegativeColor = this.kpiMeaning == KpiMeaning.PositiveIsGood ? this.Style.negative : this.Style.positive;
                     // Outlier values are added before the per-scenario outlier series are created.
                     constructor.AddOutlierValues();
                     AddOutliersForScenario(Segment.First, this.data.ComparisonColumn1, XlChartType.xlLineMarkers);

@@ -12,8 +12,6 @@ using Style = MimeRo.Standards.Style;
 using Microsoft.Office.Core;
 using System.Drawing;
 using MimeRo.Helpers.Sorters;
-using MimeRo.StorageUtilities.Interfaces;
-using MimeRo.StorageUtilities.Implementations.WorksheetStorage;
 
 namespace MimeRo.VisualizationLogic
 {

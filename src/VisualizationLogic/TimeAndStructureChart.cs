@@ -6,6 +6,7 @@ using System.Linq;
 using Excel = Microsoft.Office.Interop.Excel;
 using Office = Microsoft.Office;
 using MimeRo.Constants;
+using MimeRo.DataParsing.ColumnTypes;
 using MimeRo.DataParsing.VisualizationData.ChartDataHandlers;
 using MimeRo.Helpers;
 using MimeRo.Helpers.Sorters;

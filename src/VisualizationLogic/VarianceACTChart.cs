@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using MimeRo.DataParsing.VisualizationData;
+using MimeRo.DataParsing.VisualizationData.ChartDataHandlers;
 using Excel = Microsoft.Office.Interop.Excel;
 using MimeRo.Helpers;
 using MimeRo.Standards;
@@ -27,7 +28,7 @@ namespace MimeRo.VisualizationLogic
         /// Property saving is switched off while events are hooked so that hooking does not write
         /// properties back, then switched on again.
         /// </summary>
-        protected VarianceACTChart(Dictionary<String, String> properties, Dictionary<String, String> dataProperties, Chart chart, int id, bool hookEvents)
+        protected VarianceACTChart(Dictionary<String, String> properties, Dictionary<String, String> dataProperties, Excel.Chart chart, int id, bool hookEvents)
             : base(properties, dataProperties, chart, id)
         {
             this.saveProperties = false;
@@ -235,7 +236,7 @@ namespace MimeRo.VisualizationLogic
 
                 // With triangle markers the negative shape sits two positions further on than the
                 // positive one; other shapes use the same position for both.
-                int devShapePosition = (this.Style.deviationShape == Style.DeviationShape.Triangle) ? 2 : 0; 
+                int devShapePosition = (this.Style.deviationShape == DeviationShapes.Triangle) ? 2 : 0; 
 
                 foreach (var comparisonColumn in columns)
                 {
@@ -246,8 +247,8 @@ namespace MimeRo.VisualizationLogic
 
                     // When the KPI is not positive the positive and negative colours swap, so that
                     // a rise is shown in the negative colour.
-                    var devColorPositive = (kpiMeaning == KPI.Positive) ? Style.positive : Style.negative;
-                    var devColorNegative = (kpiMeaning == KPI.Positive) ? Style.negative : Style.positive;
+                    var devColorPositive = (kpiMeaning == KpiMeaning.PositiveIsGood) ? Style.positive : Style.negative;
+                    var devColorNegative = (kpiMeaning == KpiMeaning.PositiveIsGood) ? Style.negative : Style.positive;
 
                     var scenario = comparisonColumn.scenario;
                     var scenarioStyle = StyleApplicator.GetScenarioStyleFromScenario(scenario, Style);

@@ -37,7 +37,7 @@ namespace MimeRo.VisualizationLogic
         /// Used when rebuilding an existing chart from stored properties. Plot is not called on
         /// this path, so the constructor object has to be created here.
         /// </summary>
-        public VarianceACTHorizontalChart(Dictionary<string, string> properties, Dictionary<string, string> dataProperties, Chart chart, int id, bool hookEvents)
+        public VarianceACTHorizontalChart(Dictionary<string, string> properties, Dictionary<string, string> dataProperties, Microsoft.Office.Interop.Excel.Chart chart, int id, bool hookEvents)
             : base(properties, dataProperties, chart, id, hookEvents)
         {
             constructor = new VarianceACTHorizontalConstructor(this.name, chart);

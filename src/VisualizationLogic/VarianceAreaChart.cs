@@ -683,8 +683,8 @@ namespace MimeRo.VisualizationLogic
 
             // Under a Profit KPI an increase takes the positive colour. Under any other meaning
             // the two colours swap.
-            var positiveColor = kpiMeaning == ChartConstant.KpiMeaning.Profit ? Style.positive : Style.negative;
-            var negativeColor = kpiMeaning == ChartConstant.KpiMeaning.Profit ? Style.negative : Style.positive;
+            var positiveColor = kpiMeaning == KpiMeaning.PositiveIsGood ? Style.positive : Style.negative;
+            var negativeColor = kpiMeaning == KpiMeaning.PositiveIsGood ? Style.negative : Style.positive;
 
             StyleApplicator.ApplyColorToSeries(series, "PositivePreviousYear", positiveColor, Style.previousYear, true);
             StyleApplicator.ApplyColorToSeries(series, "NegativePreviousYear", negativeColor, Style.previousYear, true);

@@ -76,10 +76,10 @@ namespace MimeRo.VisualizationLogic
         /// <param name="dataProperties">data properties</param>
         protected override void LoadChartData(Dictionary<string, string> dataProperties)
         {
-            // VouA charts load segment data unless the option is ContributionDeviation; every
+            // Contribution charts load segment data unless the option is ContributionDeviation; every
             // other task or option loads variance data, so the loaded type must match what the
             // chart saved.
-            if (ChartTask == ChartTask.VouA && ChartOptions != ChartOptions.ContributionDeviation)
+            if (ChartTask == ChartTask.Contribution && ChartOptions != ChartOptions.ContributionDeviation)
                 data = new VisualizationDataSegments(dataProperties);
             else
                 data = new VisualizationDataVariance(dataProperties);

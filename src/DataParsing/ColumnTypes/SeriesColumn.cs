@@ -3,6 +3,7 @@ using System.Linq;
 using Microsoft.Office.Interop.Excel;
 using MimeRo.Constants;
 using MimeRo.Standards;
+using Style = MimeRo.Standards.Style;
 
 namespace MimeRo.DataParsing.ColumnTypes
 {

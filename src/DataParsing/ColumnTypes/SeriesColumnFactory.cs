@@ -6,6 +6,7 @@ using MimeRo.DataParsing.VisualizationData;
 using MimeRo.Helpers;
 using MimeRo.Standards;
 using MimeRo.VisualizationLogic;
+using Style = MimeRo.Standards.Style;
 
 namespace MimeRo.DataParsing.ColumnTypes
 {

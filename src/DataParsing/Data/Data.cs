@@ -600,7 +600,7 @@ namespace MimeRo.DataParsing.Data
         /// this method use the flags for the part below the header.
         /// </summary>
         public bool AreCategories(bool preferHeadersOverCategories, int headerIndex,
-            bool categoriesClassFound = false, Data previousData = null)
+            bool previousDataIsEmpty = false, Data dataAbove = null)
         {
             
             if (IsHeaderSet(headerIndex))
@@ -615,7 +615,7 @@ namespace MimeRo.DataParsing.Data
                 }
             }
 
-            if (categoriesClassFound)
+            if (previousDataIsEmpty)
             {
                 return (IsStringOrNull || IsFullString || ContainsARangeOfInts || AreStringsAndNumbersInterleaving);
             }
@@ -644,8 +644,8 @@ namespace MimeRo.DataParsing.Data
             if (ContainsARangeOfInts && !HasRepeatingItems)
             {
                 // Integer ranges are categories only if the previous data would not itself be
-                // taken as categories; that call re-parses previousData.
-                if (previousData == null || !previousData.AreCategories(preferHeadersOverCategories, headerIndex, categoriesClassFound))
+                // taken as categories; that call re-parses dataAbove.
+                if (dataAbove == null || !dataAbove.AreCategories(preferHeadersOverCategories, headerIndex, previousDataIsEmpty))
                 {
                     return true;
                 }

@@ -165,9 +165,9 @@ namespace MimeRo.DataParsing.UDFDataHandling
             return 0;
         }
 
-        public void SetSegments(int segmentNumber, object[,] segment1, object[,] segment2 = null, object[,] segment3 = null, object[,] segment4 = null)
+        public void SetSegments(int segmentNumber, object[,] segment1, object[,] segment2 = null, object[,] segment3 = null, object[,] baseValues = null)
         {
-            SetSegments(segmentNumber, -1, -1, segment1, segment2, segment3, segment4);
+            SetSegments(segmentNumber, -1, -1, segment1, segment2, segment3, baseValues);
         }
 
         /// <summary>

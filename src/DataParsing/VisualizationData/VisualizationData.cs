@@ -1,4 +1,4 @@
-namespace MimeRo.DataParsing.VisualizationData
+namespace MimeRo.DataParsing.VisualizationData.ChartDataHandlers
 {
     using System;
     using System.Collections.Generic;

@@ -7,7 +7,6 @@ using MimeRo.DataParsing.VisualizationData.ChartDataHandlers;
 using MimeRo.ExceptionHandling;
 using MimeRo.Helpers;
 using MimeRo.Localizations;
-using MimeRo.OfficeProvider;
 using MimeRo.Standards;
 using MimeRo.VisualizationLogic;
 

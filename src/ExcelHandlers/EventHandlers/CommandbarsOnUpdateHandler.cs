@@ -1,7 +1,6 @@
 using System.Linq;
 using MimeRo.Exporting;
 using MimeRo.Helpers;
-using MimeRo.Helpers.SettingsHelpers;
 using MimeRo.VisualizationLogic;
 
 namespace MimeRo.ExcelHandlers.EventHandlers

@@ -5,7 +5,6 @@ using System.Text.RegularExpressions;
 using Microsoft.Office.Interop.Excel;
 using MimeRo.Exporting;
 using MimeRo.Helpers;
-using MimeRo.Helpers.SettingsHelpers;
 using MimeRo.Logging;
 using MimeRo.Migration;
 using MimeRo.Reporting;
@@ -252,7 +251,7 @@ namespace MimeRo.ExcelHandlers.EventHandlers
 
         public static void UnhookChartEvents()
         {
-            foreach (Chart chart in AddinModule.CurrentInstance.visualizations.Values)
+            foreach (VisualizationLogic.Chart chart in AddinModule.CurrentInstance.visualizations.Values)
             {
                 if (chart.chart != null)
                 {

@@ -41,7 +41,7 @@ namespace MimeRo.ExcelHandlers.WorksheetCopy
 
                         // A chart that is not a Zebra chart ends the whole update, not only this
                         // chart. The charts after it are left unchanged.
-                        if (!this.IsZebraChart(reportID)) return;
+                        if (!IsZebraChart(reportID)) return;
 
                         VisualizationLogic.Chart chart = ChartHelpers.LoadChart(reportID, excelChart, false, newWorksheet);
 

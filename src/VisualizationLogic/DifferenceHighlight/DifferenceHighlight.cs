@@ -7,12 +7,13 @@ using System.Windows.Forms;
 using MimeRo.Constants;
 using MimeRo.Helpers;
 using MimeRo.Localizations;
-using MimeRo.DataParsing.VisualizationData.ChartDataHandlers.VisualizationData;
+using static MimeRo.DataParsing.VisualizationData.ChartDataHandlers.VisualizationData;
 
 
 namespace MimeRo.VisualizationLogic.DifferenceHighlight
 {
     using Constants = MimeRo.Constants.ChartConstant;
+    using Forms = MimeRo.Localizations.Forms;
 
     /// <summary>
     /// A variance marker between two chart points; its settings are saved as a workbook custom

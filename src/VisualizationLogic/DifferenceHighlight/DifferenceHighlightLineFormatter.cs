@@ -1,6 +1,7 @@
 using MimeRo.Helpers;
 using Microsoft.Office.Core;
 using Microsoft.Office.Interop.Excel;
+using ColorFormat = Microsoft.Office.Interop.Excel.ColorFormat;
 
 namespace MimeRo.VisualizationLogic.DifferenceHighlight
 {

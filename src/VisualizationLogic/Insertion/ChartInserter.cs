@@ -21,13 +21,13 @@ namespace MimeRo.VisualizationLogic.Insertion
         /// </summary>
         private const double HORIZONTAL_CATEGORY_FIX = 3.72;      
         private const string ID = "ID";
-        private static Chart chart;
+        private static Microsoft.Office.Interop.Excel.Chart chart;
 
         /// <summary>
         /// The steps must run in this order, because the later ones work on the chart that
         /// AddChartObject stores. rowNumber is used as the category count.
         /// </summary>
-        public static Chart AddChart(ChartShape chartShape, ChartTask chartTask, ChartOrientation chartOrientation, int id, int rowNumber)
+        public static Microsoft.Office.Interop.Excel.Chart AddChart(ChartShape chartShape, ChartTask chartTask, ChartOrientation chartOrientation, int id, int rowNumber)
         {
             AddChartObject(rowNumber, chartOrientation);
             AddIdTextBoxToChart(id);

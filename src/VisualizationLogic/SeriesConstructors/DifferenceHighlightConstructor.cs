@@ -20,16 +20,17 @@ namespace MimeRo.VisualizationLogic.SeriesConstructors
             this.zebraChart = zebraChart;
         }
 
-        public void SetDifferenceHighlightNames(ShowDifferenceLabel showDifferenceLabel, int index, bool shouldOffset)
+        public void SetDifferenceHighlightNames(ShowDifferenceLabel showDifferenceLabel, int index, bool useMax)
         {
             // The order matters: each step defines worksheet names that later formulas refer to,
             // e.g. X values use Difference{index}CalculatedIndex1 and the label Y uses
-            // Difference{index}Y1.
+            // Difference{index}Y1. useMax is the offset switch: the bracket and its label go three
+            // columns past the data instead of one.
             AddOrSetDifferenceHighlightParameters(index);
-            SetDifferenceXValues(index, shouldOffset);
+            SetDifferenceXValues(index, useMax);
             zebraChart.SetDifferenceHighlightValues(index);
             AddDifferenceYValues(index);
-            SetDifferenceHighlightLabelValues(index, shouldOffset);
+            SetDifferenceHighlightLabelValues(index, useMax);
             zebraChart.SetDifferenceHighlightLabel(index);
         }
 

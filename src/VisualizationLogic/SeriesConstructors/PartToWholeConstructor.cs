@@ -5,6 +5,7 @@ using Microsoft.Office.Interop.Excel;
 using MimeRo.Helpers;
 using MimeRo.DataParsing.ColumnTypes;
 using MimeRo.Standards;
+using Style = MimeRo.Standards.Style;
 
 namespace MimeRo.VisualizationLogic.SeriesConstructors
 {
@@ -17,7 +18,7 @@ namespace MimeRo.VisualizationLogic.SeriesConstructors
     {
         private readonly ChartOrientation chartOrientation;
 
-        public PartToWholeConstructor(string name, Chart chart, ChartOrientation chartOrientation)
+        public PartToWholeConstructor(string name, Microsoft.Office.Interop.Excel.Chart chart, ChartOrientation chartOrientation)
             : base(name, chart)
         {
             this.chartOrientation = chartOrientation;

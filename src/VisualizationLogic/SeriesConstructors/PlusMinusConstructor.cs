@@ -4,8 +4,8 @@ using System.Globalization;
 using Microsoft.Office.Core;
 using Microsoft.Office.Interop.Excel;
 using MimeRo.Helpers;
-using MimeRo_Internals;
 using Chart = Microsoft.Office.Interop.Excel.Chart;
+using XlDataLabelPosition = Microsoft.Office.Interop.Excel.XlDataLabelPosition;
 
 namespace MimeRo.VisualizationLogic.SeriesConstructors
 {
@@ -13,7 +13,7 @@ namespace MimeRo.VisualizationLogic.SeriesConstructors
     {
         private readonly ChartOrientation chartOrientation;
 
-        public PlusMinusConstructor(string name, Chart chart, ChartOrientation chartOrientation) : base(name, chart)
+        public PlusMinusConstructor(string name, Microsoft.Office.Interop.Excel.Chart chart, ChartOrientation chartOrientation) : base(name, chart)
         {
             this.chartOrientation = chartOrientation;
         }

@@ -14,7 +14,7 @@ namespace MimeRo.VisualizationLogic.SeriesConstructors
         private readonly ChartShape chartShape;
         private readonly ChartOptions chartOptions;
 
-        public TimeAndStructureConstructor(string name, Chart chart, ChartOrientation chartOrientation, ChartShape chartShape, ChartOptions chartOptions)
+        public TimeAndStructureConstructor(string name, Microsoft.Office.Interop.Excel.Chart chart, ChartOrientation chartOrientation, ChartShape chartShape, ChartOptions chartOptions)
             : base(name, chart)
         {
             this.chartOrientation = chartOrientation;

@@ -8,6 +8,7 @@ using Microsoft.Office.Core;
 using MimeRo.Helpers;
 using MimeRo.Standards;
 using Style = MimeRo.Standards.Style;
+using XlDataLabelPosition = Microsoft.Office.Interop.Excel.XlDataLabelPosition;
 
 namespace MimeRo.VisualizationLogic.SeriesConstructors
 {

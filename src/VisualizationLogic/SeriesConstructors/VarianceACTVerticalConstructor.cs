@@ -8,6 +8,8 @@ using MimeRo.Helpers;
 using MimeRo.Standards;
 
 using Excel = Microsoft.Office.Interop.Excel;
+using Style = MimeRo.Standards.Style;
+using XlDataLabelPosition = Microsoft.Office.Interop.Excel.XlDataLabelPosition;
 using System.Linq;
 
 namespace MimeRo.VisualizationLogic.SeriesConstructors
@@ -15,7 +17,7 @@ namespace MimeRo.VisualizationLogic.SeriesConstructors
     public class VarianceACTVerticalConstructor : Constructor
     {
         #region Constructors
-        public VarianceACTVerticalConstructor(string name, Chart chart)
+        public VarianceACTVerticalConstructor(string name, Excel.Chart chart)
             : base(name, chart)
         {
         }

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using MimeRo.Helpers;
 using MimeRo.Standards;
+using XlDataLabelPosition = Microsoft.Office.Interop.Excel.XlDataLabelPosition;
 
 namespace MimeRo.VisualizationLogic.SeriesConstructors
 {
@@ -20,7 +21,7 @@ namespace MimeRo.VisualizationLogic.SeriesConstructors
         private const string LABELS_UPPER = "LabelsUpper";
         private const string LABELS_LOWER = "LabelsLower";
 
-        public VarianceAreaConstructor(string name, Chart chart)
+        public VarianceAreaConstructor(string name, Microsoft.Office.Interop.Excel.Chart chart)
             : base(name, chart)
         {
         }
