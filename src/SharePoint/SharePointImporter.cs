@@ -43,11 +43,8 @@ namespace MimeRo.SharePoint
         }
 
         /// <summary>
-        /// Undoes what publishing did to the add-in's names on each published worksheet: every name
-        /// that the publisher pointed at its export sheet gets back the formula kept in its comment,
-        /// with the shortened parts expanded, the scenario names pointed at their wrapped variants
-        /// again, and the temporary sheet name (kept on the export sheet) replaced by the
-        /// worksheet's own name.
+        /// Undoes what publishing did to the add-in's names on every published worksheet of the
+        /// active workbook, so its charts run on the add-in's functions again.
         /// </summary>
         public static void ImportWorkbook()
         {
@@ -59,36 +56,45 @@ namespace MimeRo.SharePoint
 
             foreach (Excel.Worksheet worksheet in workbook.Worksheets)
             {
-                // The publisher marks each published worksheet and names its export sheet after it.
-                if (WorksheetHelpers.GetName(worksheet, "ZBI_SharePoint") == null)
+                // The publisher marks each published worksheet.
+                if (WorksheetHelpers.GetName(worksheet, "ZBI_SharePoint") != null)
+                {
+                    ImportWorksheet(workbook, worksheet);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Every add-in name that the publisher pointed at the export sheet gets back the formula
+        /// kept in its comment: the shortened parts are expanded, the scenario names point at their
+        /// wrapped variants again, and the temporary sheet name, kept on the export sheet (named
+        /// after the worksheet with "_C"), becomes the worksheet's own name again.
+        /// </summary>
+        private static void ImportWorksheet(Excel.Workbook workbook, Excel.Worksheet worksheet)
+        {
+            string exportSheetName = worksheet.Name.Substring(0, System.Math.Min(29, worksheet.Name.Length)) + "_C";
+            Excel.Worksheet exportSheet = workbook.Worksheets.OfType<Excel.Worksheet>().FirstOrDefault(ws => ws.Name == exportSheetName);
+            Excel.Name publishedName = WorksheetHelpers.GetName(exportSheet, "ZBI_SharePoint_WorksheetName");
+            string publishedPrefix = publishedName == null ? null : publishedName.Value.Substring(1) + "!";
+
+            foreach (Excel.Name name in worksheet.Names)
+            {
+                if (!IsRalteTraName(name) || string.IsNullOrEmpty(name.Comment))
                 {
                     continue;
                 }
 
-                string exportSheetName = worksheet.Name.Substring(0, System.Math.Min(29, worksheet.Name.Length)) + "_C";
-                Excel.Worksheet exportSheet = workbook.Worksheets.OfType<Excel.Worksheet>().FirstOrDefault(ws => ws.Name == exportSheetName);
-                Excel.Name publishedName = WorksheetHelpers.GetName(exportSheet, "ZBI_SharePoint_WorksheetName");
-                string publishedPrefix = publishedName == null ? null : publishedName.Value.Substring(1) + "!";
-
-                foreach (Excel.Name name in worksheet.Names)
+                string value = ExpandNameValueString(name.Comment)
+                    .Replace("_PreviousYearNW", "_PreviousYear")
+                    .Replace("_ActualNW", "_Actual")
+                    .Replace("_TargetNW", "_Target")
+                    .Replace("_ForecastNW", "_Forecast");
+                if (publishedPrefix != null)
                 {
-                    if (!IsRalteTraName(name) || string.IsNullOrEmpty(name.Comment))
-                    {
-                        continue;
-                    }
-
-                    string value = ExpandNameValueString(name.Comment)
-                        .Replace("_PreviousYearNW", "_PreviousYear")
-                        .Replace("_ActualNW", "_Actual")
-                        .Replace("_TargetNW", "_Target")
-                        .Replace("_ForecastNW", "_Forecast");
-                    if (publishedPrefix != null)
-                    {
-                        value = value.Replace(publishedPrefix, "'" + WorksheetHelpers.GetWorksheetName(worksheet) + "'!");
-                    }
-
-                    name.RefersToLocal = value;
+                    value = value.Replace(publishedPrefix, "'" + WorksheetHelpers.GetWorksheetName(worksheet) + "'!");
                 }
+
+                name.RefersToLocal = value;
             }
         }
 

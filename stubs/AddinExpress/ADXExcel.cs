@@ -6,6 +6,7 @@ namespace AddinExpress.MSO
     using System;
     using System.Collections.Generic;
     using System.ComponentModel;
+    using Excel = Microsoft.Office.Interop.Excel;
 
     public delegate void ADXHostActiveObject_EventHandler(object sender, object hostObj);
     public delegate void ADXHostBeforeAction_EventHandler(object sender, ADXHostBeforeActionEventArgs e);
@@ -119,7 +120,8 @@ namespace AddinExpress.MSO
     }
 
     /// <summary>
-    /// Hands the host application's events on to the module while Enabled is true.
+    /// Hands the host application's events on to the module while Enabled is true. The Excel
+    /// stand-in raises no protected-view events, so ProtectedViewWindowBeforeClose never fires here.
     /// </summary>
     public class ADXExcelAppEvents : Component
     {
@@ -127,6 +129,8 @@ namespace AddinExpress.MSO
         {
             container.Add(this);
         }
+
+        private Excel._Application host;
 
         public bool Enabled { get; set; } = true;
 
@@ -152,12 +156,95 @@ namespace AddinExpress.MSO
 
         public event EventHandler CommandBarsUpdate;
 
+        /// <summary>
+        /// Starts following the Excel application's events (and its command bars' updates).
+        /// </summary>
         internal void Attach(object hostApplication)
         {
+            this.host = hostApplication as Excel._Application;
+            if (this.host == null)
+            {
+                return;
+            }
+            this.host.WorkbookOpen += this.HostWorkbookOpen;
+            this.host.WorkbookActivate += this.HostWorkbookActivate;
+            this.host.WorkbookDeactivate += this.HostWorkbookDeactivate;
+            this.host.WorkbookBeforeClose += this.HostWorkbookBeforeClose;
+            this.host.SheetActivate += this.HostSheetActivate;
+            this.host.SheetDeactivate += this.HostSheetDeactivate;
+            this.host.SheetSelectionChange += this.HostSheetSelectionChange;
+            this.host.SheetBeforeDelete += this.HostSheetBeforeDelete;
+            this.host.AfterCalculate += this.HostAfterCalculate;
+            this.host.CommandBars.OnUpdate += this.HostCommandBarsUpdate;
         }
 
         internal void Detach()
         {
+            if (this.host == null)
+            {
+                return;
+            }
+            this.host.WorkbookOpen -= this.HostWorkbookOpen;
+            this.host.WorkbookActivate -= this.HostWorkbookActivate;
+            this.host.WorkbookDeactivate -= this.HostWorkbookDeactivate;
+            this.host.WorkbookBeforeClose -= this.HostWorkbookBeforeClose;
+            this.host.SheetActivate -= this.HostSheetActivate;
+            this.host.SheetDeactivate -= this.HostSheetDeactivate;
+            this.host.SheetSelectionChange -= this.HostSheetSelectionChange;
+            this.host.SheetBeforeDelete -= this.HostSheetBeforeDelete;
+            this.host.AfterCalculate -= this.HostAfterCalculate;
+            this.host.CommandBars.OnUpdate -= this.HostCommandBarsUpdate;
+            this.host = null;
+        }
+
+        private void HostWorkbookOpen(Excel.Workbook wb)
+        {
+            if (this.Enabled) this.WorkbookOpen?.Invoke(this, wb);
+        }
+
+        private void HostWorkbookActivate(Excel.Workbook wb)
+        {
+            if (this.Enabled) this.WorkbookActivate?.Invoke(this, wb);
+        }
+
+        private void HostWorkbookDeactivate(Excel.Workbook wb)
+        {
+            if (this.Enabled) this.WorkbookDeactivate?.Invoke(this, wb);
+        }
+
+        private void HostWorkbookBeforeClose(Excel.Workbook wb, ref bool cancel)
+        {
+            if (this.Enabled) this.WorkbookBeforeClose?.Invoke(this, new ADXHostBeforeActionEventArgs());
+        }
+
+        private void HostSheetActivate(object sheet)
+        {
+            if (this.Enabled) this.SheetActivate?.Invoke(this, sheet);
+        }
+
+        private void HostSheetDeactivate(object sheet)
+        {
+            if (this.Enabled) this.SheetDeactivate?.Invoke(this, sheet);
+        }
+
+        private void HostSheetSelectionChange(object sheet, Excel.Range range)
+        {
+            if (this.Enabled) this.SheetSelectionChange?.Invoke(this, sheet, range);
+        }
+
+        private void HostSheetBeforeDelete(object sheet)
+        {
+            if (this.Enabled) this.SheetBeforeDelete?.Invoke(this, sheet);
+        }
+
+        private void HostAfterCalculate()
+        {
+            if (this.Enabled) this.AfterCalculate?.Invoke(this, EventArgs.Empty);
+        }
+
+        private void HostCommandBarsUpdate()
+        {
+            if (this.Enabled) this.CommandBarsUpdate?.Invoke(this, EventArgs.Empty);
         }
     }
 }
