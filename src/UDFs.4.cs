@@ -535,7 +535,7 @@ namespace MimeRo
                 {
                     ChartConstant.DataColumn dataColumn = (ChartConstant.DataColumn)dataColumnInt;
                     object[,] values;
-                    if (dataColumn == ChartConstant.DataColumn.BaseScenario)
+                    if (dataColumn == ChartConstant.DataColumn.BaseColumn)
                     {
                         values = baseValues;
                     }

@@ -782,7 +782,7 @@ namespace MimeRo
                 // In the format string, bar signs stand in for double quotes, so literal text can
                 // be passed through a worksheet formula.
                 format = format.Replace("|", "\"");
-                format = Helpers.FormatHelpers.ReverseDecimalScaleIfNeeded(format, ignoreErrors: true);
+                format = Helpers.FormatHelpers.ReverseDecimalScaleIfNeeded(format, true);
                 // Uses the add-in's current number format when one is set, and otherwise falls
                 // back to the number format of the current culture.
                 var numberFormat = AddinModule.CurrentInstance?.CurrentNumberFormatInfo ?? System.Globalization.CultureInfo.CurrentCulture.NumberFormat;
@@ -866,7 +866,7 @@ namespace MimeRo
                 object[,] values = dh.GetArray();
 
                 format = format.Replace("|", "\"");
-                format = Helpers.FormatHelpers.ReverseDecimalScaleIfNeeded(format, ignoreErrors: true);
+                format = Helpers.FormatHelpers.ReverseDecimalScaleIfNeeded(format, true);
                 var numberFormat = AddinModule.CurrentInstance?.CurrentNumberFormatInfo ?? System.Globalization.CultureInfo.CurrentCulture.NumberFormat;
 
                 int minIndex = 0;

@@ -60,10 +60,10 @@ namespace MimeRo
                 return UDFWrapper.SafelyRunUdf<object>(() =>
                 {
                     // The int comes straight from the worksheet and is cast without a check;
-                    // values outside Base go to the combined comparison branch.
+                    // values other than BaseColumn go to the combined comparison branch.
                     var dataColumn = (ChartConstant.DataColumn)dataColumnInt;
                     object[,] currentColumn;
-                    if (dataColumn == ChartConstant.DataColumn.Base)
+                    if (dataColumn == ChartConstant.DataColumn.BaseColumn)
                     {
                         currentColumn = baseValues;
                     }

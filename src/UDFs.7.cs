@@ -289,10 +289,10 @@ namespace MimeRo
             {
                 var dataColumn = (DataColumn) dataColumnInt;
                 DataHandler dh;
-                // An explicit segment4 column takes precedence when arrow X positions are
+                // An explicit segment4 column takes precedence when the base column is
                 // requested. If the index is out of range, the code falls through to the branches
                 // below.
-                if (UDFHelpers.IsColumnPresent(segment4) && (dataColumn == DataColumn.TimeAndStructureArrowsXPositions))
+                if (UDFHelpers.IsColumnPresent(segment4) && (dataColumn == DataColumn.BaseColumn))
                 {
                     dh = DataHandlerFactory.CreateDataHandlerFromValues(segment4);
                     if (UDFHelpers.IsIndexInRange(index, dh))

@@ -22,10 +22,7 @@ namespace MimeRo.Constants
 
         /// <summary>
         /// The data column a difference highlight point reads. The comparison columns are 1 to 3,
-        /// as the worksheet functions read segments 2 and 3 by number. Base, BaseScenario and
-        /// TimeAndStructureArrowsXPositions are the names the worksheet functions test for the
-        /// base column, so they share its value (ToString gives one of the shared names, and
-        /// Enum.Parse reads each back to the same value).
+        /// as the worksheet functions read segments 2 and 3 by number.
         /// </summary>
         public enum DataColumn
         {
@@ -33,10 +30,7 @@ namespace MimeRo.Constants
             ComparisonColumn1 = 1,
             ComparisonColumn2 = 2,
             ComparisonColumn3 = 3,
-            BaseColumn = 4,
-            Base = BaseColumn,
-            BaseScenario = BaseColumn,
-            TimeAndStructureArrowsXPositions = BaseColumn
+            BaseColumn = 4
         }
 
         /// <summary>

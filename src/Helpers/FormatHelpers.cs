@@ -385,11 +385,11 @@ namespace MimeRo.Helpers
             };
         }
 
-        internal static string ReverseDecimalScaleIfNeeded(string format, bool ignoreErrors = true)
+        internal static string ReverseDecimalScaleIfNeeded(string format, bool displayZeroValueAsEmpty = true)
         {
             string result = String.Empty;
 
-            if(ignoreErrors)
+            if(displayZeroValueAsEmpty)
             {
                 // A format with four sections that ends in ";" has its trailing empty section
                 // dropped. A format that still ends in ";" then gets "''" added so that the zero

@@ -307,6 +307,7 @@ namespace Microsoft.Office.Interop.Excel
             else
             {
                 Sheet.Application.Clipboard = Snapshot();
+                AppDomain.CurrentDomain.SetData("Office.Clipboard", this);
             }
             return true;
         }

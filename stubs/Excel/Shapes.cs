@@ -148,6 +148,7 @@ namespace Microsoft.Office.Interop.Excel
         public void Copy()
         {
             if (Owner.Sheet != null) Owner.Sheet.Application.Clipboard = this;
+            AppDomain.CurrentDomain.SetData("Office.Clipboard", this);
         }
 
         /// <summary>Ungroups a group: its members go back to the sheet; the group shape goes.</summary>

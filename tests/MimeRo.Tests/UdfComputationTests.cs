@@ -262,6 +262,18 @@ namespace MimeRo.Tests
         }
 
         [Fact]
+        public void WorksheetByCodeNameSearchesTheWorkbookOfTheGivenSheet()
+        {
+            var workbook = new Microsoft.Office.Interop.Excel.Application().Workbooks.Add();
+            Microsoft.Office.Interop.Excel.Worksheet first = workbook.Worksheets[1];
+            Microsoft.Office.Interop.Excel.Worksheet defaults = workbook.Worksheets.Add();
+            defaults.CodeName = "Defaults";
+
+            Assert.Same(defaults, WorksheetHelpers.GetWorksheetByCodeName(first, "Defaults"));
+            Assert.Null(WorksheetHelpers.GetWorksheetByCodeName(first, "Missing"));
+        }
+
+        [Fact]
         public void CachedResultsAreKeyedByTheFunctionAndEveryArgumentValue()
         {
             Func<object[,], int, Func<object>> call = (values, index) => () => values[index, 0];
