@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.IO;
+using AddinExpress.MSO;
 using MimeRo;
 using MimeRo.VisualizationLogic;
 using Excel = Microsoft.Office.Interop.Excel;
@@ -61,16 +62,18 @@ namespace ExcelHost
                     Run(words[0], () => Click(words[0]));
                 }
             }
+            if (loaded)
+            {
+                Run("Unloading AddinModule (AddinBeginShutdown, AddinFinalize)", () => ((ADXModuleBase)addin).Disconnect());
+            }
             return 0;
         }
 
         /// <summary>
-        /// The first sheet gets the CSV's cells from A1: numbers as numbers, the rest as text. Events stay off
-        /// until the modules are connected.
+        /// The first sheet gets the CSV's cells from A1: numbers as numbers, the rest as text.
         /// </summary>
         private static Excel.Workbook LoadWorkbook(Excel.Application excel, string csvPath)
         {
-            excel.EnableEvents = false;
             Excel.Workbook workbook = excel.Workbooks.Add();
             var sheet = (Excel.Worksheet)workbook.Sheets[1];
             string[] lines = File.ReadAllLines(csvPath);
@@ -86,7 +89,6 @@ namespace ExcelHost
                 }
             }
             workbook.SaveAs(Path.ChangeExtension(Path.GetFullPath(csvPath), ".xlsx"));
-            excel.EnableEvents = true;
             return workbook;
         }
 

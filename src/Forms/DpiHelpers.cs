@@ -1,6 +1,3 @@
-using System;
-using System.Drawing;
-
 namespace MimeRo.Forms
 {
     /// <summary>
@@ -9,19 +6,17 @@ namespace MimeRo.Forms
     public static class DpiHelpers
     {
         /// <summary>
-        /// A point is 1/72 inch, so at 96 DPI 72 points become 96 pixels. The screen DPI is read
-        /// from the desktop.
+        /// A point is 1/72 inch, so at 96 DPI 72 points become 96 pixels. The DPI is the one the
+        /// add-in read at startup.
         /// </summary>
         public static Position PointsToScreenPixels(int x, int y)
         {
-            using (Graphics graphics = Graphics.FromHwnd(IntPtr.Zero))
+            AddinModule current = AddinModule.CurrentInstance;
+            return new Position
             {
-                return new Position
-                {
-                    Left = (int)(x * graphics.DpiX / 72),
-                    Top = (int)(y * graphics.DpiY / 72)
-                };
-            }
+                Left = x * current.dpiX / 72,
+                Top = y * current.dpiY / 72
+            };
         }
     }
 }

@@ -268,16 +268,6 @@ namespace MimeRo.Helpers
 
         #region Creating new Chart
 
-        /// <summary>
-        /// The form used on sheet activation and for publishing: the charts of the sheet being
-        /// activated are loaded with their events hooked (shouldLoadActiveChart). Loading writes
-        /// nothing to the settings file, so persistMapsToSettingsXml has nothing to switch.
-        /// </summary>
-        public static Dictionary<int, Chart> LoadCharts(bool cleanMissingCharts, bool shouldLoadActiveChart = false, bool persistMapsToSettingsXml = false)
-        {
-            return LoadCharts(cleanMissingCharts, hookEvents: shouldLoadActiveChart);
-        }
-
         public static Dictionary<int, Chart> LoadCharts(bool cleanMissingCharts = false, bool hookEvents = false)
         {
             // Chart events are unhooked and the old wrappers released before the new ones are

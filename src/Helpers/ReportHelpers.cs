@@ -16,15 +16,6 @@ namespace MimeRo.Helpers
   {
     partial class ReportHelpers
       {
-        /// <summary>
-        /// The form used for publishing. Loading shows no message, so showMessage has nothing to
-        /// switch; missing reports are kept, as in the other loads that are not sheet activation.
-        /// </summary>
-        public static Dictionary<int, Report> LoadReports(bool showMessage, bool cleanMissingReports = false)
-          {
-            return LoadReports(cleanMissingReports);
-          }
-
         public static Dictionary<int, Report> LoadReports(bool cleanMissingReports)
           {
             // Drop the COM references held by the previous load before rebuilding, so reports from

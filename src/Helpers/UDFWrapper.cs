@@ -80,7 +80,7 @@ namespace MimeRo.Helpers
         /// The function body and every value it captured (the worksheet function's arguments),
         /// with arrays copied out element by element, followed by the extra values.
         /// </summary>
-        internal static object GetCacheKey(Delegate udf, params object[] extra)
+        private static object GetCacheKey(Delegate udf, params object[] extra)
         {
             var key = new List<object> { udf.Method };
             if (udf.Target != null)

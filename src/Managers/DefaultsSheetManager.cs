@@ -1,13 +1,13 @@
 namespace MimeRo.Managers
 {
     /// <summary>
-    /// Names of the sheets the add-in adds to a workbook.
+    /// Code names of the add-in's own sheets in a workbook.
     /// </summary>
     internal static class DefaultsSheetManager
     {
         /// <summary>
-        /// Marks a published workbook: SharePointPublisher writes a name of this text on each
-        /// report sheet it publishes, and SharePointImporter looks for it.
+        /// Code name of the sheet that marks a published workbook: SharePointImporter looks for a
+        /// worksheet with this code name.
         /// </summary>
         internal const string RENRENIX_SharePoint = "ZBI_SharePoint";
     }

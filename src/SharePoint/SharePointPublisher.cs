@@ -168,7 +168,7 @@ namespace MimeRo.SharePoint
         {
             worksheet.Activate();
             AddinModule.CurrentInstance.visualizations =
-                ChartHelpers.LoadCharts(false, persistMapsToSettingsXml: false);
+                ChartHelpers.LoadCharts(false, false);
 
             //Adding missing names for visualizations ...
             foreach (VisualizationLogic.Chart chart in AddinModule.CurrentInstance.visualizations.Values)
@@ -177,7 +177,7 @@ namespace MimeRo.SharePoint
             }
 
             //Adjusting reports for publishing
-            foreach (Report chart in ReportHelpers.LoadReports(showMessage: false).Values)
+            foreach (Report chart in ReportHelpers.LoadReports(false).Values)
             {
                 chart.AdjustReportForSharepoint();
 

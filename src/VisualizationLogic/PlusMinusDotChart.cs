@@ -242,7 +242,7 @@ namespace MimeRo.VisualizationLogic
                 return 0;
 
             dynamic varianceValues = GetVarianceValues();
-            return sorter.GetValue(varianceValues, varianceValues.GetLength(0));
+            return sorter.GetValue(varianceValues, 1, varianceValues.GetLength(0));
         }
 
         public Object GetVarianceValues()

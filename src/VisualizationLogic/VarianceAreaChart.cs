@@ -681,7 +681,7 @@ namespace MimeRo.VisualizationLogic
             Color borderColor = ChartHelpers.GetHighlightColor(name, Style.highlight);
             var series = GetSeries();
 
-            // Under a Profit KPI an increase takes the positive colour. Under any other meaning
+            // When positive is good an increase takes the positive colour. Under any other meaning
             // the two colours swap.
             var positiveColor = kpiMeaning == KpiMeaning.PositiveIsGood ? Style.positive : Style.negative;
             var negativeColor = kpiMeaning == KpiMeaning.PositiveIsGood ? Style.negative : Style.positive;

@@ -222,8 +222,12 @@ namespace AddinExpress.MSO
             }
         }
 
+        /// <summary>
+        /// The host loads the XLL: its functions are registered, then the module is told it is initialized.
+        /// </summary>
         protected override void OnConnected()
         {
+            this.Register();
             this.OnInitialize?.Invoke(this, EventArgs.Empty);
         }
 
@@ -233,10 +237,6 @@ namespace AddinExpress.MSO
 
         private KeyValuePair<MethodInfo, ADXExcelFunctionDescriptor> Lookup(string name)
         {
-            if (this.functions == null)
-            {
-                this.Register();
-            }
             KeyValuePair<MethodInfo, ADXExcelFunctionDescriptor> function;
             if (!this.functions.TryGetValue(name, out function))
             {
@@ -246,8 +246,8 @@ namespace AddinExpress.MSO
         }
 
         /// <summary>
-        /// Runs once the derived constructor has built the descriptors; a descriptor without a
-        /// method stays unregistered.
+        /// Runs when the host connects, once the derived constructor has built the descriptors; a
+        /// descriptor without a method stays unregistered.
         /// </summary>
         private void Register()
         {

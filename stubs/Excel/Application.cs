@@ -68,7 +68,7 @@ namespace Microsoft.Office.Interop.Excel
         public string DecimalSeparator { get; set; } = CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
         public string ThousandsSeparator { get; set; } = CultureInfo.CurrentCulture.NumberFormat.NumberGroupSeparator;
 
-        /// <summary>True while the user edits a cell (the host sets it); Interactive cannot be turned off then.</summary>
+        /// <summary>True while a cell is being edited (F2 starts it, Escape ends it); Interactive cannot be turned off then.</summary>
         public bool EditingCell { get; set; }
 
         public bool Interactive
@@ -87,17 +87,16 @@ namespace Microsoft.Office.Interop.Excel
         public Dialogs Dialogs { get; } = new Dialogs();
         public WorksheetFunction WorksheetFunction { get; } = new WorksheetFunction();
 
-        /// <summary>The keys sent with SendKeys, in order (there is no window to receive them).</summary>
-        public List<string> SentKeys { get; } = new List<string>();
-
-        /// <summary>The files asked for with ExportAsFixedFormat, in order (no file is written: there is no renderer).</summary>
-        public List<string> FixedFormatExports { get; } = new List<string>();
-
-        public void SendKeys(object Keys, object Wait = null) => SentKeys.Add(Convert.ToString(Keys, CultureInfo.InvariantCulture));
+        /// <summary>There is no window: of the keys sent, F2 starts editing the active cell and Escape ends it.</summary>
+        public void SendKeys(object Keys, object Wait = null)
+        {
+            string keys = Convert.ToString(Keys, CultureInfo.InvariantCulture);
+            if (keys == "{F2}") EditingCell = true;
+            else if (keys == "{ESCAPE}") EditingCell = false;
+        }
 
         /// <summary>
-        /// International[index]: one setting, or with Missing the 1-based array of all of them, indexed by
-        /// <see cref="XlApplicationInternational"/>.
+        /// International[Missing]: the 1-based array of the settings, indexed by <see cref="XlApplicationInternational"/>.
         /// </summary>
         public InternationalIndexer International => new InternationalIndexer(this);
 
@@ -105,9 +104,6 @@ namespace Microsoft.Office.Interop.Excel
         {
             var settings = Array.CreateInstance(typeof(object), new[] { 16 }, new[] { 1 });
             string list = CultureInfo.CurrentCulture.TextInfo.ListSeparator;
-            NumberFormatInfo system = CultureInfo.CurrentCulture.NumberFormat;
-            settings.SetValue(UseSystemSeparators ? system.NumberDecimalSeparator : DecimalSeparator, (int)XlApplicationInternational.xlDecimalSeparator);
-            settings.SetValue(UseSystemSeparators ? system.NumberGroupSeparator : ThousandsSeparator, (int)XlApplicationInternational.xlThousandsSeparator);
             settings.SetValue(list, (int)XlApplicationInternational.xlListSeparator);
             settings.SetValue("{", (int)XlApplicationInternational.xlLeftBrace);
             settings.SetValue("}", (int)XlApplicationInternational.xlRightBrace);
@@ -169,14 +165,7 @@ namespace Microsoft.Office.Interop.Excel
             this.application = application;
         }
 
-        public dynamic this[object Index]
-        {
-            get
-            {
-                Array settings = application.InternationalSettings();
-                return Index == null || Index == Type.Missing ? settings : settings.GetValue(Convert.ToInt32(Index));
-            }
-        }
+        public dynamic this[object Index] => application.InternationalSettings();
     }
 
     /// <summary>
@@ -204,7 +193,7 @@ namespace Microsoft.Office.Interop.Excel
     /// <summary>
     /// The panes of a window, 1-based (splitting a window into several panes is not modelled: there is one).
     /// </summary>
-    public class Panes : IEnumerable
+    public class Panes
     {
         private readonly List<Pane> items;
 
@@ -216,8 +205,6 @@ namespace Microsoft.Office.Interop.Excel
         public int Count => items.Count;
 
         public Pane this[int index] => items[index - 1];
-
-        public IEnumerator GetEnumerator() => items.GetEnumerator();
     }
 
     /// <summary>
@@ -292,17 +279,11 @@ namespace Microsoft.Office.Interop.Excel
     }
 
     /// <summary>
-    /// A built-in dialog. There is no screen: Show counts the request and reports that nothing was chosen.
+    /// A built-in dialog. There is no screen: Show reports that nothing was chosen.
     /// </summary>
     public class Dialog
     {
-        public int TimesShown { get; private set; }
-
-        public bool Show(params object[] Arguments)
-        {
-            TimesShown++;
-            return false;
-        }
+        public bool Show(params object[] Arguments) => false;
     }
 
     /// <summary>
@@ -349,21 +330,14 @@ namespace Microsoft.Office.Core
     /// <summary>
     /// Stands in for the Office command bars: named bars holding controls found by id; OnUpdate follows the selection.
     /// </summary>
-    public class CommandBars : IEnumerable
+    public class CommandBars
     {
         private readonly List<CommandBar> items = new List<CommandBar>();
 
         public event CommandBarsUpdateEventHandler OnUpdate;
 
-        /// <summary>A bar by 1-based index, or by name (an empty bar of that name is made when there is none yet).</summary>
-        public CommandBar this[object index]
-        {
-            get
-            {
-                if (!(index is string name)) return items[Convert.ToInt32(index) - 1];
-                return items.FirstOrDefault(b => b.Name == name) ?? Add(name);
-            }
-        }
+        /// <summary>A bar by name (an empty bar of that name is made when there is none yet).</summary>
+        public CommandBar this[string name] => items.FirstOrDefault(b => b.Name == name) ?? Add(name);
 
         public CommandBar Add(object Name = null)
         {
@@ -378,8 +352,6 @@ namespace Microsoft.Office.Core
         }
 
         internal void OnUpdateRaise() => OnUpdate?.Invoke();
-
-        public IEnumerator GetEnumerator() => items.GetEnumerator();
     }
 
     /// <summary>
@@ -397,15 +369,16 @@ namespace Microsoft.Office.Core
     }
 
     /// <summary>
-    /// A command bar control. Executing it counts the click; the command itself belongs to Excel's user interface.
+    /// A command bar control. Executing it does nothing here: the command belongs to Excel's user interface.
     /// </summary>
     public class CommandBarControl
     {
         public int Id { get; set; }
         public bool Enabled { get; set; } = true;
-        public int TimesExecuted { get; private set; }
 
-        public void Execute() => TimesExecuted++;
+        public void Execute()
+        {
+        }
     }
 
     /// <summary>

@@ -27,13 +27,10 @@ namespace Microsoft.Office.Interop.Excel
 
     public class Axis
     {
-        private readonly _Chart chart;
         private bool hasMajorGridlines;
 
-        internal Axis(_Chart chart, XlAxisType type, XlAxisGroup group)
+        internal Axis(XlAxisType type, XlAxisGroup group)
         {
-            this.chart = chart;
-            Type = type;
             AxisGroup = group;
             MajorGridlines = new Gridlines(this);
             hasMajorGridlines = type == XlAxisType.xlValue && group == XlAxisGroup.xlPrimary;
@@ -42,27 +39,23 @@ namespace Microsoft.Office.Interop.Excel
         /// <summary>Whether the chart shows the axis (HasAxis).</summary>
         internal bool Exists;
 
-        public dynamic Parent => chart;
-        public XlAxisType Type { get; }
         public XlAxisGroup AxisGroup { get; }
         public dynamic CategoryNames { get; set; }
-        public XlCategoryType CategoryType { get; set; } = XlCategoryType.xlAutomaticScale;
+        public XlCategoryType CategoryType { get; set; }
         public ChartFormat Format { get; } = new ChartFormat();
         public TickLabels TickLabels { get; } = new TickLabels();
         public XlTickLabelPosition TickLabelPosition { get; set; } = XlTickLabelPosition.xlTickLabelPositionNextToAxis;
-        public XlTickMark MajorTickMark { get; set; } = XlTickMark.xlTickMarkOutside;
+        public XlTickMark MajorTickMark { get; set; }
         public XlTickMark MinorTickMark { get; set; } = XlTickMark.xlTickMarkNone;
         public double MajorUnit { get; set; } = 1;
         public double MinorUnit { get; set; } = 0.2;
         public double MinimumScale { get; set; }
-        public XlScaleType ScaleType { get; set; } = XlScaleType.xlScaleLinear;
+        public XlScaleType ScaleType { get; set; }
         public double LogBase { get; set; } = 10;
         public bool ReversePlotOrder { get; set; }
         public bool HasDisplayUnitLabel { get; set; }
         public bool HasMajorGridlines { get => hasMajorGridlines; set => hasMajorGridlines = value; }
         public Gridlines MajorGridlines { get; }
-        public double Left { get; set; }
-        public double Top { get; set; }
         public double Width { get; set; }
         public double Height { get; set; }
 

@@ -28,6 +28,7 @@ namespace Microsoft.Office.Interop.Excel
             ChartObject = parent;
             Shapes = new Shapes(this);
             ChartArea = new ChartArea(parent);
+            PlotArea = new PlotArea { Width = parent.Width - 10, Height = parent.Height - 10 };
             ChartTitle = new ChartTitle(this);
             foreach (XlAxisType type in new[] { XlAxisType.xlCategory, XlAxisType.xlValue })
             {
@@ -65,7 +66,7 @@ namespace Microsoft.Office.Interop.Excel
         public bool HasLegend { get; set; } = true;
         public bool PlotVisibleOnly { get; set; } = true;
         public ChartArea ChartArea { get; }
-        public PlotArea PlotArea { get; } = new PlotArea();
+        public PlotArea PlotArea { get; }
         public Shapes Shapes { get; }
 
         /// <summary>HasAxis[type, group]: whether the axis is shown.</summary>
@@ -98,7 +99,7 @@ namespace Microsoft.Office.Interop.Excel
             int index = Convert.ToInt32(Index);
             if (!chartGroups.TryGetValue(index, out ChartGroup group))
             {
-                chartGroups[index] = group = new ChartGroup { Index = index };
+                chartGroups[index] = group = new ChartGroup();
             }
             return group;
         }
@@ -144,7 +145,7 @@ namespace Microsoft.Office.Interop.Excel
         {
             if (!axes.TryGetValue((type, group), out Axis axis))
             {
-                axes[(type, group)] = axis = new Axis(this, type, group);
+                axes[(type, group)] = axis = new Axis(type, group);
             }
             return axis;
         }
@@ -192,8 +193,8 @@ namespace Microsoft.Office.Interop.Excel
         }
 
         /// <summary>
-        /// Ends the active chart's activation, raising its Deactivate: called when a shape is selected, and meant for
-        /// whatever else takes the selection away (a cell, another sheet).
+        /// Ends the active chart's activation, raising its Deactivate: called when a shape is selected or another chart
+        /// is activated.
         /// </summary>
         internal static void DeactivateActive()
         {
@@ -227,7 +228,6 @@ namespace Microsoft.Office.Interop.Excel
 
     public class ChartGroup
     {
-        internal int Index;
         public int GapWidth { get; set; } = 150;
         public int Overlap { get; set; }
     }
@@ -246,7 +246,7 @@ namespace Microsoft.Office.Interop.Excel
         public string Caption { get => text; set => text = value ?? string.Empty; }
         public double Left { get; set; }
         public double Top { get; set; }
-        public object HorizontalAlignment { get; set; } = XlHAlign.xlHAlignCenter;
+        public object HorizontalAlignment { get; set; }
         public ChartFormat Format { get; } = new ChartFormat();
 
         public dynamic Delete()
@@ -277,12 +277,13 @@ namespace Microsoft.Office.Interop.Excel
         public dynamic Select() => owner.Activate();
     }
 
+    /// <summary>The plot area: made 5 points inside the chart object; what is set is kept.</summary>
     public class PlotArea
     {
         public double Left { get; set; } = 5;
         public double Top { get; set; } = 5;
-        public double Width { get; set; } = 350;
-        public double Height { get; set; } = 206;
+        public double Width { get; set; }
+        public double Height { get; set; }
         public ChartFormat Format { get; } = new ChartFormat();
     }
 }

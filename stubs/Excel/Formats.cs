@@ -37,7 +37,6 @@ namespace Microsoft.Office.Interop.Excel
             while (fill.GradientStops.Count > 0) fill.GradientStops.Delete(1);
             fill.GradientStops.Insert(fill.ForeColor.RGB, 0);
             fill.GradientStops.Insert(fill.BackColor.RGB, 1);
-            fill.GradientStyle = Style;
             fill.Visible = MsoTriState.msoTrue;
         }
     }
@@ -47,24 +46,12 @@ namespace Microsoft.Office.Interop.Excel
         public MsoTriState Visible { get; set; } = MsoTriState.msoTrue;
         public ColorFormat ForeColor { get; } = new ColorFormat();
         public ColorFormat BackColor { get; } = new ColorFormat();
-        public float Transparency { get; set; }
-        public MsoPatternType Pattern { get; private set; }
-        public MsoGradientStyle GradientStyle { get; internal set; }
-        public bool IsSolid { get; private set; }
         public GradientStops GradientStops { get; } = new GradientStops();
 
-        public void Solid()
-        {
-            IsSolid = true;
-            Visible = MsoTriState.msoTrue;
-        }
+        /// <summary>Solid and patterned fills are not drawn here: choosing one shows the fill.</summary>
+        public void Solid() => Visible = MsoTriState.msoTrue;
 
-        public void Patterned(MsoPatternType Pattern)
-        {
-            this.Pattern = Pattern;
-            IsSolid = false;
-            Visible = MsoTriState.msoTrue;
-        }
+        public void Patterned(MsoPatternType Pattern) => Visible = MsoTriState.msoTrue;
     }
 
     public class LineFormat
@@ -113,19 +100,13 @@ namespace Microsoft.Office.Core
         public MsoTriState Visible { get; set; } = MsoTriState.msoTrue;
         public ColorFormat ForeColor { get; } = new ColorFormat();
         public float Transparency { get; set; }
-        public bool IsSolid { get; private set; }
 
-        public void Solid()
-        {
-            IsSolid = true;
-            Visible = MsoTriState.msoTrue;
-        }
+        public void Solid() => Visible = MsoTriState.msoTrue;
     }
 
     public class ColorFormat
     {
         public int RGB { get; set; }
-        public float TintAndShade { get; set; }
     }
 
     public class GlowFormat

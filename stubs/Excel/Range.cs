@@ -76,14 +76,13 @@ namespace Microsoft.Office.Interop.Excel
             return s;
         }
 
-        /// <summary>Writes one area as "$A$1:$B$2" (absolute parts as asked), "$A:$A" or "$1:$1".</summary>
-        internal static string Format(int[] a, bool rowAbsolute = true, bool columnAbsolute = true)
+        /// <summary>Writes one area as "$A$1:$B$2", "$A:$A" or "$1:$1".</summary>
+        internal static string Format(int[] a)
         {
-            string rd = rowAbsolute ? "$" : string.Empty, cd = columnAbsolute ? "$" : string.Empty;
-            if (a[0] == 1 && a[2] == MaxRows) return cd + ColumnLetters(a[1]) + ":" + cd + ColumnLetters(a[3]);
-            if (a[1] == 1 && a[3] == MaxColumns) return rd + a[0] + ":" + rd + a[2];
-            string first = cd + ColumnLetters(a[1]) + rd + a[0];
-            return a[0] == a[2] && a[1] == a[3] ? first : first + ":" + cd + ColumnLetters(a[3]) + rd + a[2];
+            if (a[0] == 1 && a[2] == MaxRows) return "$" + ColumnLetters(a[1]) + ":$" + ColumnLetters(a[3]);
+            if (a[1] == 1 && a[3] == MaxColumns) return "$" + a[0] + ":$" + a[2];
+            string first = "$" + ColumnLetters(a[1]) + "$" + a[0];
+            return a[0] == a[2] && a[1] == a[3] ? first : first + ":$" + ColumnLetters(a[3]) + "$" + a[2];
         }
 
         /// <summary>The sheet name as a formula writes it, quoted when it holds more than letters, digits, '_' and '.'.</summary>
@@ -266,7 +265,6 @@ namespace Microsoft.Office.Interop.Excel
         }
 
         public Interior Interior => Sheet.Format(this, () => new Interior());
-        public Font Font => Sheet.Format(this, () => new Font());
         public Borders Borders => Sheet.Format(this, () => new Borders());
 
         /// <summary>Column widths of 48 points and row heights of 15 points: the default grid.</summary>
@@ -275,17 +273,8 @@ namespace Microsoft.Office.Interop.Excel
         public double Width => ColumnCount * 48.0;
         public double Height => RowCount * 15.0;
 
-        public string get_Address(object RowAbsolute = null, object ColumnAbsolute = null,
-            XlReferenceStyle ReferenceStyle = XlReferenceStyle.xlA1, object External = null, object RelativeTo = null)
-        {
-            bool rowAbs = RowAbsolute == null || RowAbsolute == Type.Missing || Convert.ToBoolean(RowAbsolute);
-            bool colAbs = ColumnAbsolute == null || ColumnAbsolute == Type.Missing || Convert.ToBoolean(ColumnAbsolute);
-            string address = string.Join(",", AreaList.Select(a => A1.Format(a, rowAbs, colAbs)));
-            bool external = External != null && External != Type.Missing && Convert.ToBoolean(External);
-            return external ? "[" + Sheet.Book.Name + "]" + A1.SheetPrefix(Sheet.Name) + "!" + address : address;
-        }
-
-        public string Address => get_Address();
+        /// <summary>The absolute A1 address of every area, joined by commas.</summary>
+        public string get_Address(XlReferenceStyle ReferenceStyle = XlReferenceStyle.xlA1) => string.Join(",", AreaList.Select(A1.Format));
 
         /// <summary>Selects the range: it becomes the application's Selection and the sheet's selection event fires.</summary>
         public dynamic Select()
@@ -296,19 +285,11 @@ namespace Microsoft.Office.Interop.Excel
 
         public dynamic Activate() => Select();
 
-        /// <summary>Copies values and formulas to Destination, or to the application's clipboard when none is given.</summary>
+        /// <summary>Copies values and formulas to the application's clipboard.</summary>
         public dynamic Copy(object Destination = null)
         {
-            if (Destination is Range target)
-            {
-                var copied = Snapshot();
-                target.PasteInto(copied, false);
-            }
-            else
-            {
-                Sheet.Application.Clipboard = Snapshot();
-                AppDomain.CurrentDomain.SetData("Office.Clipboard", this);
-            }
+            Sheet.Application.Clipboard = Snapshot();
+            AppDomain.CurrentDomain.SetData("Office.Clipboard", this);
             return true;
         }
 
@@ -341,11 +322,10 @@ namespace Microsoft.Office.Interop.Excel
                 }
         }
 
-        /// <summary>There is no renderer: the export is recorded in the application's FixedFormatExports.</summary>
+        /// <summary>There is no renderer: no file is written.</summary>
         public void ExportAsFixedFormat(XlFixedFormatType Type, object Filename = null, object Quality = null, object IncludeDocProperties = null,
             object IgnorePrintAreas = null, object From = null, object To = null, object OpenAfterPublish = null)
         {
-            Sheet.Application.FixedFormatExports.Add(Convert.ToString(Filename, CultureInfo.InvariantCulture));
         }
 
         public dynamic BorderAround(object LineStyle = null, XlBorderWeight Weight = XlBorderWeight.xlThin,
@@ -368,12 +348,6 @@ namespace Microsoft.Office.Interop.Excel
             if (Kind == RangeUnit.Rows) return Enumerable.Range(1, RowCount).Select(i => ItemAt(i, null)).GetEnumerator();
             if (Kind == RangeUnit.Columns) return Enumerable.Range(1, ColumnCount).Select(i => ItemAt(i, null)).GetEnumerator();
             return AllCells().Select(c => new Range(Sheet, c[0], c[1], c[0], c[1])).GetEnumerator();
-        }
-
-        /// <summary>True when both ranges cover the same cells of the same sheet.</summary>
-        internal bool SameCells(Range other)
-        {
-            return other != null && other.Sheet == Sheet && get_Address() == other.get_Address();
         }
     }
 
@@ -421,7 +395,7 @@ namespace Microsoft.Office.Interop.Excel
     /// <summary>
     /// The borders of a range: setting the colour on the collection sets it on the four edges.
     /// </summary>
-    public class Borders : IEnumerable
+    public class Borders
     {
         private readonly Dictionary<XlBordersIndex, Border> edges = new Dictionary<XlBordersIndex, Border>();
 
@@ -442,8 +416,6 @@ namespace Microsoft.Office.Interop.Excel
             get { return this[XlBordersIndex.xlEdgeLeft].Color; }
             set { foreach (Border b in Edges) b.Color = value; }
         }
-
-        public IEnumerator GetEnumerator() => Edges.GetEnumerator();
     }
 
     /// <summary>

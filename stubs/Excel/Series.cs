@@ -66,8 +66,6 @@ namespace Microsoft.Office.Interop.Excel
             Fill = new ChartFillFormat(Format.Fill);
         }
 
-        public dynamic Parent => chart;
-
         /// <summary>The name: a string name, or the text of the cell it refers to ("=Sheet!$B$2").</summary>
         public string Name
         {
@@ -204,32 +202,16 @@ namespace Microsoft.Office.Interop.Excel
             object AutoText = null, object HasLeaderLines = null, object ShowSeriesName = null, object ShowCategoryName = null,
             object ShowValue = null, object ShowPercentage = null, object ShowBubbleSize = null, object Separator = null)
         {
-            HasDataLabels = Type != XlDataLabelsType.xlDataLabelsShowNone;
-            if (dataLabels != null)
-            {
-                dataLabels.ShowValue = Type == XlDataLabelsType.xlDataLabelsShowValue;
-                if (ShowSeriesName is bool name) dataLabels.ShowSeriesName = name;
-                if (ShowCategoryName is bool category) dataLabels.ShowCategoryName = category;
-                if (ShowValue is bool value) dataLabels.ShowValue = value;
-                if (LegendKey is bool key) dataLabels.ShowLegendKey = key;
-                if (Separator != null && Separator != System.Type.Missing) dataLabels.Separator = Separator;
-            }
+            HasDataLabels = true;
+            dataLabels.ShowValue = Type == XlDataLabelsType.xlDataLabelsShowValue;
             return true;
         }
 
-        /// <summary>Sets error bars: direction, which side, fixed amount or custom values.</summary>
+        /// <summary>Gives the series error bars; their amounts are not drawn here.</summary>
         public dynamic ErrorBar(XlErrorBarDirection Direction, XlErrorBarInclude Include, XlErrorBarType Type,
             object Amount = null, object MinusValues = null)
         {
-            HasErrorBars = Include != XlErrorBarInclude.xlErrorBarIncludeNone;
-            if (errorBars != null)
-            {
-                errorBars.Direction = Direction;
-                errorBars.Include = Include;
-                errorBars.Type = Type;
-                errorBars.Amount = _Chart.IsMissing(Amount) ? null : Amount;
-                errorBars.MinusValues = _Chart.IsMissing(MinusValues) ? null : MinusValues;
-            }
+            HasErrorBars = true;
             return true;
         }
 
@@ -252,7 +234,7 @@ namespace Microsoft.Office.Interop.Excel
             return true;
         }
 
-        /// <summary>Fills the series with the picture on the clipboard; only the fill is marked as pictured.</summary>
+        /// <summary>Pastes the clipboard's picture as the series' fill: the picture is not kept, the fill is shown.</summary>
         public dynamic Paste()
         {
             Format.Fill.Visible = Microsoft.Office.Core.MsoTriState.msoTrue;
@@ -262,7 +244,7 @@ namespace Microsoft.Office.Interop.Excel
         internal Point PointAt(int index)
         {
             if (index < 1 || index > PointCount) throw new ArgumentOutOfRangeException(nameof(index));
-            if (!points.TryGetValue(index, out Point point)) points[index] = point = new Point(this);
+            if (!points.TryGetValue(index, out Point point)) points[index] = point = new Point();
             return point;
         }
 
@@ -371,12 +353,6 @@ namespace Microsoft.Office.Interop.Excel
 
     public class Point
     {
-        internal Point(Series series)
-        {
-            Parent = series;
-        }
-
-        public dynamic Parent { get; }
         public ChartFormat Format { get; } = new ChartFormat();
         public XlMarkerStyle MarkerStyle { get; set; } = XlMarkerStyle.xlMarkerStyleNone;
         public int MarkerSize { get; set; } = 5;
@@ -463,12 +439,7 @@ namespace Microsoft.Office.Interop.Excel
 
     public class ErrorBars
     {
-        internal XlErrorBarDirection Direction;
-        internal XlErrorBarInclude Include;
-        internal XlErrorBarType Type;
-        internal object Amount, MinusValues;
-
-        public XlEndStyleCap EndStyle { get; set; } = XlEndStyleCap.xlCap;
+        public XlEndStyleCap EndStyle { get; set; }
         public ChartFormat Format { get; } = new ChartFormat();
     }
 }

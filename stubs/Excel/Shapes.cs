@@ -101,7 +101,7 @@ namespace Microsoft.Office.Interop.Excel
         public float Width { get; set; }
         public float Height { get; set; }
         public float Rotation { get; set; }
-        public XlPlacement Placement { get; set; } = XlPlacement.xlMoveAndSize;
+        public XlPlacement Placement { get; set; }
         public MsoAutoShapeType AutoShapeType { get; set; } = MsoAutoShapeType.msoShapeRectangle;
         public FillFormat Fill { get; } = new FillFormat();
         public LineFormat Line { get; } = new LineFormat();

@@ -10,9 +10,9 @@ using System.Linq;
 namespace Microsoft.Office.Interop.Excel
 {
     /// <summary>
-    /// The open workbooks of the application: add a new one, open a saved one, count, enumerate.
+    /// The open workbooks of the application: add a new one, open a saved one.
     /// </summary>
-    public class Workbooks : IEnumerable
+    public class Workbooks
     {
         private readonly _Application application;
         internal readonly List<Workbook> Items = new List<Workbook>();
@@ -21,8 +21,6 @@ namespace Microsoft.Office.Interop.Excel
         {
             this.application = application;
         }
-
-        public int Count => Items.Count;
 
         /// <summary>A new workbook with one empty sheet; it becomes the active workbook.</summary>
         public Workbook Add(object Template = null)
@@ -40,21 +38,18 @@ namespace Microsoft.Office.Interop.Excel
         /// Opens a workbook saved earlier under this name (a copy of it), raises WorkbookOpen and activates it. A workbook
         /// already open under that name is returned as it is.
         /// </summary>
-        public Workbook Open(string Filename, object UpdateLinks = null, object ReadOnly = null)
+        public Workbook Open(string Filename)
         {
             string path = Path.GetFullPath(Filename);
             Workbook open = Items.FirstOrDefault(w => string.Equals(w.FullName, path, StringComparison.OrdinalIgnoreCase));
             if (open != null) return open;
             if (!application.Files.TryGetValue(path, out Workbook saved)) throw new FileNotFoundException("No workbook was saved under this name.", Filename);
             Workbook workbook = saved.CopyAs(path);
-            workbook.ReadOnly = ReadOnly != null && ReadOnly != Type.Missing && Convert.ToBoolean(ReadOnly);
             Items.Add(workbook);
             application.OnWorkbookOpen(workbook);
             workbook.Activate();
             return workbook;
         }
-
-        public IEnumerator GetEnumerator() => Items.ToList().GetEnumerator();
     }
 
     /// <summary>
@@ -150,16 +145,12 @@ namespace Microsoft.Office.Interop.Excel
             return NameList.FirstOrDefault(n => sameName(n) && n.Scope == context) ?? NameList.FirstOrDefault(n => sameName(n) && n.Scope == null);
         }
 
-        /// <summary>A WorkbookBeforeClose listener may cancel; otherwise the workbook is (saved if asked and) closed.</summary>
-        public void Close(object SaveChanges = null, object Filename = null, object RouteWorkbook = null)
+        /// <summary>A WorkbookBeforeClose listener may cancel; otherwise the workbook is closed without saving.</summary>
+        public void Close(object SaveChanges = null)
         {
             bool cancel = false;
             Application.OnWorkbookBeforeClose(Self, ref cancel);
             if (cancel) return;
-            if (SaveChanges != null && SaveChanges != Type.Missing && Convert.ToBoolean(SaveChanges))
-            {
-                if (Filename is string path) SaveAs(path); else Save();
-            }
             bool wasActive = Application.ActiveWorkbook == this;
             if (wasActive) Application.OnWorkbookDeactivate(Self);
             Application.Workbooks.Items.Remove(Self);
@@ -177,9 +168,7 @@ namespace Microsoft.Office.Interop.Excel
             Saved = true;
         }
 
-        public void SaveAs(object Filename = null, object FileFormat = null, object Password = null, object WriteResPassword = null,
-            object ReadOnlyRecommended = null, object CreateBackup = null, XlSaveAsAccessMode AccessMode = XlSaveAsAccessMode.xlNoChange,
-            object ConflictResolution = null, object AddToMru = null, object TextCodepage = null, object TextVisualLayout = null, object Local = null)
+        public void SaveAs(object Filename = null, object FileFormat = null, XlSaveAsAccessMode AccessMode = XlSaveAsAccessMode.xlNoChange)
         {
             if (Filename is string path) SetFile(System.IO.Path.GetFullPath(path));
             if (FileFormat != null && FileFormat != Type.Missing)
@@ -265,18 +254,13 @@ namespace Microsoft.Office.Interop.Excel
 
         internal int IndexOf(object sheet) => List.IndexOf(sheet) + 1;
 
-        /// <summary>Adds new worksheets (before the active sheet unless Before/After says otherwise); the last one becomes active.</summary>
-        public dynamic Add(object Before = null, object After = null, object Count = null, object Type = null)
+        /// <summary>Adds a new worksheet (before the active sheet unless Before/After says otherwise); it becomes active.</summary>
+        public dynamic Add(object Before = null, object After = null)
         {
-            int count = Count == null || Count == System.Type.Missing ? 1 : Convert.ToInt32(Count);
-            Worksheet sheet = null;
-            for (int i = 0; i < count; i++)
-            {
-                int number = book.SheetList.Count + 1;
-                while (book.SheetList.Any(s => string.Equals(Worksheet.SheetName(s), "Sheet" + number, StringComparison.OrdinalIgnoreCase))) number++;
-                sheet = new Worksheet(book, "Sheet" + number);
-                Insert(sheet, Before, After);
-            }
+            int number = book.SheetList.Count + 1;
+            while (book.SheetList.Any(s => string.Equals(Worksheet.SheetName(s), "Sheet" + number, StringComparison.OrdinalIgnoreCase))) number++;
+            var sheet = new Worksheet(book, "Sheet" + number);
+            Insert(sheet, Before, After);
             if (book.Application.ActiveWorkbook == book) book.ActivateSheet(sheet);
             else book.ActivateSheetSilently(sheet);
             return sheet;
@@ -316,8 +300,7 @@ namespace Microsoft.Office.Interop.Excel
 
         public Name Item(object Index = null, object IndexLocal = null, object RefersTo = null)
         {
-            object key = Index == null || Index == Type.Missing ? IndexLocal : Index;
-            if (!(key is string text)) return List[Convert.ToInt32(key) - 1];
+            if (!(Index is string text)) return List[Convert.ToInt32(Index) - 1];
             Name name = List.FirstOrDefault(n => string.Equals(n.Name, text, StringComparison.OrdinalIgnoreCase)
                 || (scope != null && string.Equals(n.ShortName, text, StringComparison.OrdinalIgnoreCase)));
             if (name == null) throw new ArgumentException("The name '" + text + "' is not defined here.");
@@ -326,13 +309,13 @@ namespace Microsoft.Office.Interop.Excel
 
         /// <summary>
         /// Adds a name (or gives an existing one of that scope a new reference). RefersTo is a formula ("=…"), text, a number
-        /// or a range; RefersToR1C1 is read in R1C1 notation. On a workbook, "Sheet!Name" is scoped to that sheet.
+        /// or a range; RefersToR1C1 is read in R1C1 notation. "Sheet!Name" is scoped to that sheet.
         /// </summary>
         public Name Add(object Name = null, object RefersTo = null, object Visible = null, object MacroType = null, object ShortcutKey = null,
             object Category = null, object NameLocal = null, object RefersToLocal = null, object CategoryLocal = null,
             object RefersToR1C1 = null, object RefersToR1C1Local = null)
         {
-            string text = (string)(Name is string ? Name : NameLocal);
+            string text = (string)Name;
             Worksheet target = scope;
             string sheetName = A1.SplitSheet(text, out string shortName);
             if (sheetName != null) target = book.SheetList.OfType<Worksheet>().First(s => string.Equals(s.Name, sheetName, StringComparison.OrdinalIgnoreCase));
@@ -342,10 +325,8 @@ namespace Microsoft.Office.Interop.Excel
                 name = new Name(book, target, shortName);
                 book.NameList.Add(name);
             }
-            object reference = Given(RefersTo) ? RefersTo : Given(RefersToLocal) ? RefersToLocal : null;
-            object r1c1 = Given(RefersToR1C1) ? RefersToR1C1 : Given(RefersToR1C1Local) ? RefersToR1C1Local : null;
-            if (reference != null) name.RefersTo = reference;
-            else if (r1c1 != null) name.RefersTo = A1.FromR1C1((string)r1c1);
+            if (Given(RefersTo)) name.RefersTo = RefersTo;
+            else if (Given(RefersToR1C1)) name.RefersTo = A1.FromR1C1((string)RefersToR1C1);
             if (Given(Visible)) name.Visible = Convert.ToBoolean(Visible);
             return name;
         }

@@ -75,10 +75,7 @@ namespace Microsoft.Office.Interop.Excel
 
         public dynamic ChartObjects(object Index = null) => Shapes.ChartObjects(Index ?? Type.Missing);
 
-        public dynamic PivotTables(object Index = null)
-        {
-            return Index == null || Index == Type.Missing ? (object)Pivots : Pivots.Item(Index);
-        }
+        public dynamic PivotTables() => Pivots;
 
         /// <summary>Makes this the active sheet of its workbook (and the workbook the active one).</summary>
         public void Activate()
@@ -279,22 +276,11 @@ namespace Microsoft.Office.Interop.Excel
     }
 
     /// <summary>
-    /// The pivot tables of a worksheet (none unless the host adds some).
+    /// The pivot tables of a worksheet (none: making one is not modelled).
     /// </summary>
     public class PivotTables : IEnumerable
     {
         private readonly List<PivotTable> items = new List<PivotTable>();
-
-        public int Count => items.Count;
-
-        public PivotTable Add(Range tableRange, Range dataBodyRange)
-        {
-            var table = new PivotTable { TableRange2 = tableRange, DataBodyRange = dataBodyRange };
-            items.Add(table);
-            return table;
-        }
-
-        public PivotTable Item(object Index) => items[Convert.ToInt32(Index) - 1];
 
         public IEnumerator GetEnumerator() => items.GetEnumerator();
     }

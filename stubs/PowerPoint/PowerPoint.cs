@@ -1,6 +1,6 @@
 // Stand-in for PowerPoint: the declarations that src/Microsoft/Office/Interop/PowerPoint lacks, and a
 // small in-memory PowerPoint behind `new PowerPoint.Application()`: presentations holding slides, a
-// paste that puts a shape of the copied object's size on the slide, the slide size from PageSetup.
+// paste that puts a shape of the copied object's width on the slide, the slide width from PageSetup.
 // Written from the project's callers only. Nothing is drawn or saved.
 namespace Microsoft.Office.Interop.PowerPoint
 {
@@ -80,11 +80,11 @@ namespace Microsoft.Office.Interop.PowerPoint
             get { return "PowerPoint"; }
         }
 
-        public bool Active { get; private set; }
-
+        /// <summary>
+        /// Nothing is shown, so there is no window to bring to the front.
+        /// </summary>
         public void Activate()
         {
-            this.Active = true;
         }
 
         public Presentation Add(Core.MsoTriState WithWindow)
@@ -127,11 +127,8 @@ namespace Microsoft.Office.Interop.PowerPoint
             get { return this.slides.Count; }
         }
 
-        public Slide SelectedSlide { get; internal set; }
-
         /// <summary>
-        /// Setting the size sets the slide width and height in points; other sizes keep the last
-        /// ones.
+        /// Setting the size sets the slide width in points; other sizes keep the last one.
         /// </summary>
         public PpSlideSizeType SlideSize
         {
@@ -142,12 +139,8 @@ namespace Microsoft.Office.Interop.PowerPoint
                 switch (value)
                 {
                     case PpSlideSizeType.ppSlideSizeOnScreen:
-                        this.SlideWidth = 720;
-                        this.SlideHeight = 540;
-                        break;
                     case PpSlideSizeType.ppSlideSizeOnScreen16x9:
                         this.SlideWidth = 720;
-                        this.SlideHeight = 405;
                         break;
                 }
             }
@@ -157,14 +150,12 @@ namespace Microsoft.Office.Interop.PowerPoint
 
         public float SlideWidth { get; private set; }
 
-        public float SlideHeight { get; private set; }
-
         /// <summary>
         /// Index is 1-based; the new slide goes there and later slides move up one.
         /// </summary>
         public Slide Add(int Index, PpSlideLayout Layout)
         {
-            Slide slide = new PowerPointSlide(this, Layout);
+            Slide slide = new PowerPointSlide(this);
             this.slides.Insert(Index - 1, slide);
             return slide;
         }
@@ -183,13 +174,10 @@ namespace Microsoft.Office.Interop.PowerPoint
         private readonly PowerPointPresentation presentation;
         private readonly List<Shape> shapes = new List<Shape>();
 
-        public PowerPointSlide(PowerPointPresentation presentation, PpSlideLayout layout)
+        public PowerPointSlide(PowerPointPresentation presentation)
         {
             this.presentation = presentation;
-            this.Layout = layout;
         }
-
-        public PpSlideLayout Layout { get; private set; }
 
         public Shapes Shapes
         {
@@ -206,13 +194,15 @@ namespace Microsoft.Office.Interop.PowerPoint
             get { return this.presentation.SlideWidth; }
         }
 
+        /// <summary>
+        /// Nothing is shown, so there is no view to select the slide in.
+        /// </summary>
         public void Select()
         {
-            this.presentation.SelectedSlide = this;
         }
 
         /// <summary>
-        /// Puts a shape of the copied object's width and height at the top-left of the slide.
+        /// Puts a shape of the copied object's width at the top-left of the slide.
         /// </summary>
         public ShapeRange PasteSpecial(PpPasteDataType DataType, Core.MsoTriState DisplayAsIcon, string IconFileName, int IconIndex, string IconLabel, Core.MsoTriState Link)
         {
@@ -221,11 +211,7 @@ namespace Microsoft.Office.Interop.PowerPoint
             {
                 throw new InvalidOperationException("The clipboard is empty.");
             }
-            PowerPointShape shape = new PowerPointShape
-            {
-                Width = Convert.ToSingle(copied.Width),
-                Height = Convert.ToSingle(copied.Height)
-            };
+            PowerPointShape shape = new PowerPointShape { Width = Convert.ToSingle(copied.Width) };
             this.shapes.Add(shape);
             return new PowerPointShapeRange(new List<Shape> { shape });
         }
@@ -266,7 +252,5 @@ namespace Microsoft.Office.Interop.PowerPoint
         public float Top { get; set; }
 
         public float Width { get; set; }
-
-        public float Height { get; set; }
     }
 }

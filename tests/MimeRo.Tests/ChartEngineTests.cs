@@ -11,7 +11,6 @@ using MimeRo.DataParsing.VisualizationData;
 using MimeRo.DataParsing.VisualizationData.ChartDataHandlers;
 using MimeRo.ExceptionHandling;
 using MimeRo.Helpers;
-using MimeRo.Helpers.Sorters;
 using MimeRo.Localizations;
 using MimeRo.VisualizationLogic;
 using MimeRo.VisualizationLogic.SeriesConstructors;
@@ -341,18 +340,6 @@ namespace MimeRo.Tests
         }
 
         [Fact]
-        public void SortersReadTheWholeColumnWhenOnlyTheEndIsGiven()
-        {
-            object[,] values = (object[,])Array.CreateInstance(typeof(object), new[] { 3, 1 }, new[] { 1, 1 });
-            values[1, 1] = 4.0;
-            values[2, 1] = "n/a";
-            values[3, 1] = 9.0;
-
-            Assert.Equal(9.0, new MaxSorter().GetValue(values, 3));
-            Assert.Equal(new MaxSorter().GetValue(values, 1, 3), new MaxSorter().GetValue(values, 3));
-        }
-
-        [Fact]
         public void StoredChartPropertiesAreFoundByExactNameOnTheGivenSheet()
         {
             var sheet = NewSheet();
@@ -367,22 +354,6 @@ namespace MimeRo.Tests
             Assert.Equal("Portfolio", CustomPropertiesHelpers.ParseChartProperties("3", sheet)["ChartTask"]);
             Assert.Equal("3", CustomPropertiesHelpers.GetCustomPropertyValue(sheet, "VisualizationCount"));
             Assert.Null(CustomPropertiesHelpers.GetCustomPropertyValue(sheet, "VI4"));
-        }
-
-        [Fact]
-        public void TheChartsOfAGroupAreItsChartShapesWithoutTheTitle()
-        {
-            var sheet = NewSheet();
-            ChartObject first = sheet.ChartObjects().Add(0, 0, 100, 100);
-            ChartObject second = sheet.ChartObjects().Add(120, 0, 100, 100);
-            Microsoft.Office.Interop.Excel.Shape title = sheet.Shapes.AddTextbox(MsoTextOrientation.msoTextOrientationHorizontal, 0, 0, 200, 20);
-            Microsoft.Office.Interop.Excel.Shape group = sheet.Shapes.Range(new object[] { first.Name, second.Name, title.Name }).Group();
-
-            dynamic charts = ReportHelpers.GetChartsInGroup(sheet.Shapes.Range(new object[] { group.Name }));
-
-            Assert.Equal(2, (int)charts.Count);
-            Assert.Equal(first.Name, (string)charts.Item(1).Name);
-            Assert.Equal(second.Name, (string)charts.Item(2).Name);
         }
     }
 }

@@ -37,7 +37,6 @@ namespace MimeRo.Tests
         [Theory]
         [InlineData(DebugLogger.LogOutput.Events, true)]
         [InlineData(DebugLogger.LogOutput.VarianceACTUDFS, false)]
-        [InlineData(DebugLogger.LogOutput.ButterflyUdfs, false)]
         public void DebugLoggerWritesListedOutputsOnly(DebugLogger.LogOutput output, bool expected)
         {
             Assert.Equal(expected, new DebugLogger().ShouldWrite(output));

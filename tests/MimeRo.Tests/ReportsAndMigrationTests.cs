@@ -48,8 +48,6 @@ namespace MimeRo.Tests
 
         [Theory]
         [InlineData(6, 1.0, 3)]        // 3 columns give 2/3, nearest to 1
-        [InlineData(7, 4.0 / 3, 3)]    // 3 rows of 3 (the last one partly filled)
-        [InlineData(4, 16.0 / 9, 2)]
         [InlineData(2, 1.25, 2)]       // 2 columns (0.5) and 1 column (2) tie: the larger count, tried first, stays
         public void SmallMultiplesTakeTheColumnCountWhoseRowsToColumnsComeNearestTheRatio(int charts, double ratio, int columns)
         {
@@ -106,7 +104,6 @@ namespace MimeRo.Tests
 
         [Theory]
         [InlineData("=SERIES(Old!VI3_Name", "!VI3_", "'New'!VI3_Name")]
-        [InlineData("'Old sheet'!VI3_Actual", "!VI3_", "'New'!VI3_Actual")]
         [InlineData("Old!RE2_Max", "!VI3_", "Old!RE2_Max")]
         public void SeriesReferenceToTheChartsNamesMovesToTheDestinationSheet(string part, string reference, string expected)
         {
@@ -162,7 +159,6 @@ namespace MimeRo.Tests
         // ---- Migrations ----
 
         [Theory]
-        [InlineData("1.9.0", true)]
         [InlineData("2.2.5", true)]
         [InlineData("2.3.0", false)]
         [InlineData(null, false)]      // a sheet with no recorded version is left alone

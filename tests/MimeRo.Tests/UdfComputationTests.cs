@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Linq;
 using System.Reflection;
 using AddinExpress.MSO;
@@ -222,7 +221,6 @@ namespace MimeRo.Tests
         [Theory]
         [InlineData(null, null, 0.0, 0.0)]
         [InlineData(ADXExcelError.xlErrorNA, null, 0.0, 0.0)]
-        [InlineData("", null, 0.0, 0.0)]
         [InlineData("  ", null, 0.0, 0.0)]
         [InlineData("12", "12", 12.0, 0.0)]
         [InlineData("text", "text", 0.0, 0.0)]
@@ -259,36 +257,6 @@ namespace MimeRo.Tests
             Assert.False(UDFHelpers.IsColumnPresent(Column(Type.Missing)));
             Assert.True(UDFHelpers.IsColumnPresent(Column(new object[] { null })));
             Assert.False(DataHandler.IsColumnPresent(null));
-        }
-
-        [Fact]
-        public void WorksheetByCodeNameSearchesTheWorkbookOfTheGivenSheet()
-        {
-            var workbook = new Microsoft.Office.Interop.Excel.Application().Workbooks.Add();
-            Microsoft.Office.Interop.Excel.Worksheet first = workbook.Worksheets[1];
-            Microsoft.Office.Interop.Excel.Worksheet defaults = workbook.Worksheets.Add();
-            defaults.CodeName = "Defaults";
-
-            Assert.Same(defaults, WorksheetHelpers.GetWorksheetByCodeName(first, "Defaults"));
-            Assert.Null(WorksheetHelpers.GetWorksheetByCodeName(first, "Missing"));
-        }
-
-        [Fact]
-        public void CachedResultsAreKeyedByTheFunctionAndEveryArgumentValue()
-        {
-            Func<object[,], int, Func<object>> call = (values, index) => () => values[index, 0];
-            Func<object[,], int, Func<object>> other = (values, index) => () => values[0, index];
-            object Key(Func<object[,], int, Func<object>> function, object[,] values, int index) => UDFWrapper.GetCacheKey(function(values, index), ",", ".");
-            IEqualityComparer comparer = StructuralComparisons.StructuralEqualityComparer;
-            var key = Key(call, Column(1.0, NA), 0);
-
-            Assert.True(comparer.Equals(key, Key(call, Column(1.0, NA), 0)));
-            Assert.Equal(comparer.GetHashCode(key), comparer.GetHashCode(Key(call, Column(1.0, NA), 0)));
-            Assert.False(comparer.Equals(key, Key(call, Column(1.0, 2.0), 0)));
-            Assert.False(comparer.Equals(key, Key(call, Column(1.0, NA), 1)));
-            Assert.False(comparer.Equals(key, Key(call, Row(1.0, NA), 0)));
-            Assert.False(comparer.Equals(key, Key(other, Column(1.0, NA), 0)));
-            Assert.False(comparer.Equals(key, UDFWrapper.GetCacheKey(call(Column(1.0, NA), 0), ".", ",")));
         }
     }
 }

@@ -42,7 +42,7 @@ namespace MimeRo.ExcelHandlers.EventHandlers
                 }
 
                 AddinModule.CurrentInstance.visualizations =
-                    ChartHelpers.LoadCharts(true, shouldLoadActiveChart: true);
+                    ChartHelpers.LoadCharts(true, hookEvents: true);
                 // Reset before the reports reload so the remembered id cannot point into the old
                 // sheet's reports.
                 AddinModule.CurrentInstance.lastSelectedReport = -1;

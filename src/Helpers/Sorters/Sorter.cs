@@ -6,13 +6,5 @@ namespace MimeRo.Helpers.Sorters
         /// Reads column 1 of rows start..end inclusive and reduces them to one ranking number.
         /// </summary>
         public abstract double GetValue(dynamic values, int start, int end);
-
-        /// <summary>
-        /// Reads rows 1..end, the whole column of a 1-based range value.
-        /// </summary>
-        public double GetValue(dynamic values, int end)
-        {
-            return GetValue(values, 1, end);
-        }
     }
 }
