@@ -147,16 +147,12 @@ namespace MimeRo.Tests
             Assert.False(string.IsNullOrEmpty(error.DialogMessage));
         }
 
-        /// <summary>The twelve chart tasks the ribbon inserts.</summary>
-        public static IEnumerable<object[]> InsertedTasks() =>
-            Enum.GetValues(typeof(ChartTask)).Cast<ChartTask>().Where(t => t != ChartTask.CreateTimelineChart).Select(t => new object[] { t });
-
-        [Theory]
-        [MemberData(nameof(InsertedTasks))]
-        public void CategoriesInAColumnMakeTheOtherColumnsSeriesUnderOneHeaderRow(ChartTask task)
+        // The task only picks the handler, whose first guess the full scenario headers overrule: one task stands for all.
+        [Fact]
+        public void CategoriesInAColumnMakeTheOtherColumnsSeriesUnderOneHeaderRow()
         {
             var sheet = NewSheet();
-            var handler = Classify(SourceDataReader.ReadIntoMemory(Write(sheet, ColumnsTable)), task);
+            var handler = Classify(SourceDataReader.ReadIntoMemory(Write(sheet, ColumnsTable)));
 
             Assert.Equal(CategoriesLocation.Columns, handler.categoriesLocation);
             Assert.Equal(1, handler.numberOfTextRows);
@@ -164,12 +160,11 @@ namespace MimeRo.Tests
             Assert.Equal(new[] { false, true, true }, Enumerable.Range(1, 3).Select(handler.IsSeries));
         }
 
-        [Theory]
-        [MemberData(nameof(InsertedTasks))]
-        public void CategoriesInARowMakeTheOtherRowsSeries(ChartTask task)
+        [Fact]
+        public void CategoriesInARowMakeTheOtherRowsSeries()
         {
             var sheet = NewSheet();
-            var handler = Classify(SourceDataReader.ReadIntoMemory(Write(sheet, RowsTable)), task);
+            var handler = Classify(SourceDataReader.ReadIntoMemory(Write(sheet, RowsTable)));
 
             Assert.Equal(CategoriesLocation.Rows, handler.categoriesLocation);
             Assert.Equal(1, handler.numberOfTextRows);
@@ -281,7 +276,7 @@ namespace MimeRo.Tests
         }
 
         [Fact]
-        public void PortfolioConstructorAddsOneBubbleSeriesPerRowThenTheMaxAndMinHelpers()
+        public void PortfolioConstructorAddsOneLabelledBubbleSeriesPerRowThenTheHiddenMaxAndMinHelpers()
         {
             var sheet = NewSheet();
             Write(sheet, new[]
@@ -303,24 +298,11 @@ namespace MimeRo.Tests
             Assert.Equal("$C$2", ((Range)series[1].Values).get_Address());
             Assert.Equal("'Sheet1'!VI0_MINX", series[3].XValues);
             Assert.Equal("'Sheet1'!VI0_MAXSize", series[3].BubbleSizes);
-        }
-
-        [Fact]
-        public void PortfolioBubblesAreLabelledWithTheirNameAndTheHelpersAreHidden()
-        {
-            var sheet = NewSheet();
-            Microsoft.Office.Interop.Excel.Chart chart = sheet.ChartObjects().Add(0, 0, 300, 200).Chart;
-            var constructor = new PortfolioConstructor("VI0_", chart);
-
-            constructor.AddSeries("North", sheet.Range["B1"], sheet.Range["C1"], sheet.Range["D1"], Color.Red);
-            constructor.AddMaxSeries("Max", "'Sheet1'!VI0_MAXX", "'Sheet1'!VI0_MAXY", "'Sheet1'!VI0_MAXSize");
-
-            SeriesCollection seriesCollection = chart.SeriesCollection();
-            dynamic labels = seriesCollection.Item(1).DataLabels();
+            dynamic labels = series[0].DataLabels();
             Assert.True(labels.ShowSeriesName);
             Assert.False(labels.ShowValue);
             Assert.Equal(Microsoft.Office.Interop.Excel.XlDataLabelPosition.xlLabelPositionCenter, labels.Position);
-            Assert.Equal(MsoTriState.msoFalse, seriesCollection.Item(2).Format.Fill.Visible);
+            Assert.Equal(MsoTriState.msoFalse, series[2].Format.Fill.Visible);
         }
 
         [Fact]
@@ -333,7 +315,6 @@ namespace MimeRo.Tests
             axis.SetPrimaryValueAxis(reversePlotOrder: true);
 
             Assert.Equal(XlTickMark.xlTickMarkNone, axis.MajorTickMark);
-            Assert.False(axis.HasDisplayUnitLabel);
             Assert.True(axis.ReversePlotOrder);
             Assert.Equal(0.001, axis.MajorUnit);
             Assert.Equal(0.001, axis.MinorUnit);

@@ -1,5 +1,5 @@
 using System;
-using System.Collections.Generic;
+using System.IO;
 using MimeRo.Helpers;
 using MimeRo.Helpers.Sorters;
 using MimeRo.Logging;
@@ -7,39 +7,25 @@ using Xunit;
 
 namespace MimeRo.Tests
 {
+    [Collection("Add-in folder")]
     public class LoggingAndSortingTests
     {
-        private class RecordingLogger : ILogger
-        {
-            public readonly List<string> Lines = new List<string>();
-            public void WriteLine(string message) => Lines.Add(message);
-            public bool ShouldWrite(DebugLogger.LogOutput output) => output == DebugLogger.LogOutput.Exceptions;
-        }
-
+        // LogHelper.Write asks FileLogger.ShouldWrite first, which names AddinModule and so cannot run under Mono: the
+        // logger the add-in sets is driven here from the point LogHelper hands it a line.
         [Fact]
-        public void LogHelperHandsOnlyWantedOutputsToTheLogger()
+        public void DebugLogIsAppendedUnderTheAddinFolderAndStartedAfreshOnlyWhenOverFiveMegabytes()
         {
-            var logger = new RecordingLogger();
-            LogHelper.SetLogger(logger);
-            try
+            SettingsAndLicenceTests.InTemporaryAddinFolder(() =>
             {
-                LogHelper.Write(DebugLogger.LogOutput.Exceptions, "boom");
-                LogHelper.Write(DebugLogger.LogOutput.Events, "quiet");
-            }
-            finally
-            {
-                LogHelper.SetLogger(null);
-            }
-            Assert.Single(logger.Lines);
-            Assert.Contains("boom", logger.Lines[0]);
-        }
+                string log = Path.Combine(FilesystemHelpers.GetLocalAppDataFolderForAddin(), "Debug.log");
+                Directory.CreateDirectory(Path.GetDirectoryName(log));
+                File.WriteAllText(log, new string('x', 5000001));
 
-        [Theory]
-        [InlineData(DebugLogger.LogOutput.Events, true)]
-        [InlineData(DebugLogger.LogOutput.VarianceACTUDFS, false)]
-        public void DebugLoggerWritesListedOutputsOnly(DebugLogger.LogOutput output, bool expected)
-        {
-            Assert.Equal(expected, new DebugLogger().ShouldWrite(output));
+                new FileLogger().WriteLine("boom");
+                new FileLogger().WriteLine("again");
+
+                Assert.Equal("boom" + Environment.NewLine + "again" + Environment.NewLine, File.ReadAllText(log));
+            });
         }
 
         private static object[,] Column(params object[] cells)

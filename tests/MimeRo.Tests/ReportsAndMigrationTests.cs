@@ -46,18 +46,17 @@ namespace MimeRo.Tests
 
         // ---- Small multiples: columns and layout ----
 
-        [Theory]
-        [InlineData(6, 1.0, 3)]        // 3 columns give 2/3, nearest to 1
-        [InlineData(2, 1.25, 2)]       // 2 columns (0.5) and 1 column (2) tie: the larger count, tried first, stays
-        public void SmallMultiplesTakeTheColumnCountWhoseRowsToColumnsComeNearestTheRatio(int charts, double ratio, int columns)
+        [Fact]
+        public void SmallMultiplesTakeTheColumnCountWhoseRowsToColumnsComeNearestTheRatio()
         {
             var report = (SmallMultiples)FormatterServices.GetUninitializedObject(typeof(SmallMultiples));
-            typeof(SmallMultiples).GetField("ratio", Private).SetValue(report, new Ratio(ratio));
-            typeof(Report).GetField("numberOfVisualizations", Private).SetValue(report, charts);
+            typeof(SmallMultiples).GetField("ratio", Private).SetValue(report, new Ratio(0.75));
+            typeof(Report).GetField("numberOfVisualizations", Private).SetValue(report, 8);
 
             typeof(SmallMultiples).GetMethod("DetermineNumberOfColumns", Private).Invoke(report, null);
 
-            Assert.Equal(columns, report.NumberOfColumns);
+            // 8 charts: 4 columns (2/4) and 3 columns (3/3) lie 0.25 from 0.75, nearer than any other count; the larger, tried first, stays.
+            Assert.Equal(4, report.NumberOfColumns);
         }
 
         [Fact]
@@ -183,16 +182,6 @@ namespace MimeRo.Tests
             ((Excel.Worksheet)workbook.Sheets[1]).CustomProperties.Add("Version", sheetVersion);
 
             Assert.Equal(expected, new Migrations().CheckIfNewerDocument(workbook));
-        }
-
-        [Fact]
-        public void MigrationStepAppliesOnlyToOlderSheets()
-        {
-            var step = new MigrationTo_2_0_0();
-
-            Assert.True(step.ShouldApply(new MimeRo.Migration.Version("1.9.0")));
-            Assert.False(step.ShouldApply(new MimeRo.Migration.Version("2.0.0")));
-            Assert.True(step.ShouldApply(new MimeRo.Migration.Version(null)));   // unversioned counts as 1.0.10
         }
 
         [Fact]

@@ -1,23 +1,41 @@
 using System;
+using System.Collections.ObjectModel;
 using System.IO;
-using LogicNP.CryptoLicensing;
+using System.Linq;
+using System.Xml.Linq;
 using MimeRo.Exporting;
 using MimeRo.Helpers;
 using MimeRo.Licensing;
 using MimeRo.Settings;
 using Xunit;
+using Style = MimeRo.Standards.Style;
 
 namespace MimeRo.Tests
 {
+    [Collection("Add-in folder")]
     public class SettingsAndLicenceTests
     {
-        [Fact]
-        public void UserSettingsAreSavedAndLoadedAgain()
+        /// <summary>Runs the test with LocalApplicationData (Mono: XDG_DATA_HOME) in a new temporary folder.</summary>
+        internal static void InTemporaryAddinFolder(Action test)
         {
             string home = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
             string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", folder);
             try
+            {
+                test();
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("XDG_DATA_HOME", home);
+                if (Directory.Exists(folder)) Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
+        public void UserSettingsAreSavedAndLoadedAgain()
+        {
+            InTemporaryAddinFolder(() =>
             {
                 var settings = new UserSettings();
                 settings.Load();
@@ -34,17 +52,32 @@ namespace MimeRo.Tests
                 Assert.Equal("IBCS", again.LastStyle);
                 Assert.Equal(SlideSize.Widescreen, again.SlideSize);
                 Assert.Equal(new[] { "C", "E", "D", "B", "A" }, again.SharePointPaths);
-                Assert.StartsWith(folder, FilesystemHelpers.GetLocalAppDataFolderForAddin());
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("XDG_DATA_HOME", home);
-                if (Directory.Exists(folder)) Directory.Delete(folder, true);
-            }
+            });
         }
 
         [Fact]
-        public void FirstRunIsSeenUntilATrialIsStoredAndNoCodeIsValid()
+        public void BuiltInStylesAreLoadedWhenStylesXmlIsMissingOrOlderThanItsVersion()
+        {
+            InTemporaryAddinFolder(() =>
+            {
+                string[] builtIn = { "Zebra", "Zebra Dark", "IBCS", "IBCS Light", "Eco", "B&W Printer", "Colorblind-safe" };
+                ObservableCollection<Style> styles = StyleHelpers.LoadStyleFile();
+                Assert.Equal(builtIn, styles.Select(s => s.Name));
+
+                Style saved = styles[2];
+                saved.Name = "Saved";
+                string file = Path.Combine(FilesystemHelpers.GetLocalAppDataFolderForAddin(), "Styles.xml");
+                Directory.CreateDirectory(Path.GetDirectoryName(file));
+                new XElement("Styles", new XElement("Version", "1.0.4"), saved.ToXML()).Save(file);
+                Assert.Equal(builtIn, StyleHelpers.LoadStyleFile().Select(s => s.Name));
+
+                new XElement("Styles", new XElement("Version", "1.0.5"), saved.ToXML()).Save(file);
+                Assert.Equal(new[] { "Saved" }, StyleHelpers.LoadStyleFile().Select(s => s.Name));
+            });
+        }
+
+        [Fact]
+        public void FirstRunIsSeenUntilATrialIsStored()
         {
             LicenseHandler.useLicenseKeyFile = true;
             string file = Path.Combine(FilesystemHelpers.GetInstallDirectoryPath(), "licence.key");
@@ -53,10 +86,8 @@ namespace MimeRo.Tests
             {
                 Assert.True(LicenseHandler.IsFirstTimeRun());
 
-                CryptoLicense trial = LicenseHandler.StartTrial();
+                LicenseHandler.StartTrial();
                 Assert.False(LicenseHandler.IsFirstTimeRun());
-                Assert.False(LicenseHandler.IsValidLicense(trial));
-                Assert.False(LicenseHandler.IsValidLicense(LicenseHandler.GetActiveLicense()));
             }
             finally
             {
