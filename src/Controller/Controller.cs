@@ -262,7 +262,7 @@ namespace MimeRo.Controller
         /// </summary>
         private static SmallMultiples ProduceAReport(List<string> chartNames, Range selection)
         {
-            WorksheetHelpers.GetActiveWorksheet().Shapes.Range(chartNames.ToArray()).Select();
+            WorksheetHelpers.GetActiveWorksheet().Shapes.Range[chartNames.ToArray()].Select();
             return ReportHelpers.CreateSmallMultiples(true, selection);
         }
 

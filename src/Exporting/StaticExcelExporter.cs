@@ -224,7 +224,7 @@ namespace MimeRo.Exporting
 									// is matched against CVErrEnum.
 									if (IsErrorCode(value))
 									{
-										name.Value = GetCVErr((CVErrEnum)(int)value).ToString();
+										name.RefersTo = GetCVErr((CVErrEnum)(int)value);
 									}
 									else if (value is double || value is string)                                          
 									{ 

@@ -442,12 +442,16 @@ namespace MimeRo.Helpers
                     }
 
                     return new VarianceACTVerticalChart(properties, data, chart, id, hookEvents);
+                case ChartTask.Variance:
+                    return new VarianceACTVerticalChart(properties, data, chart, id, hookEvents);
                 case ChartTask.PlusMinusDot:
                     return new PlusMinusDotChart(properties, data, chart, id, hookEvents);
                 case ChartTask.VarianceArea:
                     return new VarianceAreaChart(properties, data, chart, id, hookEvents);
                 case ChartTask.PlusMinus:
                     return new PlusMinusChart(properties, data, chart, id, hookEvents);
+                case ChartTask.Correlation:
+                case ChartTask.Distribution:
                 case ChartTask.Portfolio:
                     return new PortfolioChart(properties, data, chart, id, hookEvents);
                 case ChartTask.Contribution:

@@ -437,20 +437,6 @@ namespace MimeRo.Helpers {
             }
         }
 
-        /// <summary>
-        /// The worksheet of the given sheet's workbook whose code name is codeName, or null when
-        /// that workbook has none.
-        /// </summary>
-        public static Worksheet GetWorksheetByCodeName(dynamic sheet, string codeName) {
-            Workbook workbook = sheet.Parent;
-            foreach (Worksheet worksheet in workbook.Worksheets) {
-                if (worksheet.CodeName == codeName) {
-                    return worksheet;
-                }
-            }
-            return null;
-        }
-
         public static bool IsNotRegularWorksheet() {
             return !(AddinModule.CurrentInstance.ExcelApp.ActiveSheet is Worksheet);
         }

@@ -329,7 +329,7 @@ namespace MimeRo.Helpers
                     chartNames.Add(shape.Name);
                 Helpers.ReleaseComObject(shape);
               }
-            return groupItems.Range(chartNames.ToArray());
+            return groupItems.Range[chartNames.ToArray()];
           }
 
         /// <summary>

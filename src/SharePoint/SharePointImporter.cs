@@ -23,15 +23,14 @@ namespace MimeRo.SharePoint
             for (int i = 1; i <= workbook.Sheets.Count; i++)
             {
                 dynamic sheet = workbook.Sheets[i];
-                // Only worksheets and chart sheets are passed on for the code-name lookup; any
-                // other sheet type is skipped.
-                if (sheet == null || (!(sheet is Excel.Worksheet) && !(sheet is Excel.Chart)))
+                // Only worksheets carry the publisher's mark; any other sheet type is skipped.
+                if (sheet == null || !(sheet is Excel.Worksheet))
                 {
                     continue;
                 }
 
-                dynamic defaultsSheet = WorksheetHelpers.GetWorksheetByCodeName(sheet, DefaultsSheetManager.RENRENIX_SharePoint);
-                if (defaultsSheet != null)
+                dynamic mark = WorksheetHelpers.GetName(sheet, DefaultsSheetManager.RENRENIX_SharePoint);
+                if (mark != null)
                 {
                     // A single match anywhere in the workbook is enough, so the scan stops at the
                     // first sheet found.

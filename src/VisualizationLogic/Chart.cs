@@ -440,10 +440,10 @@ namespace MimeRo.VisualizationLogic
 
         protected int GetNumberOfRows()
         {
-            // The count runs along the series direction: selection rows when data is row-oriented,
-            // otherwise columns. Header and in-column title lines are then subtracted. For
+            // The count runs along the categories: selection rows when the categories run down a
+            // column, otherwise columns. Header and in-column title lines are then subtracted. For
             // example, 12 rows with headers and a title in the column give 10.
-            int rowsCount = data.Orientation == VisualizationDataOrganizer.CategoriesLocation.Rows ? fullSelection.Rows.Count : fullSelection.Columns.Count;
+            int rowsCount = data.Orientation == VisualizationDataOrganizer.CategoriesLocation.Columns ? fullSelection.Rows.Count : fullSelection.Columns.Count;
             if (data.HasHeaders)
             {
                rowsCount--;

@@ -31,11 +31,7 @@ namespace Microsoft.Office.Interop.Excel
 
         public Shape Item(object Index) => Find(Items, Index);
 
-        public ShapeRange Range(object Index)
-        {
-            IEnumerable<object> keys = Index is Array array ? array.Cast<object>() : new[] { Index };
-            return new ShapeRange(keys.Select(k => Item(k)).ToList());
-        }
+        public ShapeRangeIndexer Range => new ShapeRangeIndexer(Items);
 
         public Shape AddTextbox(MsoTextOrientation Orientation, float Left, float Top, float Width, float Height) =>
             Add("TextBox", MsoAutoShapeType.msoShapeRectangle, Left, Top, Width, Height);
@@ -260,14 +256,30 @@ namespace Microsoft.Office.Interop.Excel
 
         public Shape Item(object Index) => Shapes.Find(items, Index);
 
-        /// <summary>Some members, by indexes or names.</summary>
-        public ShapeRange Range(object Index)
-        {
-            IEnumerable<object> keys = Index is Array array ? array.Cast<object>() : new[] { Index };
-            return new ShapeRange(keys.Select(Item).ToList());
-        }
+        public ShapeRangeIndexer Range => new ShapeRangeIndexer(items);
 
         public IEnumerator GetEnumerator() => items.ToList().GetEnumerator();
+    }
+
+    /// <summary>Stands in for the indexed property Range[Index] of Shapes and GroupShapes: C# cannot declare it.</summary>
+    public class ShapeRangeIndexer
+    {
+        private readonly List<Shape> items;
+
+        internal ShapeRangeIndexer(List<Shape> items)
+        {
+            this.items = items;
+        }
+
+        /// <summary>Some shapes, by indexes or names.</summary>
+        public ShapeRange this[object Index]
+        {
+            get
+            {
+                IEnumerable<object> keys = Index is Array array ? array.Cast<object>() : new[] { Index };
+                return new ShapeRange(keys.Select(k => Shapes.Find(items, k)).ToList());
+            }
+        }
     }
 
     /// <summary>Draws a freeform from nodes; the finished shape joins the sheet.</summary>

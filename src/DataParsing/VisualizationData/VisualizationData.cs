@@ -200,8 +200,18 @@ namespace MimeRo.DataParsing.VisualizationData.ChartDataHandlers
 
         #endregion
 
+        /// <summary>
+        /// Portfolio data: X, Y, Size and Color in selection order. Size and Color are null when
+        /// absent; they are added after saving, since a saved segment must hold a column.
+        /// </summary>
         public virtual void SetData(int id)
         {
+            segments.AddRange(CurrentChartSeries);
+            SaveData(id);
+            while (segments.Count < 4)
+            {
+                segments.Add(null);
+            }
         }
 
         /// <summary>

@@ -41,6 +41,7 @@ namespace MimeRo.DataParsing.VisualizationData
                         return new VisualizationDataSegments(columnsPerChart, orientation, dateCategories, chartOptions);
                     }
 
+                case ChartTask.Variance:
                 case ChartTask.VarianceACT:
                 case ChartTask.PlusMinusDot:
                 case ChartTask.VarianceArea:
