@@ -172,6 +172,12 @@ namespace MimeRo.Tests
             Assert.Equal(expected, new Migrations().MigrationNeeded(workbook));
         }
 
+        [Fact]
+        public void AMissingVersionCountsAsOneBeforeEveryStep()
+        {
+            Assert.True(new MigrationTo_2_0_0().ShouldApply(new MimeRo.Migration.Version(null)));
+        }
+
         [Theory]
         [InlineData("2.4.0", true)]
         [InlineData("3.0.0", true)]
