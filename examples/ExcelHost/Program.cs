@@ -41,7 +41,7 @@ namespace ExcelHost
                 excel.OnSheetActivate(workbook.ActiveSheet);
             });
 
-            Console.WriteLine("Commands: a ribbon control's name, insert <ChartTask> <ChartShape> <ChartOrientation>, quit.");
+            Console.WriteLine("Commands: a ribbon control's name, a keyboard shortcut's keys, insert <ChartTask> <ChartShape> <ChartOrientation>, quit.");
             string line;
             while ((line = Console.ReadLine()) != null)
             {
@@ -59,7 +59,7 @@ namespace ExcelHost
                 }
                 else
                 {
-                    Run(words[0], () => Click(words[0]));
+                    Run(words[0], () => PressOrClick(line.Trim(), words[0]));
                 }
             }
             if (loaded)
@@ -103,6 +103,20 @@ namespace ExcelHost
             var module = new AddinModule();
             addin = module;
             module.Connect(excel);
+        }
+
+        /// <summary>
+        /// A line equal to a keyboard shortcut's text presses that shortcut, as the keys would in Excel;
+        /// otherwise its first word clicks the ribbon control of that name.
+        /// </summary>
+        private static void PressOrClick(string keys, string control)
+        {
+            if (((AddinModule)addin).SendShortcut(keys))
+            {
+                Console.WriteLine("Pressed.");
+                return;
+            }
+            Click(control);
         }
 
         private static void Click(string control)

@@ -84,7 +84,17 @@ namespace AddinExpress.MSO
 
         public ADXOfficeHostApp SupportedApps { get; set; }
 
+        /// <summary>
+        /// The key combination, as "Ctrl+Shift+S"; set from the module's resources.
+        /// </summary>
+        public string ShortcutText { get; set; }
+
         public event ADXAction_EventHandler Action;
+
+        internal void Press()
+        {
+            this.Action?.Invoke(this);
+        }
     }
 
     /// <summary>

@@ -162,6 +162,21 @@ namespace AddinExpress.MSO
             this.AddinBeginShutdown?.Invoke(this, EventArgs.Empty);
             this.AddinFinalize?.Invoke(this, EventArgs.Empty);
         }
+
+        /// <summary>
+        /// The host's key press, given as a shortcut's text: raises the Action of the keyboard
+        /// shortcut with that text while the module handles shortcuts. Returns false when none does.
+        /// </summary>
+        public bool SendShortcut(string text)
+        {
+            ADXKeyboardShortcut shortcut = this.Components<ADXKeyboardShortcut>().FirstOrDefault(s => string.Equals(s.ShortcutText, text, StringComparison.OrdinalIgnoreCase));
+            if (shortcut == null || !this.HandleShortcuts)
+            {
+                return false;
+            }
+            shortcut.Press();
+            return true;
+        }
     }
 
     /// <summary>
