@@ -7,7 +7,6 @@ using Xunit;
 
 namespace MimeRo.Tests
 {
-    [Collection("Add-in folder")]
     public class LoggingAndSortingTests
     {
         // LogHelper.Write asks FileLogger.ShouldWrite first, which names AddinModule and so cannot run under Mono: the

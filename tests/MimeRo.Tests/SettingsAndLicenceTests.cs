@@ -10,9 +10,12 @@ using MimeRo.Settings;
 using Xunit;
 using Style = MimeRo.Standards.Style;
 
+// Test classes run one after another: the add-in folder is switched through XDG_DATA_HOME, and Mono's
+// GDI+ can crash when classes that use System.Drawing start at the same moment.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace MimeRo.Tests
 {
-    [Collection("Add-in folder")]
     public class SettingsAndLicenceTests
     {
         /// <summary>Runs the test with LocalApplicationData (Mono: XDG_DATA_HOME) in a new temporary folder.</summary>
