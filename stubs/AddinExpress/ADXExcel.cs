@@ -121,7 +121,8 @@ namespace AddinExpress.MSO
 
     /// <summary>
     /// Hands the host application's events on to the module while Enabled is true. The Excel
-    /// stand-in raises no protected-view events, so ProtectedViewWindowBeforeClose never fires here.
+    /// stand-in raises no protected-view events and deletes no sheets, so
+    /// ProtectedViewWindowBeforeClose and SheetBeforeDelete never fire here.
     /// </summary>
     public class ADXExcelAppEvents : Component
     {

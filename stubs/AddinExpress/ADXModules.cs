@@ -6,9 +6,11 @@ namespace AddinExpress.MSO
     using System;
     using System.Collections.Generic;
     using System.ComponentModel;
+    using System.Globalization;
     using System.Linq;
     using System.Reflection;
     using System.Runtime.ExceptionServices;
+    using Excel = Microsoft.Office.Interop.Excel;
 
     public delegate void ADXEvents_EventHandler(object sender, EventArgs e);
     public delegate void ADXError_EventHandler(ADXErrorEventArgs e);
@@ -136,7 +138,8 @@ namespace AddinExpress.MSO
         /// <summary>
         /// The host's click on a ribbon control, named by its field in the module or by its Id
         /// (an item's name or Id selects it in its gallery or drop-down). Raises the control's
-        /// OnClick/OnAction; returns false when the control is disabled or hidden.
+        /// OnClick/OnAction; returns false, raising nothing, when the control or one that holds it is
+        /// disabled or hidden.
         /// </summary>
         public bool ClickRibbonControl(string name)
         {
@@ -146,7 +149,7 @@ namespace AddinExpress.MSO
             {
                 if (control.Click(target, name))
                 {
-                    return control.Enabled && control.Visible;
+                    return control.CanClick;
                 }
             }
             throw new ArgumentException("No ribbon control named " + name + ".", nameof(name));
@@ -167,10 +170,12 @@ namespace AddinExpress.MSO
     /// <summary>
     /// Base of an XLL module: every public static method of the module's nested XLLContainer class
     /// is a worksheet function, registered under its name with the descriptor whose FunctionName
-    /// matches.
+    /// matches. Excel lists the loaded module among its add-ins under AddinName.
     /// </summary>
     public class ADXXLLModule : ADXModuleBase
     {
+        private const int ExcelErrorNull = -2146826288, ExcelErrorNA = -2146826246;
+
         private static ADXXLLModule currentInstance;
 
         private Dictionary<string, KeyValuePair<MethodInfo, ADXExcelFunctionDescriptor>> functions;
@@ -204,15 +209,20 @@ namespace AddinExpress.MSO
         }
 
         /// <summary>
-        /// The host calls a registered function by name. An exception the function throws is
-        /// reported through OnError and thrown on to the host.
+        /// The host calls a registered function by name with Excel's values: ranges, 1-based
+        /// arrays, numbers, text, TRUE/FALSE, error codes, and Type.Missing for an argument left
+        /// out. Each is converted to its parameter's type and the result back to Excel's values
+        /// (see ToParameter and ToExcel). An exception the function throws is reported through
+        /// OnError and thrown on to the host.
         /// </summary>
         public object CallFunction(string name, params object[] arguments)
         {
             MethodInfo method = this.Lookup(name).Key;
+            object[] values = method.GetParameters()
+                .Select((parameter, i) => ToParameter(i < arguments.Length ? arguments[i] : Type.Missing, parameter.ParameterType)).ToArray();
             try
             {
-                return method.Invoke(null, arguments);
+                return ToExcel(method.Invoke(null, values));
             }
             catch (TargetInvocationException ex)
             {
@@ -228,11 +238,88 @@ namespace AddinExpress.MSO
         protected override void OnConnected()
         {
             this.Register();
+            (this.HostApplication as Excel._Application)?.AddIns.Load(this);
             this.OnInitialize?.Invoke(this, EventArgs.Empty);
         }
 
         protected override void OnDisconnecting()
         {
+        }
+
+        internal bool Registers(string name)
+        {
+            return this.functions != null && this.functions.ContainsKey(name);
+        }
+
+        /// <summary>
+        /// An Excel value as the parameter takes it: an array parameter gets a 0-based array of
+        /// the values (a single value as a 1x1 array, a missing argument as a 1x1 array holding
+        /// Type.Missing), any other a single value converted to its type; #N/A and #NULL! come
+        /// as ADXExcelError.
+        /// </summary>
+        private static object ToParameter(object value, Type type)
+        {
+            if (value is Excel.Range range)
+            {
+                value = range.Value2;
+            }
+            if (type == typeof(object[,]) || type == typeof(object[]))
+            {
+                Array source = value as Array ?? new object[,] { { value } };
+                return type == typeof(object[]) ? source.Cast<object>().Select(FromExcel).ToArray() : (object)Table(source, FromExcel, 0);
+            }
+            value = FromExcel(value is Array many ? many.Cast<object>().FirstOrDefault() : value);
+            if (type == typeof(object))
+            {
+                return value;
+            }
+            if (value == null || value == Type.Missing)
+            {
+                return type.IsValueType ? Activator.CreateInstance(type) : null;
+            }
+            return Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
+        }
+
+        private static object FromExcel(object value)
+        {
+            if (value is int code && (code == ExcelErrorNA || code == ExcelErrorNull))
+            {
+                return code == ExcelErrorNA ? ADXExcelError.xlErrorNA : ADXExcelError.xlErrorNull;
+            }
+            return value;
+        }
+
+        /// <summary>
+        /// A function's result as Excel takes it: an array as a 1-based 2-D array, ADXExcelError as
+        /// its error code, whole numbers as double.
+        /// </summary>
+        private static object ToExcel(object value)
+        {
+            if (value is Array array)
+            {
+                return Table(array, ToExcel, 1);
+            }
+            if (value is ADXExcelError error)
+            {
+                return error == ADXExcelError.xlErrorNull ? ExcelErrorNull : ExcelErrorNA;
+            }
+            return value is int || value is long || value is short || value is float || value is decimal ? Convert.ToDouble(value) : value;
+        }
+
+        /// <summary>
+        /// The values of an array (a one-dimensional one as a row), converted, in a 2-D array
+        /// whose indexes start at lowerBound.
+        /// </summary>
+        private static object[,] Table(Array source, Func<object, object> convert, int lowerBound)
+        {
+            object[] items = source.Cast<object>().Select(convert).ToArray();
+            int columns = source.Rank == 2 ? source.GetLength(1) : items.Length;
+            var table = (object[,])Array.CreateInstance(typeof(object), new[] { columns == 0 ? 0 : items.Length / columns, columns }, new[] { lowerBound, lowerBound });
+            for (int i = 0; i < items.Length; i++)
+            {
+                table[i / columns + lowerBound, i % columns + lowerBound] = items[i];
+            }
+            return table;
         }
 
         private KeyValuePair<MethodInfo, ADXExcelFunctionDescriptor> Lookup(string name)

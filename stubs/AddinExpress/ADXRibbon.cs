@@ -7,6 +7,7 @@ namespace AddinExpress.MSO
     using System.Collections.Generic;
     using System.ComponentModel;
     using System.Drawing;
+    using System.Linq;
     using System.Windows.Forms;
 
     public delegate void ADXRibbonOnAction_EventHandler(object sender, IRibbonControl control, bool pressed);
@@ -20,8 +21,7 @@ namespace AddinExpress.MSO
 
     public enum ADXRibbonXControlSize
     {
-        Regular,
-        Large
+        Large = 1
     }
 
     /// <summary>
@@ -79,9 +79,23 @@ namespace AddinExpress.MSO
             return control == target || control.Id == name;
         }
 
-        protected bool CanClick
+        /// <summary>
+        /// Enabled and visible, and so is every control that holds it: as in Excel, a disabled or
+        /// hidden tab, group, menu or split button takes the controls in it along.
+        /// </summary>
+        internal bool CanClick
         {
-            get { return this.Enabled && this.Visible; }
+            get
+            {
+                return this.Enabled && this.Visible && (this.Container == null || this.Container.Components.OfType<ADXRibbonControl>()
+                    .Where(holder => ControlsOf(holder)?.Contains(this) == true).All(holder => holder.CanClick));
+            }
+        }
+
+        private static List<ADXRibbonControl> ControlsOf(ADXRibbonControl control)
+        {
+            return (control as ADXRibbonTab)?.Controls ?? (control as ADXRibbonGroup)?.Controls
+                ?? (control as ADXRibbonMenu)?.Controls ?? (control as ADXRibbonSplitButton)?.Controls;
         }
     }
 

@@ -1,6 +1,6 @@
 // Stands in for Excel's object model (Microsoft.Office.Interop.Excel): the application, its events, windows, add-ins,
 // dialogs and worksheet functions; and for the Office core library's command bars and COM add-ins (Microsoft.Office.Core).
-// In memory only: no user interface, no calculation engine.
+// In memory only: no user interface; a formula is calculated when it is read (see Formula).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -45,6 +45,12 @@ namespace Microsoft.Office.Interop.Excel
         /// <summary>What Range.Copy put on the clipboard.</summary>
         internal object Clipboard;
 
+        /// <summary>
+        /// What ExportAsFixedFormat exported, by full path: the workbook, sheet, chart or range, and the pages From and To
+        /// (missing for all). There is no renderer: no file is written.
+        /// </summary>
+        internal readonly Dictionary<string, object[]> FixedFormatFiles = new Dictionary<string, object[]>(StringComparer.OrdinalIgnoreCase);
+
         public Workbooks Workbooks { get; }
         public Workbook ActiveWorkbook { get; internal set; }
         public dynamic ActiveSheet => ActiveWorkbook?.ActiveSheet;
@@ -67,9 +73,13 @@ namespace Microsoft.Office.Interop.Excel
         public bool UseSystemSeparators { get; set; } = true;
         public string DecimalSeparator { get; set; } = CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
         public string ThousandsSeparator { get; set; } = CultureInfo.CurrentCulture.NumberFormat.NumberGroupSeparator;
+        public bool ChartDataPointTrack { get; set; } = true;
 
-        /// <summary>True while a cell is being edited (F2 starts it, Escape ends it); Interactive cannot be turned off then.</summary>
-        public bool EditingCell { get; set; }
+        /// <summary>
+        /// True while a cell is being edited (F2 starts it, Escape ends it): the built-in command New (control 18) is
+        /// disabled then, and Interactive cannot be turned off.
+        /// </summary>
+        private bool EditingCell => !CommandBars.FindControl(Id: 18).Enabled;
 
         public bool Interactive
         {
@@ -91,8 +101,7 @@ namespace Microsoft.Office.Interop.Excel
         public void SendKeys(object Keys, object Wait = null)
         {
             string keys = Convert.ToString(Keys, CultureInfo.InvariantCulture);
-            if (keys == "{F2}") EditingCell = true;
-            else if (keys == "{ESCAPE}") EditingCell = false;
+            if (keys == "{F2}" || keys == "{ESCAPE}") CommandBars.FindControl(Id: 18).Enabled = keys == "{ESCAPE}";
         }
 
         /// <summary>
@@ -112,7 +121,7 @@ namespace Microsoft.Office.Interop.Excel
             return settings;
         }
 
-        /// <summary>Evaluates a name, reference or constant on the active sheet (see <see cref="_Worksheet.Evaluate(object)"/>).</summary>
+        /// <summary>Evaluates a name, reference, constant or formula on the active sheet (see <see cref="_Worksheet.Evaluate(object)"/>).</summary>
         public dynamic Evaluate(object Name) => ((Worksheet)ActiveSheet).Evaluate(Name);
 
         /// <summary>The cells two ranges of one sheet have in common, or null.</summary>
@@ -129,13 +138,15 @@ namespace Microsoft.Office.Interop.Excel
             return areas.Count == 0 ? null : new Range(Arg1.Sheet, areas);
         }
 
+        internal void ExportFixedFormat(object source, object filename, object from, object to) =>
+            FixedFormatFiles[System.IO.Path.GetFullPath((string)filename)] = new[] { source, from, to };
+
         internal void OnWorkbookOpen(Workbook wb) { if (EnableEvents) WorkbookOpen?.Invoke(wb); }
         internal void OnWorkbookActivate(Workbook wb) { if (EnableEvents) WorkbookActivate?.Invoke(wb); }
         internal void OnWorkbookDeactivate(Workbook wb) { if (EnableEvents) WorkbookDeactivate?.Invoke(wb); }
         internal void OnWorkbookBeforeClose(Workbook wb, ref bool cancel) { if (EnableEvents) WorkbookBeforeClose?.Invoke(wb, ref cancel); }
         internal void OnSheetActivate(object sheet) { if (EnableEvents) SheetActivate?.Invoke(sheet); }
         internal void OnSheetDeactivate(object sheet) { if (EnableEvents) SheetDeactivate?.Invoke(sheet); }
-        internal void OnSheetBeforeDelete(object sheet) { if (EnableEvents) SheetBeforeDelete?.Invoke(sheet); }
         internal void OnAfterCalculate() { if (EnableEvents) AfterCalculate?.Invoke(); }
 
         /// <summary>A new selection raises SheetSelectionChange and the command bars' update.</summary>
@@ -185,8 +196,8 @@ namespace Microsoft.Office.Interop.Excel
         public int SplitColumn { get; set; }
         public int ScrollRow { get; set; } = 1;
         public int ScrollColumn { get; set; } = 1;
-        public double UsableWidth { get; set; } = 960;
-        public double UsableHeight { get; set; } = 600;
+        internal double UsableWidth { get; set; } = 960;
+        internal double UsableHeight { get; set; } = 600;
         public Panes Panes { get; }
     }
 
@@ -234,13 +245,12 @@ namespace Microsoft.Office.Interop.Excel
     }
 
     /// <summary>
-    /// The Excel add-ins (xll/xlam files) known to the application: add, find by 1-based index or title, enumerate.
+    /// The Excel add-ins (xll/xlam files) known to the application: add, enumerate. A loaded XLL is listed under its add-in
+    /// name, and while installed its registered functions are worksheet functions.
     /// </summary>
     public class AddIns : IEnumerable
     {
         private readonly List<AddIn> items = new List<AddIn>();
-
-        public int Count => items.Count;
 
         public AddIn Add(string Filename, object CopyFile = null)
         {
@@ -248,6 +258,12 @@ namespace Microsoft.Office.Interop.Excel
             items.Add(addIn);
             return addIn;
         }
+
+        internal void Load(AddinExpress.MSO.ADXXLLModule xll) => items.Add(new AddIn { Title = xll.AddinName, Installed = true, Xll = xll });
+
+        /// <summary>The installed XLL that registers a worksheet function of this name, or null.</summary>
+        internal AddinExpress.MSO.ADXXLLModule Registering(string function) =>
+            items.Where(a => a.Installed && a.Xll != null && a.Xll.Registers(function)).Select(a => a.Xll).FirstOrDefault();
 
         public IEnumerator GetEnumerator() => items.GetEnumerator();
     }
@@ -257,6 +273,7 @@ namespace Microsoft.Office.Interop.Excel
     /// </summary>
     public class AddIn
     {
+        internal AddinExpress.MSO.ADXXLLModule Xll;
         public string Title { get; set; }
         public bool Installed { get; set; }
     }
@@ -328,20 +345,27 @@ namespace Microsoft.Office.Core
     public delegate void CommandBarsUpdateEventHandler();
 
     /// <summary>
-    /// Stands in for the Office command bars: named bars holding controls found by id; OnUpdate follows the selection.
+    /// Stands in for the Office command bars: named bars holding controls found by id; OnUpdate follows the selection. Of
+    /// the built-in controls, the two the add-in uses are there: New (18) on the worksheet menu bar and Freeform (409).
     /// </summary>
     public class CommandBars
     {
         private readonly List<CommandBar> items = new List<CommandBar>();
+
+        internal CommandBars()
+        {
+            this["Worksheet Menu Bar"].Controls.Add(new CommandBarControl { Id = 18 });
+            this["Drawing"].Controls.Add(new CommandBarControl { Id = 409 });
+        }
 
         public event CommandBarsUpdateEventHandler OnUpdate;
 
         /// <summary>A bar by name (an empty bar of that name is made when there is none yet).</summary>
         public CommandBar this[string name] => items.FirstOrDefault(b => b.Name == name) ?? Add(name);
 
-        public CommandBar Add(object Name = null)
+        private CommandBar Add(string name)
         {
-            var bar = new CommandBar { Name = Convert.ToString(Name) };
+            var bar = new CommandBar { Name = name };
             items.Add(bar);
             return bar;
         }
@@ -359,8 +383,8 @@ namespace Microsoft.Office.Core
     /// </summary>
     public class CommandBar
     {
-        public string Name { get; set; }
-        public List<CommandBarControl> Controls { get; } = new List<CommandBarControl>();
+        internal string Name;
+        internal readonly List<CommandBarControl> Controls = new List<CommandBarControl>();
 
         public CommandBarControl FindControl(object Type = null, object Id = null, object Tag = null, object Visible = null, object Recursive = null)
         {
@@ -373,7 +397,7 @@ namespace Microsoft.Office.Core
     /// </summary>
     public class CommandBarControl
     {
-        public int Id { get; set; }
+        internal int Id;
         public bool Enabled { get; set; } = true;
 
         public void Execute()
@@ -387,8 +411,6 @@ namespace Microsoft.Office.Core
     public class COMAddIns : IEnumerable
     {
         internal readonly List<COMAddIn> Items = new List<COMAddIn>();
-
-        public int Count => Items.Count;
 
         public IEnumerator GetEnumerator() => Items.GetEnumerator();
     }

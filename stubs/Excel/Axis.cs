@@ -1,28 +1,19 @@
 // Stands in for Excel's object model: a chart's axes with their tick labels and gridlines. An axis exists while the
 // chart shows it (HasAxis, SetElement, Delete); its settings are kept either way.
-using System.Collections;
-using System.Linq;
-
 namespace Microsoft.Office.Interop.Excel
 {
-    /// <summary>The axes of one axis group of a chart.</summary>
-    public class Axes : IEnumerable
+    /// <summary>The axes of a chart.</summary>
+    public class Axes
     {
         private readonly _Chart chart;
-        private readonly XlAxisGroup group;
 
-        internal Axes(_Chart chart, XlAxisGroup group)
+        internal Axes(_Chart chart)
         {
             this.chart = chart;
-            this.group = group;
         }
-
-        public int Count => chart.ShownAxes(group).Count();
 
         /// <summary>The axis of that type and group; made when first asked for.</summary>
         public Axis Item(XlAxisType Type, XlAxisGroup AxisGroup = XlAxisGroup.xlPrimary) => chart.AxisAt(Type, AxisGroup);
-
-        public IEnumerator GetEnumerator() => chart.ShownAxes(group).ToList().GetEnumerator();
     }
 
     public class Axis
@@ -31,7 +22,6 @@ namespace Microsoft.Office.Interop.Excel
 
         internal Axis(XlAxisType type, XlAxisGroup group)
         {
-            AxisGroup = group;
             MajorGridlines = new Gridlines(this);
             hasMajorGridlines = type == XlAxisType.xlValue && group == XlAxisGroup.xlPrimary;
         }
@@ -39,7 +29,6 @@ namespace Microsoft.Office.Interop.Excel
         /// <summary>Whether the chart shows the axis (HasAxis).</summary>
         internal bool Exists;
 
-        public XlAxisGroup AxisGroup { get; }
         public dynamic CategoryNames { get; set; }
         public XlCategoryType CategoryType { get; set; }
         public ChartFormat Format { get; } = new ChartFormat();

@@ -47,7 +47,7 @@ namespace Microsoft.Office.Interop.Excel
             get
             {
                 if (Deleted) throw new COMException("The chart has been deleted.");
-                return ChartObject.Parent == null ? ChartObject.Name : ChartObject.Parent.Name + " " + ChartObject.Name;
+                return ChartObject.Shape.Owner.Parent == null ? ChartObject.Name : ChartObject.Shape.Owner.Parent.Name + " " + ChartObject.Name;
             }
         }
 
@@ -86,10 +86,10 @@ namespace Microsoft.Office.Interop.Excel
             return IsMissing(Index) ? collection : (dynamic)collection.Item(Index);
         }
 
-        /// <summary>The axes of a group, or one axis when the type is given.</summary>
+        /// <summary>The axes, or one axis when the type is given.</summary>
         public dynamic Axes(object Type = null, XlAxisGroup AxisGroup = XlAxisGroup.xlPrimary)
         {
-            var collection = new Axes(this, AxisGroup);
+            var collection = new Axes(this);
             return IsMissing(Type) ? collection : (dynamic)collection.Item((XlAxisType)Convert.ToInt32(Type), AxisGroup);
         }
 
@@ -150,8 +150,10 @@ namespace Microsoft.Office.Interop.Excel
             return axis;
         }
 
-        internal IEnumerable<Axis> ShownAxes(XlAxisGroup group) =>
-            axes.Values.Where(a => a.AxisGroup == group && a.Exists);
+        /// <summary>There is no renderer: the application keeps what was exported, to which file and which pages.</summary>
+        public void ExportAsFixedFormat(XlFixedFormatType Type, object Filename = null, object Quality = null, object IncludeDocProperties = null,
+            object IgnorePrintAreas = null, object From = null, object To = null, object OpenAfterPublish = null) =>
+            ChartObject.Shape.Owner.Sheet?.Application.ExportFixedFormat(this, Filename, From, To);
 
         internal static bool IsMissing(object value) => value == null || value == Type.Missing;
     }
@@ -172,29 +174,18 @@ namespace Microsoft.Office.Interop.Excel
         public event ChartEvents_DeactivateEventHandler Deactivate;
 
         /// <summary>
-        /// Makes this the active chart of its workbook and selects its chart area; the chart active before raises
-        /// Deactivate.
+        /// Makes this the active chart of its workbook, as selecting its shape does (the chart active before raises
+        /// Deactivate), and selects its chart area.
         /// </summary>
-        public dynamic Activate()
+        internal void Activate()
         {
-            if (Active != this)
-            {
-                DeactivateActive();
-                Active = this;
-            }
+            ChartObject.Shape.Select();
             Worksheet sheet = ChartObject.Shape.Owner.Sheet;
-            if (sheet != null)
-            {
-                if (sheet.Book.ActiveSheet != sheet) sheet.Activate();
-                sheet.Book.ActiveChart = this;
-                sheet.Application.Selection = ChartArea;
-            }
-            return true;
+            if (sheet != null) sheet.Application.Selection = ChartArea;
         }
 
         /// <summary>
-        /// Ends the active chart's activation, raising its Deactivate: called when a shape is selected or another chart
-        /// is activated.
+        /// Ends the active chart's activation, raising its Deactivate: called when another shape or chart is selected.
         /// </summary>
         internal static void DeactivateActive()
         {
@@ -274,7 +265,11 @@ namespace Microsoft.Office.Interop.Excel
         public ChartFormat Format { get; } = new ChartFormat();
 
         /// <summary>Selects the chart area: the chart is activated.</summary>
-        public dynamic Select() => owner.Activate();
+        public dynamic Select()
+        {
+            owner.Chart.Activate();
+            return true;
+        }
     }
 
     /// <summary>The plot area: made 5 points inside the chart object; what is set is kept.</summary>

@@ -1,12 +1,11 @@
 // Stands in for Excel's object model: the chart objects embedded in a worksheet. Each is a shape on the sheet
 // that holds one chart; resizing it resizes the chart area and raises the chart's Resize event.
-using System.Collections;
 using System.Linq;
 
 namespace Microsoft.Office.Interop.Excel
 {
     /// <summary>The chart objects of a sheet: its shapes that hold a chart, 1-based, by index or name.</summary>
-    public class ChartObjects : IEnumerable
+    public class ChartObjects
     {
         private readonly Shapes shapes;
 
@@ -28,8 +27,6 @@ namespace Microsoft.Office.Interop.Excel
             shape.ChartObjectOf = new ChartObject(shape);
             return shape.ChartObjectOf;
         }
-
-        public IEnumerator GetEnumerator() => Items.Select(s => s.ChartObjectOf).GetEnumerator();
     }
 
     /// <summary>A chart embedded in a sheet.</summary>
@@ -61,8 +58,5 @@ namespace Microsoft.Office.Interop.Excel
                 Chart.RaiseResize();
             }
         }
-
-        /// <summary>Activates the chart: it becomes the workbook's active chart.</summary>
-        public dynamic Activate() => Chart.Activate();
     }
 }

@@ -5,13 +5,12 @@ using Microsoft.Office.Core;
 
 namespace Microsoft.Office.Interop.Excel
 {
-    /// <summary>The Format of a chart element: its fill, line, glow, shadow and text frame.</summary>
+    /// <summary>The Format of a chart element: its fill, line, glow and text frame.</summary>
     public class ChartFormat
     {
         public FillFormat Fill { get; } = new FillFormat();
         public LineFormat Line { get; } = new LineFormat();
         public GlowFormat Glow { get; } = new GlowFormat();
-        public ShadowFormat Shadow { get; } = new ShadowFormat();
         public TextFrame2 TextFrame2 { get; } = new TextFrame2();
     }
 
@@ -26,8 +25,6 @@ namespace Microsoft.Office.Interop.Excel
         }
 
         public MsoTriState Visible { get => fill.Visible; set => fill.Visible = value; }
-        public ColorFormat ForeColor => fill.ForeColor;
-        public ColorFormat BackColor => fill.BackColor;
 
         public void Patterned(MsoPatternType Pattern) => fill.Patterned(Pattern);
 
@@ -154,7 +151,7 @@ namespace Microsoft.Office.Core
     }
 
     /// <summary>The stops of a gradient fill, 1-based.</summary>
-    public class GradientStops : System.Collections.IEnumerable
+    public class GradientStops
     {
         private readonly List<Stop> stops = new List<Stop>();
 
@@ -177,7 +174,5 @@ namespace Microsoft.Office.Core
         }
 
         public void Delete(int Index = -1) => stops.RemoveAt(Index < 1 ? stops.Count - 1 : Index - 1);
-
-        public System.Collections.IEnumerator GetEnumerator() => stops.GetEnumerator();
     }
 }

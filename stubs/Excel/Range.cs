@@ -1,5 +1,5 @@
 // Stands in for Excel's object model (Microsoft.Office.Interop.Excel): ranges, A1 addresses and cell formats.
-// In memory only: cells hold what is written to them; there is no calculation engine.
+// In memory only: cells hold what is written to them; a formula is calculated when its cell is read (see Formula).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -136,7 +136,7 @@ namespace Microsoft.Office.Interop.Excel
     /// A block of cells (or several areas) on a worksheet. Rows and Columns give the same cells counted and indexed by row or
     /// column. Value2 is a scalar for one cell and a 1-based object[,] for several; a string starting with '=' is a formula.
     /// </summary>
-    public class Range : RangeBase, IEnumerable
+    public class Range : RangeBase
     {
         internal readonly Worksheet Sheet;
         internal readonly List<int[]> AreaList;
@@ -158,7 +158,6 @@ namespace Microsoft.Office.Interop.Excel
         private int RowCount => A[2] - A[0] + 1;
         private int ColumnCount => A[3] - A[1] + 1;
 
-        public dynamic Parent => Sheet;
         public int Row => A[0];
         public int Column => A[1];
 
@@ -258,6 +257,46 @@ namespace Microsoft.Office.Interop.Excel
             set { Value2 = value; }
         }
 
+        /// <summary>The array formula over the range (set: entered over the first area, each cell showing its part of the result).</summary>
+        public dynamic FormulaArray
+        {
+            get { return Sheet.GetArrayFormula(A[0], A[1]); }
+            set { Sheet.SetArrayFormula(this, (string)value); }
+        }
+
+        /// <summary>Replaces text, ignoring case, in the range's formulas, text and array formulas.</summary>
+        public dynamic Replace(object What, object Replacement)
+        {
+            Sheet.Replace(this, (string)What, (string)Replacement);
+            return true;
+        }
+
+        /// <summary>The block around the first area up to the empty rows and columns (or the sheet's edges) that bound it.</summary>
+        public Range CurrentRegion
+        {
+            get
+            {
+                int r1 = A[0], c1 = A[1], r2 = A[2], c2 = A[3];
+                for (bool grown = true; grown;)
+                {
+                    grown = false;
+                    if (r1 > 1 && AnyFilled(r1 - 1, c1 - 1, r1 - 1, c2 + 1)) { r1--; grown = true; }
+                    if (r2 < A1.MaxRows && AnyFilled(r2 + 1, c1 - 1, r2 + 1, c2 + 1)) { r2++; grown = true; }
+                    if (c1 > 1 && AnyFilled(r1 - 1, c1 - 1, r2 + 1, c1 - 1)) { c1--; grown = true; }
+                    if (c2 < A1.MaxColumns && AnyFilled(r1 - 1, c2 + 1, r2 + 1, c2 + 1)) { c2++; grown = true; }
+                }
+                return new Range(Sheet, r1, c1, r2, c2);
+            }
+        }
+
+        private bool AnyFilled(int r1, int c1, int r2, int c2)
+        {
+            for (int r = r1; r <= r2; r++)
+                for (int c = c1; c <= c2; c++)
+                    if (Sheet.IsFilled(r, c)) return true;
+            return false;
+        }
+
         public dynamic NumberFormat
         {
             get { return Sheet.Format(this, () => "General"); }
@@ -282,8 +321,6 @@ namespace Microsoft.Office.Interop.Excel
             Sheet.Select(this);
             return true;
         }
-
-        public dynamic Activate() => Select();
 
         /// <summary>Copies values and formulas to the application's clipboard.</summary>
         public dynamic Copy(object Destination = null)
@@ -316,17 +353,15 @@ namespace Microsoft.Office.Interop.Excel
                 for (int c = 0; c < copied.GetLength(1); c++)
                 {
                     object value = copied[r, c];
-                    if (valuesOnly && value is string s && s.StartsWith("=")) value = Sheet.Evaluate(s);
-                    if (value is Range range) value = range.Value2;
+                    if (valuesOnly && value is string s && s.StartsWith("=")) value = Formula.Element(Formula.Evaluate(Sheet, s), 0, 0);
                     Sheet.SetCell(A[0] + r, A[1] + c, value);
                 }
         }
 
-        /// <summary>There is no renderer: no file is written.</summary>
+        /// <summary>There is no renderer: the application keeps what was exported, to which file and which pages.</summary>
         public void ExportAsFixedFormat(XlFixedFormatType Type, object Filename = null, object Quality = null, object IncludeDocProperties = null,
-            object IgnorePrintAreas = null, object From = null, object To = null, object OpenAfterPublish = null)
-        {
-        }
+            object IgnorePrintAreas = null, object From = null, object To = null, object OpenAfterPublish = null) =>
+            Sheet.Application.ExportFixedFormat(this, Filename, From, To);
 
         public dynamic BorderAround(object LineStyle = null, XlBorderWeight Weight = XlBorderWeight.xlThin,
             XlColorIndex ColorIndex = XlColorIndex.xlColorIndexAutomatic, object Color = null)
@@ -341,13 +376,6 @@ namespace Microsoft.Office.Interop.Excel
                 else border.ColorIndex = ColorIndex;
             }
             return true;
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            if (Kind == RangeUnit.Rows) return Enumerable.Range(1, RowCount).Select(i => ItemAt(i, null)).GetEnumerator();
-            if (Kind == RangeUnit.Columns) return Enumerable.Range(1, ColumnCount).Select(i => ItemAt(i, null)).GetEnumerator();
-            return AllCells().Select(c => new Range(Sheet, c[0], c[1], c[0], c[1])).GetEnumerator();
         }
     }
 

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Dynamic;
 using System.Globalization;
 using System.Linq;
-using System.Text;
 
 namespace Microsoft.Office.Interop.Excel
 {
@@ -225,7 +224,8 @@ namespace Microsoft.Office.Interop.Excel
         /// <summary>Selects the series: its chart becomes the active chart.</summary>
         public dynamic Select()
         {
-            return chart.ChartObject.Activate();
+            chart.ChartObject.Chart.Activate();
+            return true;
         }
 
         public dynamic Delete()
@@ -294,16 +294,7 @@ namespace Microsoft.Office.Interop.Excel
                 case string text:
                     return text.StartsWith("=") ? text.Substring(1) : text;
                 case Array array:
-                    var builder = new StringBuilder("{");
-                    int columns = array.Rank == 2 ? array.GetLength(1) : array.Length;
-                    int i = 0;
-                    foreach (object item in array)
-                    {
-                        if (i > 0) builder.Append(i % columns == 0 ? ";" : ",");
-                        builder.Append(item is string s ? "\"" + s + "\"" : Convert.ToString(item, CultureInfo.InvariantCulture));
-                        i++;
-                    }
-                    return builder.Append("}").ToString();
+                    return Microsoft.Office.Interop.Excel.Formula.ArrayConstant(array);
                 default:
                     return Convert.ToString(value, CultureInfo.InvariantCulture);
             }
@@ -335,7 +326,7 @@ namespace Microsoft.Office.Interop.Excel
     }
 
     /// <summary>The points of a series, 1-based.</summary>
-    public class Points : IEnumerable
+    public class Points
     {
         private readonly Series series;
 
@@ -344,11 +335,7 @@ namespace Microsoft.Office.Interop.Excel
             this.series = series;
         }
 
-        public int Count => series.PointCount;
-
         public Point Item(int Index) => series.PointAt(Index);
-
-        public IEnumerator GetEnumerator() => Enumerable.Range(1, Count).Select(Item).GetEnumerator();
     }
 
     public class Point
@@ -382,7 +369,7 @@ namespace Microsoft.Office.Interop.Excel
         {
             int index = Convert.ToInt32(Index);
             if (index < 1 || index > Count) throw new ArgumentOutOfRangeException(nameof(Index));
-            if (!labels.TryGetValue(index, out DataLabel label)) labels[index] = label = new DataLabel { Position = Position };
+            if (!labels.TryGetValue(index, out DataLabel label)) labels[index] = label = new DataLabel();
             return label;
         }
 
@@ -390,18 +377,20 @@ namespace Microsoft.Office.Interop.Excel
         public ChartFormat Format { get; } = new ChartFormat();
         public ChartFillFormat Fill { get; }
         public dynamic NumberFormat { get; set; } = "General";
+
+        /// <summary>The number format in the user's language: the same format here.</summary>
+        public dynamic NumberFormatLocal
+        {
+            get => NumberFormat;
+            set => NumberFormat = value;
+        }
+
         public dynamic Position { get; set; } = XlDataLabelPosition.xlLabelPositionOutsideEnd;
         public dynamic Separator { get; set; } = ",";
         public bool ShowValue { get; set; } = true;
         public bool ShowCategoryName { get; set; }
         public bool ShowSeriesName { get; set; }
         public bool ShowLegendKey { get; set; }
-
-        public dynamic Delete()
-        {
-            series.HasDataLabels = false;
-            return true;
-        }
 
         public IEnumerator GetEnumerator() => Enumerable.Range(1, Count).Select(i => Item(i)).GetEnumerator();
 
@@ -427,14 +416,10 @@ namespace Microsoft.Office.Interop.Excel
 
     public class DataLabel
     {
-        public double Left { get; set; }
         public double Top { get; set; }
         public double Width { get; set; }
         public double Height { get; set; }
-        public string Text { get; set; } = string.Empty;
-        public dynamic Position { get; set; }
         public Font Font { get; } = new Font();
-        public ChartFormat Format { get; } = new ChartFormat();
     }
 
     public class ErrorBars

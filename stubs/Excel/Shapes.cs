@@ -22,7 +22,7 @@ namespace Microsoft.Office.Interop.Excel
             Parent = parent;
         }
 
-        public dynamic Parent { get; }
+        internal dynamic Parent { get; }
 
         /// <summary>The sheet the shapes are on (null inside a chart).</summary>
         internal Worksheet Sheet => Parent as Worksheet;
@@ -47,7 +47,7 @@ namespace Microsoft.Office.Interop.Excel
         public FreeformBuilder BuildFreeform(MsoEditingType EditingType, float X1, float Y1) => new FreeformBuilder(this, X1, Y1);
 
         /// <summary>The chart objects on the sheet, or one of them by index or name.</summary>
-        public dynamic ChartObjects(object Index)
+        internal dynamic ChartObjects(object Index)
         {
             var charts = new ChartObjects(this);
             return _Chart.IsMissing(Index) ? charts : (dynamic)charts.Item(Index);
@@ -93,7 +93,6 @@ namespace Microsoft.Office.Interop.Excel
             Name = name;
         }
 
-        public dynamic Parent => Owner.Parent;
         public string Name { get; set; }
         public string AlternativeText { get; set; } = string.Empty;
         public float Left { get; set; }
@@ -110,9 +109,9 @@ namespace Microsoft.Office.Interop.Excel
         public MsoTriState HasChart => ChartObjectOf != null ? MsoTriState.msoTrue : MsoTriState.msoFalse;
         public Chart Chart => ChartObjectOf?.Chart;
         public GroupShapes GroupItems => Members != null ? new GroupShapes(Members) : throw new COMException("This member can only be accessed for a group.");
-        public Shape ParentGroup => Group ?? throw new COMException("This member can only be accessed for a grouped shape.");
-        public Range TopLeftCell => CellAt(Left, Top);
-        public Range BottomRightCell => CellAt(Left + Width, Top + Height);
+        internal Shape ParentGroup => Group ?? throw new COMException("This member can only be accessed for a grouped shape.");
+        internal Range TopLeftCell => CellAt(Left, Top);
+        internal Range BottomRightCell => CellAt(Left + Width, Top + Height);
 
         /// <summary>What Selection hands back once the shape is selected: its chart object, group object or text box.</summary>
         internal DrawingObject DrawingObject =>
@@ -127,7 +126,10 @@ namespace Microsoft.Office.Interop.Excel
             foreach (Shape member in Members ?? new List<Shape>()) member.Delete();
         }
 
-        /// <summary>Selects the shape; with Replace false it joins the shapes already selected on the sheet.</summary>
+        /// <summary>
+        /// Selects the shape; with Replace false it joins the shapes already selected on the sheet. One chart shape selected
+        /// makes its chart the active chart; any other selection leaves none active.
+        /// </summary>
         public void Select(object Replace = null)
         {
             var selected = new List<Shape>();
@@ -138,14 +140,20 @@ namespace Microsoft.Office.Interop.Excel
             if (!selected.Contains(this)) selected.Add(this);
             if (Owner.Sheet == null) return;
             if (Owner.Sheet.Book.ActiveSheet != Owner.Sheet) Owner.Sheet.Activate();
-            Chart.DeactivateActive();
+            Chart active = selected.Count == 1 ? Chart : null;
+            if (Chart.Active != active)
+            {
+                Chart.DeactivateActive();
+                Chart.Active = active;
+            }
+            Owner.Sheet.Book.ActiveChart = active;
             Owner.Sheet.Application.Selection = selected.Count == 1 ? (object)DrawingObject : new DrawingObjects(selected);
         }
 
         /// <summary>Puts a picture of the shape on the application's clipboard.</summary>
         public void CopyPicture(object Appearance = null, object Format = null) => Copy();
 
-        public void Copy()
+        internal void Copy()
         {
             if (Owner.Sheet != null) Owner.Sheet.Application.Clipboard = this;
             AppDomain.CurrentDomain.SetData("Office.Clipboard", this);
@@ -181,7 +189,7 @@ namespace Microsoft.Office.Interop.Excel
     }
 
     /// <summary>Some shapes of one sheet, 1-based. Late-bound callers also read Ungroup without brackets.</summary>
-    public class ShapeRange : DynamicObject, IEnumerable
+    public class ShapeRange : DynamicObject
     {
         internal readonly List<Shape> Items;
 
@@ -193,8 +201,6 @@ namespace Microsoft.Office.Interop.Excel
         public int Count => Items.Count;
 
         public Shape Item(object Index) => Shapes.Find(Items, Index);
-
-        public string Name { get => Items[0].Name; set => Items[0].Name = value; }
 
         public string AlternativeText
         {
@@ -226,6 +232,46 @@ namespace Microsoft.Office.Interop.Excel
 
         public ShapeRange Ungroup() => new ShapeRange(Items.SelectMany(s => s.Ungroup().Items).ToList());
 
+        /// <summary>
+        /// Lines the shapes up against each other (RelativeTo msoFalse, the only way the callers align): AlignCmd 0 lefts,
+        /// 1 centres, 2 rights, 3 tops, 4 middles, 5 bottoms, as MsoAlignCmd numbers them.
+        /// </summary>
+        public void Align(object AlignCmd, MsoTriState RelativeTo)
+        {
+            float left = Items.Min(s => s.Left), right = Items.Max(s => s.Left + s.Width);
+            float top = Items.Min(s => s.Top), bottom = Items.Max(s => s.Top + s.Height);
+            foreach (Shape shape in Items)
+            {
+                switch (Convert.ToInt32(AlignCmd))
+                {
+                    case 0: shape.Left = left; break;
+                    case 1: shape.Left = (left + right - shape.Width) / 2; break;
+                    case 2: shape.Left = right - shape.Width; break;
+                    case 3: shape.Top = top; break;
+                    case 4: shape.Top = (top + bottom - shape.Height) / 2; break;
+                    case 5: shape.Top = bottom - shape.Height; break;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Spaces the shapes evenly within their own bounds (RelativeTo msoFalse, the only way the callers distribute), the
+        /// first and last staying where they are: DistributeCmd 0 across, 1 down, as MsoDistributeCmd numbers them.
+        /// </summary>
+        public void Distribute(object DistributeCmd, MsoTriState RelativeTo)
+        {
+            bool across = Convert.ToInt32(DistributeCmd) == 0;
+            Func<Shape, float> start = s => across ? s.Left : s.Top, size = s => across ? s.Width : s.Height;
+            List<Shape> ordered = Items.OrderBy(start).ToList();
+            float at = start(ordered[0]), gap = (ordered.Max(s => start(s) + size(s)) - at - ordered.Sum(size)) / (ordered.Count - 1);
+            foreach (Shape shape in ordered)
+            {
+                if (across) shape.Left = at;
+                else shape.Top = at;
+                at += size(shape) + gap;
+            }
+        }
+
         /// <summary>Ungroup read as a property through dynamic ungroups, as the method does.</summary>
         public override bool TryGetMember(GetMemberBinder binder, out object result)
         {
@@ -237,13 +283,6 @@ namespace Microsoft.Office.Interop.Excel
         {
             for (int i = 0; i < Items.Count; i++) Items[i].Select(i == 0 ? Replace : false);
         }
-
-        public void Delete()
-        {
-            foreach (Shape shape in Items.ToList()) shape.Delete();
-        }
-
-        public IEnumerator GetEnumerator() => Items.GetEnumerator();
     }
 
     /// <summary>The members of a group shape, 1-based.</summary>
@@ -314,13 +353,11 @@ namespace Microsoft.Office.Interop.Excel
             Shape = shape;
         }
 
-        public dynamic Parent => Shape.Parent;
         public string Name { get => Shape.Name; set => Shape.Name = value; }
         public double Left { get => Shape.Left; set => Shape.Left = (float)value; }
         public double Top { get => Shape.Top; set => Shape.Top = (float)value; }
         public virtual double Width { get => Shape.Width; set => Shape.Width = (float)value; }
         public virtual double Height { get => Shape.Height; set => Shape.Height = (float)value; }
-        public XlPlacement Placement { get => Shape.Placement; set => Shape.Placement = value; }
         public Range TopLeftCell => Shape.TopLeftCell;
         public Range BottomRightCell => Shape.BottomRightCell;
         public virtual ShapeRange ShapeRange => new ShapeRange(new List<Shape> { Shape });

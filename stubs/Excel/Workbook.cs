@@ -6,6 +6,8 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
 
 namespace Microsoft.Office.Interop.Excel
 {
@@ -84,6 +86,7 @@ namespace Microsoft.Office.Interop.Excel
         public bool ProtectWindows { get; set; }
         public bool Excel8CompatibilityMode { get; private set; }
         public XlDisplayDrawingObjects DisplayDrawingObjects { get; set; } = XlDisplayDrawingObjects.xlDisplayShapes;
+        public bool ChartDataPointTrack { get; set; } = true;
         internal Window Window { get; }
 
         public Sheets Sheets => new Sheets(Self, false);
@@ -100,7 +103,7 @@ namespace Microsoft.Office.Interop.Excel
         }
 
         /// <summary>Makes this the application's active workbook; the deactivate and activate events fire.</summary>
-        public void Activate()
+        internal void Activate()
         {
             Workbook previous = Application.ActiveWorkbook;
             if (previous == this) return;
@@ -122,18 +125,6 @@ namespace Microsoft.Office.Interop.Excel
         }
 
         internal void ActivateSheetSilently(object sheet) => activeSheet = sheet;
-
-        internal void RemoveSheet(object sheet)
-        {
-            int index = SheetList.IndexOf(sheet);
-            SheetList.Remove(sheet);
-            NameList.RemoveAll(n => n.Scope == sheet);
-            if (activeSheet == sheet)
-            {
-                activeSheet = null;
-                if (SheetList.Count > 0) ActivateSheet(SheetList[Math.Max(0, index - 1)]);
-            }
-        }
 
         /// <summary>Finds a defined name: "Sheet!Name" on that sheet, else the name scoped to <paramref name="context"/>, else the workbook's.</summary>
         internal Name FindName(string text, Worksheet context)
@@ -183,6 +174,11 @@ namespace Microsoft.Office.Interop.Excel
             Application.Files[path] = CopyAs(path);
         }
 
+        /// <summary>There is no renderer: the application keeps what was exported, to which file and which pages.</summary>
+        public void ExportAsFixedFormat(XlFixedFormatType Type, object Filename = null, object Quality = null, object IncludeDocProperties = null,
+            object IgnorePrintAreas = null, object From = null, object To = null, object OpenAfterPublish = null) =>
+            Application.ExportFixedFormat(this, Filename, From, To);
+
         private void SetFile(string path)
         {
             FullName = path;
@@ -190,17 +186,19 @@ namespace Microsoft.Office.Interop.Excel
             Path = System.IO.Path.GetDirectoryName(path);
         }
 
-        /// <summary>A copy under another file name: worksheets with their cells and custom properties, and the defined names.</summary>
+        /// <summary>A copy under another file name: worksheets with their cells, custom properties, shapes and charts, and the defined names.</summary>
         internal Workbook CopyAs(string path)
         {
             var copy = new Workbook(Application, Name);
             copy.SetFile(path);
             copy.Excel8CompatibilityMode = Excel8CompatibilityMode;
             copy.Final = Final;
+            var copies = new Dictionary<object, object> { [this] = copy };
             foreach (Worksheet sheet in SheetList.OfType<Worksheet>())
             {
                 var sheetCopy = new Worksheet(copy, sheet.Name);
-                sheet.CopyCellsTo(sheetCopy);
+                copies[sheet] = sheetCopy;
+                sheet.CopyCellsTo(sheetCopy, copies);
                 copy.SheetList.Add(sheetCopy);
             }
             foreach (Name name in NameList)
@@ -210,6 +208,30 @@ namespace Microsoft.Office.Interop.Excel
             }
             copy.activeSheet = copy.SheetList.FirstOrDefault(s => Worksheet.SheetName(s) == (activeSheet == null ? null : Worksheet.SheetName(activeSheet)))
                 ?? copy.SheetList.FirstOrDefault();
+            return copy;
+        }
+
+        /// <summary>
+        /// A copy of a stand-in object and all it holds (a sheet's shapes, their charts and formats), for a copied workbook.
+        /// What <paramref name="copies"/> holds already (a sheet and its copy) is not copied again; another workbook or sheet
+        /// and the application are shared; event handlers are not copied.
+        /// </summary>
+        internal static object Copy(object value, Dictionary<object, object> copies)
+        {
+            if (value == null || value is string || value.GetType().IsValueType) return value;
+            if (value is Delegate) return null;
+            if (copies.TryGetValue(value, out object copy)) return copy;
+            Type type = value.GetType();
+            bool standIn = type.Namespace == typeof(Shape).Namespace || type.Namespace == typeof(Microsoft.Office.Core.MsoTriState).Namespace;
+            if (value is _Application || value is _Workbook || value is _Worksheet || !(standIn || value is IList || value is IDictionary)) return value;
+            if (value is Array array) return copies[value] = array.Clone();
+            copies[value] = copy = standIn ? FormatterServices.GetUninitializedObject(type) : Activator.CreateInstance(type);
+            if (value is IList list) foreach (object item in list) ((IList)copy).Add(Copy(item, copies));
+            else if (value is IDictionary dictionary) foreach (DictionaryEntry entry in dictionary) ((IDictionary)copy).Add(entry.Key, Copy(entry.Value, copies));
+            else
+                for (Type t = type; t != typeof(object); t = t.BaseType)
+                    foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                        field.SetValue(copy, Copy(field.GetValue(value), copies));
             return copy;
         }
     }
@@ -301,8 +323,9 @@ namespace Microsoft.Office.Interop.Excel
         public Name Item(object Index = null, object IndexLocal = null, object RefersTo = null)
         {
             if (!(Index is string text)) return List[Convert.ToInt32(Index) - 1];
-            Name name = List.FirstOrDefault(n => string.Equals(n.Name, text, StringComparison.OrdinalIgnoreCase)
-                || (scope != null && string.Equals(n.ShortName, text, StringComparison.OrdinalIgnoreCase)));
+            string sheetName = A1.SplitSheet(text, out string shortName);
+            Name name = List.FirstOrDefault(n => string.Equals(n.ShortName, shortName, StringComparison.OrdinalIgnoreCase)
+                && (sheetName == null ? scope != null || n.Scope == null : n.Scope != null && string.Equals(n.Scope.Name, sheetName, StringComparison.OrdinalIgnoreCase)));
             if (name == null) throw new ArgumentException("The name '" + text + "' is not defined here.");
             return name;
         }
@@ -372,7 +395,10 @@ namespace Microsoft.Office.Interop.Excel
         public bool Visible { get; set; } = true;
         public string Comment { get; set; } = string.Empty;
 
-        /// <summary>A formula is kept as it is; text becomes a text constant, a number a numeric one, a range its absolute reference.</summary>
+        /// <summary>
+        /// A formula is kept as it is; text becomes a text constant, a number a numeric one, a range its absolute reference, an
+        /// array an array constant and an ErrorWrapper its error literal.
+        /// </summary>
         public dynamic RefersTo
         {
             get { return refersTo; }
@@ -381,8 +407,8 @@ namespace Microsoft.Office.Interop.Excel
                 object v = value;
                 if (v is string s) refersTo = s.StartsWith("=") ? s : "=\"" + s.Replace("\"", "\"\"") + "\"";
                 else if (v is Range r) refersTo = "=" + A1.SheetPrefix(r.Sheet.Name) + "!" + r.get_Address();
-                else if (v is bool b) refersTo = b ? "=TRUE" : "=FALSE";
-                else refersTo = "=" + Convert.ToString(v, CultureInfo.InvariantCulture);
+                else if (v is Array a) refersTo = "=" + Formula.ArrayConstant(a);
+                else refersTo = "=" + Formula.Literal(v);
             }
         }
 

@@ -1,10 +1,11 @@
 // Stands in for Excel's object model (Microsoft.Office.Interop.Excel): worksheets, their cells, names, custom
-// properties, page setup and pivot tables. In memory only; formulas are stored, not calculated.
+// properties, page setup and pivot tables. In memory only; a formula is calculated when its cell is read.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Text.RegularExpressions;
 
 namespace Microsoft.Office.Interop.Excel
 {
@@ -15,6 +16,7 @@ namespace Microsoft.Office.Interop.Excel
     {
         private readonly Dictionary<(int, int), object> values = new Dictionary<(int, int), object>();
         private readonly Dictionary<(int, int), string> formulas = new Dictionary<(int, int), string>();
+        private readonly List<KeyValuePair<int[], string>> arrays = new List<KeyValuePair<int[], string>>();
         private readonly Dictionary<string, object> formats = new Dictionary<string, object>();
         private string name;
         private Shapes shapes;
@@ -67,7 +69,7 @@ namespace Microsoft.Office.Interop.Excel
         {
             get
             {
-                var keys = values.Keys.Concat(formulas.Keys).ToList();
+                var keys = values.Keys.Concat(formulas.Keys).Concat(arrays.SelectMany(a => new[] { (a.Key[0], a.Key[1]), (a.Key[2], a.Key[3]) })).ToList();
                 if (keys.Count == 0) return new Range(Self, 1, 1, 1, 1);
                 return new Range(Self, keys.Min(k => k.Item1), keys.Min(k => k.Item2), keys.Max(k => k.Item1), keys.Max(k => k.Item2));
             }
@@ -86,37 +88,72 @@ namespace Microsoft.Office.Interop.Excel
 
         public void Select(object Replace = null) => Activate();
 
-        /// <summary>There is no calculation engine: calculating only tells the listeners that it is done.</summary>
+        /// <summary>There is no renderer: the application keeps what was exported, to which file and which pages.</summary>
+        public void ExportAsFixedFormat(XlFixedFormatType Type, object Filename = null, object Quality = null, object IncludeDocProperties = null,
+            object IgnorePrintAreas = null, object From = null, object To = null, object OpenAfterPublish = null) =>
+            Application.ExportFixedFormat(this, Filename, From, To);
+
+        /// <summary>A formula is calculated when its cell is read: calculating only tells the listeners that it is done.</summary>
         public void Calculate() => Application.OnAfterCalculate();
 
-        /// <summary>Deletes the sheet and the names scoped to it, after the application's before-delete event.</summary>
-        public void Delete()
-        {
-            Application.OnSheetBeforeDelete(this);
-            Book.RemoveSheet(this);
-        }
-
-        public dynamic Evaluate(object Name) => Evaluate(Convert.ToString(Name, CultureInfo.InvariantCulture));
+        /// <summary>
+        /// Evaluates a reference, a defined name, a constant or a formula on this sheet (see <see cref="Formula"/>): a reference
+        /// gives its Range.
+        /// </summary>
+        public dynamic Evaluate(object Name) => Formula.Evaluate(this, Convert.ToString(Name, CultureInfo.InvariantCulture));
 
         internal static string SheetName(object sheet) => sheet is _Worksheet ws ? ws.Name : (string)((dynamic)sheet).Name;
 
+        /// <summary>A cell's value: a formula's result (its top-left value when it gives an array), or its part of an array formula's.</summary>
         internal object GetCell(int row, int column)
         {
-            if (formulas.TryGetValue((row, column), out string formula))
-            {
-                object result = Evaluate(formula);
-                return result is Range range ? range.Value2 : result;
-            }
+            if (formulas.TryGetValue((row, column), out string formula)) return Formula.Element(Formula.Evaluate(this, formula), 0, 0);
+            var array = arrays.FirstOrDefault(a => Inside(a.Key, row, column));
+            if (array.Key != null) return Formula.Element(Formula.Evaluate(this, array.Value), row - array.Key[0], column - array.Key[1]);
             return values.TryGetValue((row, column), out object value) ? value : null;
         }
 
         internal string GetFormula(int row, int column) => formulas.TryGetValue((row, column), out string f) ? f : null;
+
+        internal bool IsFilled(int row, int column) =>
+            values.ContainsKey((row, column)) || formulas.ContainsKey((row, column)) || arrays.Any(a => Inside(a.Key, row, column));
+
+        private static bool Inside(int[] area, int row, int column) => row >= area[0] && row <= area[2] && column >= area[1] && column <= area[3];
+
+        /// <summary>The array formula that covers the cell, or null.</summary>
+        internal string GetArrayFormula(int row, int column) => arrays.Where(a => Inside(a.Key, row, column)).Select(a => a.Value).FirstOrDefault();
+
+        /// <summary>Enters an array formula over the range's first area; the cells there lose what they held.</summary>
+        internal void SetArrayFormula(Range range, string formula)
+        {
+            int[] area = range.AreaList[0];
+            for (int r = area[0]; r <= area[2]; r++)
+                for (int c = area[1]; c <= area[3]; c++)
+                    SetCell(r, c, null);
+            arrays.Add(new KeyValuePair<int[], string>(area, formula));
+        }
+
+        /// <summary>Replaces text, ignoring case, in the formulas and text of the range's cells and in the array formulas over them.</summary>
+        internal void Replace(Range range, string what, string replacement)
+        {
+            Func<string, string> swap = s => Regex.Replace(s, Regex.Escape(what), replacement.Replace("$", "$$"), RegexOptions.IgnoreCase);
+            Func<int, int, bool> inRange = (r, c) => range.AreaList.Any(a => Inside(a, r, c));
+            for (int i = 0; i < arrays.Count; i++)
+            {
+                int[] a = arrays[i].Key;
+                if (range.AreaList.Any(b => a[0] <= b[2] && b[0] <= a[2] && a[1] <= b[3] && b[1] <= a[3]))
+                    arrays[i] = new KeyValuePair<int[], string>(a, swap(arrays[i].Value));
+            }
+            foreach (var f in formulas.Where(f => inRange(f.Key.Item1, f.Key.Item2)).ToList()) SetCell(f.Key.Item1, f.Key.Item2, swap(f.Value));
+            foreach (var v in values.Where(v => v.Value is string && inRange(v.Key.Item1, v.Key.Item2)).ToList()) SetCell(v.Key.Item1, v.Key.Item2, swap((string)v.Value));
+        }
 
         /// <summary>Stores a cell: a string starting with '=' is a formula; numbers become double, as Excel keeps them.</summary>
         internal void SetCell(int row, int column, object value)
         {
             values.Remove((row, column));
             formulas.Remove((row, column));
+            arrays.RemoveAll(a => Inside(a.Key, row, column));
             if (value is string s && s.Length > 1 && s[0] == '=') formulas[(row, column)] = s;
             else if (value is int || value is long || value is float || value is decimal || value is short) values[(row, column)] = Convert.ToDouble(value);
             else if (value is DateTime d) values[(row, column)] = d.ToOADate();
@@ -164,39 +201,6 @@ namespace Microsoft.Office.Interop.Excel
             return defined == null ? null : sheet.TryResolve(defined.RefersTo);
         }
 
-        /// <summary>
-        /// Evaluates a reference, a defined name or a constant (number, "text", TRUE/FALSE, {array}). Functions are not
-        /// computed: there is no calculation engine, so anything else gives the #NAME? error value.
-        /// </summary>
-        internal dynamic Evaluate(string formula)
-        {
-            string text = formula.Trim();
-            if (text.StartsWith("=")) text = text.Substring(1).Trim();
-            object constant = Constant(text);
-            if (constant != null) return constant;
-            Range range = TryResolve(text);
-            if (range != null) return range;
-            Name defined = Book.FindName(text, Self);
-            if (defined != null) return Evaluate(defined.RefersTo);
-            return -2146826259;
-        }
-
-        private static object Constant(string text)
-        {
-            if (double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out double number)) return number;
-            if (text.Length >= 2 && text[0] == '"' && text[text.Length - 1] == '"') return text.Substring(1, text.Length - 2).Replace("\"\"", "\"");
-            if (text.Equals("TRUE", StringComparison.OrdinalIgnoreCase)) return true;
-            if (text.Equals("FALSE", StringComparison.OrdinalIgnoreCase)) return false;
-            if (!(text.StartsWith("{") && text.EndsWith("}"))) return null;
-            string[][] rows = text.Substring(1, text.Length - 2).Split(';').Select(r => r.Split(',')).ToArray();
-            int columns = rows.Max(r => r.Length);
-            var array = (object[,])Array.CreateInstance(typeof(object), new[] { rows.Length, columns }, new[] { 1, 1 });
-            for (int r = 0; r < rows.Length; r++)
-                for (int c = 0; c < rows[r].Length; c++)
-                    array[r + 1, c + 1] = Constant(rows[r][c].Trim()) ?? rows[r][c].Trim();
-            return array;
-        }
-
         /// <summary>Makes the range the application's selection (activating its sheet first) and raises the selection event.</summary>
         internal void Select(Range range)
         {
@@ -206,11 +210,13 @@ namespace Microsoft.Office.Interop.Excel
             Application.OnSheetSelectionChange(this, range);
         }
 
-        /// <summary>A copy of the cells, number formats and custom properties, for a copied workbook.</summary>
-        internal void CopyCellsTo(_Worksheet target)
+        /// <summary>A copy of the cells, number formats, custom properties, shapes and charts, for a copied workbook.</summary>
+        internal void CopyCellsTo(_Worksheet target, Dictionary<object, object> copies)
         {
             foreach (var v in values) target.values[v.Key] = v.Value;
             foreach (var f in formulas) target.formulas[f.Key] = f.Value;
+            target.arrays.AddRange(arrays);
+            if (shapes != null) target.shapes = (Shapes)_Workbook.Copy(shapes, copies);
             foreach (var f in formats.Where(f => f.Value is string)) target.formats[f.Key] = f.Value;
             foreach (CustomProperty p in CustomProperties) target.CustomProperties.Add(p.Name, p.Value);
             target.Visible = Visible;

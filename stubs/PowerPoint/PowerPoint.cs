@@ -66,7 +66,7 @@ namespace Microsoft.Office.Interop.PowerPoint
         /// The name of the process-wide slot the stand-ins use as the clipboard: Excel's Copy and
         /// CopyPicture put the copied object there, a paste reads it.
         /// </summary>
-        public const string ClipboardSlot = "Office.Clipboard";
+        internal const string ClipboardSlot = "Office.Clipboard";
 
         private readonly List<Presentation> presentations = new List<Presentation>();
 
@@ -148,7 +148,7 @@ namespace Microsoft.Office.Interop.PowerPoint
 
         private PpSlideSizeType slideSize;
 
-        public float SlideWidth { get; private set; }
+        internal float SlideWidth { get; private set; }
 
         /// <summary>
         /// Index is 1-based; the new slide goes there and later slides move up one.
