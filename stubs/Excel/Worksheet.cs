@@ -27,7 +27,6 @@ namespace Microsoft.Office.Interop.Excel
         {
             Book = book;
             this.name = name;
-            CodeName = name;
         }
 
         private Worksheet Self => (Worksheet)this;
@@ -46,7 +45,6 @@ namespace Microsoft.Office.Interop.Excel
             }
         }
 
-        public string CodeName { get; set; }
         public XlSheetVisibility Visible { get; set; } = XlSheetVisibility.xlSheetVisible;
         public bool ProtectContents { get; set; }
         public int Index => Book.Sheets.IndexOf(this);
@@ -220,7 +218,6 @@ namespace Microsoft.Office.Interop.Excel
             foreach (var f in formats.Where(f => f.Value is string)) target.formats[f.Key] = f.Value;
             foreach (CustomProperty p in CustomProperties) target.CustomProperties.Add(p.Name, p.Value);
             target.Visible = Visible;
-            target.CodeName = CodeName;
         }
     }
 
