@@ -78,6 +78,8 @@ namespace MimeRo.VisualizationLogic
         protected override void LoadChartData(Dictionary<string, string> dataProperties)
         {
             data = new VisualizationData(dataProperties);
+            // Size and Color are saved only when selected; the chart reads all four places.
+            while (data.segments.Count < 4) data.segments.Add(null);
         }
 
         public override void Plot()

@@ -16,12 +16,14 @@ namespace AddinExpress.MSO
     public delegate void ADXAction_EventHandler(object sender);
 
     /// <summary>
-    /// Error values a worksheet function returns. Callers compare ToString() with "xlErrorNA", so
-    /// each member has a value of its own.
+    /// Error values a worksheet function returns. Callers compare ToString() with "xlErrorNA",
+    /// "xlErrorName" and "xlErrorRef", so each member has a value of its own.
     /// </summary>
     public enum ADXExcelError
     {
         xlErrorNull,
+        xlErrorRef,
+        xlErrorName,
         xlErrorNA,
         xlErrNA
     }

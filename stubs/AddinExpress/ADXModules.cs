@@ -189,7 +189,12 @@ namespace AddinExpress.MSO
     /// </summary>
     public class ADXXLLModule : ADXModuleBase
     {
-        private const int ExcelErrorNull = -2146826288, ExcelErrorNA = -2146826246;
+        /// <summary>Excel's error codes of the errors a worksheet function sees or returns; xlErrNA is #N/A too.</summary>
+        private static readonly Dictionary<ADXExcelError, int> errorCodes = new Dictionary<ADXExcelError, int>
+        {
+            { ADXExcelError.xlErrorNull, -2146826288 }, { ADXExcelError.xlErrorRef, -2146826265 },
+            { ADXExcelError.xlErrorName, -2146826259 }, { ADXExcelError.xlErrorNA, -2146826246 },
+        };
 
         private static ADXXLLModule currentInstance;
 
@@ -269,7 +274,7 @@ namespace AddinExpress.MSO
         /// <summary>
         /// An Excel value as the parameter takes it: an array parameter gets a 0-based array of
         /// the values (a single value as a 1x1 array, a missing argument as a 1x1 array holding
-        /// Type.Missing), any other a single value converted to its type; #N/A and #NULL! come
+        /// Type.Missing), any other a single value converted to its type; #N/A, #NULL!, #NAME? and #REF! come
         /// as ADXExcelError.
         /// </summary>
         private static object ToParameter(object value, Type type)
@@ -297,9 +302,9 @@ namespace AddinExpress.MSO
 
         private static object FromExcel(object value)
         {
-            if (value is int code && (code == ExcelErrorNA || code == ExcelErrorNull))
+            if (value is int code && errorCodes.ContainsValue(code))
             {
-                return code == ExcelErrorNA ? ADXExcelError.xlErrorNA : ADXExcelError.xlErrorNull;
+                return errorCodes.First(error => error.Value == code).Key;
             }
             return value;
         }
@@ -316,7 +321,7 @@ namespace AddinExpress.MSO
             }
             if (value is ADXExcelError error)
             {
-                return error == ADXExcelError.xlErrorNull ? ExcelErrorNull : ExcelErrorNA;
+                return errorCodes.TryGetValue(error, out int code) ? code : errorCodes[ADXExcelError.xlErrorNA];
             }
             return value is int || value is long || value is short || value is float || value is decimal ? Convert.ToDouble(value) : value;
         }

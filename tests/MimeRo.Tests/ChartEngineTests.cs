@@ -147,12 +147,15 @@ namespace MimeRo.Tests
             Assert.False(string.IsNullOrEmpty(error.DialogMessage));
         }
 
-        // The task only picks the handler, whose first guess the full scenario headers overrule: one task stands for all.
-        [Fact]
-        public void CategoriesInAColumnMakeTheOtherColumnsSeriesUnderOneHeaderRow()
+        // The task picks the handler: one case for each that a horizontal chart gets (variance, part-to-whole, general).
+        [Theory]
+        [InlineData(ChartTask.VarianceACT)]
+        [InlineData(ChartTask.PartToWhole)]
+        [InlineData(ChartTask.Portfolio)]
+        public void CategoriesInAColumnMakeTheOtherColumnsSeriesUnderOneHeaderRow(ChartTask task)
         {
             var sheet = NewSheet();
-            var handler = Classify(SourceDataReader.ReadIntoMemory(Write(sheet, ColumnsTable)));
+            var handler = Classify(SourceDataReader.ReadIntoMemory(Write(sheet, ColumnsTable)), task);
 
             Assert.Equal(CategoriesLocation.Columns, handler.categoriesLocation);
             Assert.Equal(1, handler.numberOfTextRows);
@@ -160,11 +163,14 @@ namespace MimeRo.Tests
             Assert.Equal(new[] { false, true, true }, Enumerable.Range(1, 3).Select(handler.IsSeries));
         }
 
-        [Fact]
-        public void CategoriesInARowMakeTheOtherRowsSeries()
+        [Theory]
+        [InlineData(ChartTask.VarianceACT)]
+        [InlineData(ChartTask.PartToWhole)]
+        [InlineData(ChartTask.Portfolio)]
+        public void CategoriesInARowMakeTheOtherRowsSeries(ChartTask task)
         {
             var sheet = NewSheet();
-            var handler = Classify(SourceDataReader.ReadIntoMemory(Write(sheet, RowsTable)));
+            var handler = Classify(SourceDataReader.ReadIntoMemory(Write(sheet, RowsTable)), task);
 
             Assert.Equal(CategoriesLocation.Rows, handler.categoriesLocation);
             Assert.Equal(1, handler.numberOfTextRows);
