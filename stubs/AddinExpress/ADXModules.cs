@@ -192,8 +192,8 @@ namespace AddinExpress.MSO
         /// <summary>Excel's error codes of the errors a worksheet function sees or returns; xlErrNA is #N/A too.</summary>
         private static readonly Dictionary<ADXExcelError, int> errorCodes = new Dictionary<ADXExcelError, int>
         {
-            { ADXExcelError.xlErrorNull, -2146826288 }, { ADXExcelError.xlErrorRef, -2146826265 },
-            { ADXExcelError.xlErrorName, -2146826259 }, { ADXExcelError.xlErrorNA, -2146826246 },
+            { ADXExcelError.xlErrorNull, Excel.Formula.ErrorNull }, { ADXExcelError.xlErrorRef, Excel.Formula.ErrorRef },
+            { ADXExcelError.xlErrorName, Excel.Formula.ErrorName }, { ADXExcelError.xlErrorNA, Excel.Formula.ErrorNA },
         };
 
         private static ADXXLLModule currentInstance;
