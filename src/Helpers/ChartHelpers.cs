@@ -444,6 +444,8 @@ namespace MimeRo.Helpers
                     return new VarianceACTVerticalChart(properties, data, chart, id, hookEvents);
                 case ChartTask.Variance:
                     return new VarianceACTVerticalChart(properties, data, chart, id, hookEvents);
+                case ChartTask.CreateTimelineChart:
+                    return new VarianceACTHorizontalChart(properties, data, chart, id, hookEvents);
                 case ChartTask.PlusMinusDot:
                     return new PlusMinusDotChart(properties, data, chart, id, hookEvents);
                 case ChartTask.VarianceArea:

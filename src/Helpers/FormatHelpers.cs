@@ -276,16 +276,16 @@ namespace MimeRo.Helpers
             double minimum = WorksheetHelpers.GetValueFromNamedRange(prefix, "VisibleMin");
             double maximum = WorksheetHelpers.GetValueFromNamedRange(prefix, "VisibleMax");
 
-            if(minimum == 0 && maximum == 0)
+            if(minimum == maximum)
             {
-                maximum = 1;
+                maximum = minimum + 1;
             }
 
             Axis ca = (Axis)chart.Axes(XlAxisType.xlCategory, XlAxisGroup.xlPrimary);
             double reservedSize = orientation == VisualizationLogic.ChartOrientation.Vertical ?
                 chart.PlotArea.Width - ca.Width : chart.PlotArea.Height - ca.Height;
             // This gives the number of chart points per data unit along the value axis. When both
-            // named ranges read 0, maximum is set to 1 so the divisor is not zero.
+            // named ranges read the same value, maximum is set one above it so the divisor is not zero.
             return reservedSize / (maximum - minimum);
         }
 

@@ -42,6 +42,7 @@ namespace MimeRo.DataParsing.VisualizationData
                     }
 
                 case ChartTask.Variance:
+                case ChartTask.CreateTimelineChart:
                 case ChartTask.VarianceACT:
                 case ChartTask.PlusMinusDot:
                 case ChartTask.VarianceArea:
