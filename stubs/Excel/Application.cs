@@ -69,7 +69,19 @@ namespace Microsoft.Office.Interop.Excel
         public bool DisplayFullScreen { get; set; }
         public bool DisplayStatusBar { get; set; } = true;
         public dynamic StatusBar { get; set; } = false;
-        public XlCalculation Calculation { get; set; } = XlCalculation.xlCalculationAutomatic;
+        private XlCalculation calculation = XlCalculation.xlCalculationAutomatic;
+
+        /// <summary>Switching back to automatic calculation recalculates, which raises AfterCalculate.</summary>
+        public XlCalculation Calculation
+        {
+            get => calculation;
+            set
+            {
+                bool resumed = value == XlCalculation.xlCalculationAutomatic && calculation != value;
+                calculation = value;
+                if (resumed) OnAfterCalculate();
+            }
+        }
         public bool UseSystemSeparators { get; set; } = true;
         public string DecimalSeparator { get; set; } = CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
         public string ThousandsSeparator { get; set; } = CultureInfo.CurrentCulture.NumberFormat.NumberGroupSeparator;

@@ -1,5 +1,5 @@
 // Stands in for Excel's object model: the chart objects embedded in a worksheet. Each is a shape on the sheet
-// that holds one chart; resizing it resizes the chart area and raises the chart's Resize event.
+// that holds one chart, at the top level or inside a group; resizing it resizes the chart area and raises the chart's Resize event.
 using System.Linq;
 
 namespace Microsoft.Office.Interop.Excel
@@ -14,7 +14,11 @@ namespace Microsoft.Office.Interop.Excel
             this.shapes = shapes;
         }
 
-        private System.Collections.Generic.List<Shape> Items => shapes.Items.Where(s => s.ChartObjectOf != null).ToList();
+        /// <summary>The charts among the sheet's shapes and, in order, among the members of its groups.</summary>
+        private System.Collections.Generic.List<Shape> Items => shapes.Items.SelectMany(Flatten).Where(s => s.ChartObjectOf != null).ToList();
+
+        private static System.Collections.Generic.IEnumerable<Shape> Flatten(Shape shape) =>
+            shape.Members == null ? new[] { shape } : shape.Members.SelectMany(Flatten);
 
         public int Count => Items.Count;
 

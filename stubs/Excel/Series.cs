@@ -284,7 +284,7 @@ namespace Microsoft.Office.Interop.Excel
             : type == XlChartType.xlLine || type == XlChartType.xlLineMarkers ? "Line"
             : type.ToString();
 
-        /// <summary>The formula text of a value set: "=ref" and "ref" give ref, arrays give an array constant.</summary>
+        /// <summary>The formula text of a value set: "=ref" and "ref" give ref, a range its sheet-qualified address, arrays give an array constant.</summary>
         private static string Reference(object value)
         {
             switch (value)
@@ -295,6 +295,8 @@ namespace Microsoft.Office.Interop.Excel
                     return text.StartsWith("=") ? text.Substring(1) : text;
                 case Array array:
                     return Microsoft.Office.Interop.Excel.Formula.ArrayConstant(array);
+                case Range range:
+                    return A1.SheetPrefix(range.Sheet.Name) + "!" + range.get_Address();
                 default:
                     return Convert.ToString(value, CultureInfo.InvariantCulture);
             }
