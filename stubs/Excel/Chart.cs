@@ -272,7 +272,7 @@ namespace Microsoft.Office.Interop.Excel
         }
     }
 
-    /// <summary>The plot area: made 5 points inside the chart object; what is set is kept.</summary>
+    /// <summary>The plot area: made 5 points inside the chart object; what is set is kept until the chart object is resized.</summary>
     public class PlotArea
     {
         public double Left { get; set; } = 5;

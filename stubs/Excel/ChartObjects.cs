@@ -1,5 +1,6 @@
 // Stands in for Excel's object model: the chart objects embedded in a worksheet. Each is a shape on the sheet
-// that holds one chart, at the top level or inside a group; resizing it resizes the chart area and raises the chart's Resize event.
+// that holds one chart, at the top level or inside a group; resizing it resizes the chart area, scales the plot area
+// in proportion and raises the chart's Resize event.
 using System.Linq;
 
 namespace Microsoft.Office.Interop.Excel
@@ -48,6 +49,9 @@ namespace Microsoft.Office.Interop.Excel
             get => Shape.Width;
             set
             {
+                double ratio = value / Shape.Width;
+                Chart.PlotArea.Left *= ratio;
+                Chart.PlotArea.Width *= ratio;
                 Shape.Width = (float)value;
                 Chart.RaiseResize();
             }
@@ -58,6 +62,9 @@ namespace Microsoft.Office.Interop.Excel
             get => Shape.Height;
             set
             {
+                double ratio = value / Shape.Height;
+                Chart.PlotArea.Top *= ratio;
+                Chart.PlotArea.Height *= ratio;
                 Shape.Height = (float)value;
                 Chart.RaiseResize();
             }

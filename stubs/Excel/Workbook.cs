@@ -418,7 +418,7 @@ namespace Microsoft.Office.Interop.Excel
             set { RefersTo = value; }
         }
 
-        public dynamic Value
+        public string Value
         {
             get { return RefersTo; }
             set { RefersTo = value; }

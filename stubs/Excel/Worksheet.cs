@@ -167,20 +167,20 @@ namespace Microsoft.Office.Interop.Excel
 
         internal void SetFormat(Range range, object value) => formats[typeof(string).Name + range.get_Address()] = Convert.ToString(value);
 
-        /// <summary>Resolves Range[Cell1, Cell2]: addresses (relative to <paramref name="relativeTo"/>), names, or two ranges spanned.</summary>
+        /// <summary>Resolves Range[Cell1, Cell2]: addresses or ranges (both relative to <paramref name="relativeTo"/>), names, or two ranges spanned.</summary>
         internal Range GetRange(object cell1, object cell2, Range relativeTo)
         {
-            Range first = cell1 as Range ?? Resolve(Convert.ToString(cell1, CultureInfo.InvariantCulture), relativeTo);
+            Range first = Resolve(cell1, relativeTo);
             if (cell2 == null || cell2 == Type.Missing) return first;
-            Range second = cell2 as Range ?? Resolve(Convert.ToString(cell2, CultureInfo.InvariantCulture), relativeTo);
+            Range second = Resolve(cell2, relativeTo);
             int[] a = first.AreaList[0], b = second.AreaList[0];
             return new Range(first.Sheet, Math.Min(a[0], b[0]), Math.Min(a[1], b[1]), Math.Max(a[2], b[2]), Math.Max(a[3], b[3]));
         }
 
-        private Range Resolve(string address, Range relativeTo)
+        private Range Resolve(object cell, Range relativeTo)
         {
-            Range range = TryResolve(address);
-            if (range == null) throw new ArgumentException("'" + address + "' is not a reference or a defined name.");
+            Range range = cell as Range ?? TryResolve(Convert.ToString(cell, CultureInfo.InvariantCulture));
+            if (range == null) throw new ArgumentException("'" + cell + "' is not a reference or a defined name.");
             if (relativeTo == null || range.Sheet != this) return range;
             int dr = relativeTo.Row - 1, dc = relativeTo.Column - 1;
             return new Range(Self, range.AreaList.Select(x => new[] { x[0] + dr, x[1] + dc, x[2] + dr, x[3] + dc }).ToList());

@@ -211,7 +211,8 @@ namespace MimeRo.Tests
                 new object[] { null, "AC", "py", "Budget", "FC" },
                 new object[] { "Jan", 10.0, 8.0, 9.0, 11.0 },
                 new object[] { "Feb", 12.0, 9.0, 9.0, 13.0 },
-            });
+            }, 2, 2);
+            // From B2, not A1: the series ranges are the sheet's own, not relative to the selection.
             object[,] data = SourceDataReader.ReadIntoMemory(selection);
             var factory = new SeriesColumnFactory(selection, CategoriesLocation.Columns, ChartTask.VarianceACT, ChartOptions.None, 1, StyleWithAliases(), Aliases, data);
 
@@ -220,7 +221,7 @@ namespace MimeRo.Tests
             Assert.Null(columns[0]);
             Assert.Equal(new[] { "AC", "PY", "BUDGET", "FC" }, columns.Skip(1).Select(c => c.header));
             Assert.Equal(new[] { "Actual", "PreviousYear", "Target", "Forecast" }, columns.Skip(1).Select(c => c.scenario.ToString()));
-            Assert.Equal("$C$2:$C$3", columns[2].columnRange.get_Address());
+            Assert.Equal("$D$3:$D$4", columns[2].columnRange.get_Address());
         }
 
         [Fact]
