@@ -194,6 +194,7 @@ namespace MimeRo.Controller
         private static bool InsertAChart(ChartTask chartTask, ChartShape chartShape, ChartOrientation chartOrientation, bool absolute, ChartOptions chartOptions, VisualizationData visualizationData, Style style, dynamic fullSelection, List<string> chartNames)
         {
             bool isDataOk;
+            var previousChart = lastInsertedChart;
             try
             {
                 lastInsertedChart = ChartFactory.CreateChart(chartTask, chartShape, chartOrientation, absolute, visualizationData, chartOptions, style, fullSelection);
@@ -214,6 +215,7 @@ namespace MimeRo.Controller
                 else
                 {
                     ChartHelpers.ClearChartData(lastInsertedChart.id);
+                    lastInsertedChart = previousChart;
                 }
             }
             catch
