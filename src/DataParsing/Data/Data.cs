@@ -369,7 +369,7 @@ namespace MimeRo.DataParsing.Data
         }
 
         /// <summary>
-        /// Unlike CurrentValueIsNotScenarioAlias, this compares text without upper-casing. Returns
+        /// Like CurrentValueIsNotScenarioAlias, this upper-cases text before comparing. Returns
         /// Count when no alias is found.
         /// </summary>
         internal int GetFirstScenarioHeaderIndex()
@@ -381,7 +381,7 @@ namespace MimeRo.DataParsing.Data
                     continue;
                 if(value.GetType()!=typeof(string))
                     continue;
-                if (aliases.Contains(value.ToString()))
+                if (aliases.Contains(value.ToString().ToUpper()))
                     return i;
             }
 
