@@ -238,7 +238,7 @@ namespace MimeRo.DataParsing.RowAndColumnParsers
                 return false;
             }
             bool descendingSequence = currentValue > nextValue;
-            int? difference = nextValue - currentValue;
+            int? difference = descendingSequence ? currentValue - nextValue : nextValue - currentValue;
             int? previous = nextValue;
             for (int index = startIndex + 2; index < headers.Count; index++)
             {
