@@ -91,9 +91,10 @@ namespace MimeRo.DataParsing.VisualizationData.ChartDataHandlers
             for (int i = 0, supportFor = Math.Min(8, columnsPerChart); i < supportFor; i++)
             {
                 // Appends to series rather than replacing it. Example: with 10 columns per chart
-                // starting at 0, columns 0..7 are added and 8 is returned, not 10.
+                // starting at 0, columns 0..7 are added and 10 is returned, skipping 8 and 9.
                 this.series.Add(seriesColumns[nextSeries++]);
             }
+            nextSeries += columnsPerChart - Math.Min(8, columnsPerChart);
 
             return nextSeries;
         }
