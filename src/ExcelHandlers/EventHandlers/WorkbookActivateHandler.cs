@@ -133,6 +133,7 @@ namespace MimeRo.ExcelHandlers.EventHandlers
             Microsoft.Office.Interop.Excel.Worksheet lastActiveWorksheet = null;
             Microsoft.Office.Interop.Excel.Worksheet worksheetBeforeSwitching = null;
             Microsoft.Office.Interop.Excel.Range a1 = null;
+            ExcelState excelState = null;
             try
             {
                 chart = AddinModule.CurrentInstance.LastActiveWorkbook.ActiveChart;
@@ -144,7 +145,7 @@ namespace MimeRo.ExcelHandlers.EventHandlers
                     return;
                 }
 
-                ExcelState excelState = new ExcelState();
+                excelState = new ExcelState();
                 excelState.DisableCalulationsAndScreenUpdating();
                 worksheetBeforeSwitching = AddinModule.CurrentInstance.ExcelApp.ActiveSheet as
                     Microsoft.Office.Interop.Excel.Worksheet;
@@ -166,9 +167,6 @@ namespace MimeRo.ExcelHandlers.EventHandlers
                 AddinModule.CurrentInstance.ExcelApp.EnableEvents = false;
                 worksheetBeforeSwitching?.Activate();
                 AddinModule.CurrentInstance.ExcelApp.EnableEvents = true;
-                // Restored only on the success path; an exception before this line leaves
-                // calculation and screen updating off.
-                excelState.RestoreCalculationsAndScreenUpdating();
             }
             catch (Exception e)
             {
@@ -176,6 +174,11 @@ namespace MimeRo.ExcelHandlers.EventHandlers
             }
             finally
             {
+                if (excelState != null)
+                {
+                    AddinModule.CurrentInstance.ExcelApp.EnableEvents = true;
+                    excelState.RestoreCalculationsAndScreenUpdating();
+                }
                 Helpers.Helpers.ReleaseComObject(chart);
                 Helpers.Helpers.ReleaseComObject(lastActiveWorksheet);
                 Helpers.Helpers.ReleaseComObject(worksheetBeforeSwitching);
