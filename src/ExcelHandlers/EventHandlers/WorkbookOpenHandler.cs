@@ -44,8 +44,8 @@ namespace MimeRo.ExcelHandlers.EventHandlers
             
             try
             {
-                // Add-in events are paused while migrating and turned back on afterwards; if an
-                // exception is thrown first, this handler does not turn them back on.
+                // Add-in events are paused while migrating and turned back on afterwards, even if
+                // an exception is thrown first.
                 AddinModule.CurrentInstance.ExcelEvents.Enabled = false;
                 Workbook newWorkbook;
                 _Worksheet zebraReportsSheet;
@@ -104,6 +104,10 @@ namespace MimeRo.ExcelHandlers.EventHandlers
             {
                 LogHelper.Write(DebugLogger.LogOutput.Exceptions, "Problem with migrations");
                 LogHelper.Write(DebugLogger.LogOutput.Exceptions, Helpers.Helpers.FormatExceptionMessage(exception));
+            }
+            finally
+            {
+                AddinModule.CurrentInstance.ExcelEvents.Enabled = true;
             }
 
             // The panes are resized and shown only after the migration attempt, because the check
