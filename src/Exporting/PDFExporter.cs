@@ -89,6 +89,7 @@ namespace MimeRo.Exporting
                         else
                         {
                             new MessageBox(Localizations.PdfExportOptions.PdfExportNotSupportedMessage).ShowDialog();
+                            return;
                         }
 
                         break;
@@ -102,6 +103,7 @@ namespace MimeRo.Exporting
             {
                 // Export exceptions are logged rather than thrown to the caller.
                 LogHelper.Write(Logging.DebugLogger.LogOutput.Exceptions, Helpers.Helpers.FormatExceptionMessage(ex));
+                return;
             }
 
             new ExportSuccessful(Localizations.Notifications.ExportPDF,
