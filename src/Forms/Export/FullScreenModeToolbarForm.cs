@@ -439,7 +439,7 @@ namespace MimeRo.Forms.Export
             var printArea = worksheet?.PageSetup.PrintArea;
 
             // A sheet with no print area is left at its current zoom and scroll.
-            if (printArea != null)
+            if (!string.IsNullOrEmpty(printArea))
             {
                 worksheet.Range[printArea].Select();
                 AddinModule.CurrentInstance.ExcelApp.ActiveWindow.ScrollRow = worksheet.Range[printArea].Row;
