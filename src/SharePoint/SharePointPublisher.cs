@@ -111,7 +111,7 @@ namespace MimeRo.SharePoint
             {
                 var problematicWorksheets = new List<string>();
                 
-                foreach (Worksheet ws in sourceWorkbook.Sheets)
+                foreach (Worksheet ws in sourceWorkbook.Worksheets)
                 {
                     if (ws != null)
                     {
@@ -140,7 +140,7 @@ namespace MimeRo.SharePoint
             //Pulish visualizations
             int count = sourceWorkbook.Sheets.Count;
             var i = 1;
-            foreach (Worksheet ws in sourceWorkbook.Sheets)
+            foreach (Worksheet ws in sourceWorkbook.Worksheets)
             {
                 if (ws != null && WorksheetHelpers.IsRalteTraWorksheet(ws))
                 {

@@ -120,8 +120,13 @@ namespace MimeRo.Forms.Help
 
                 debugString.AppendLine();
                 debugString.AppendLine(string.Format("WORKSHEETS: {0}", workbook.Sheets?.Count));
-                foreach (Worksheet worksheet in workbook.Sheets)
+                foreach (object sheet in workbook.Sheets)
                 {
+                    var worksheet = sheet as Worksheet;
+                    if (worksheet == null)
+                    {
+                        continue;
+                    }
                     debugString.AppendLine();
                     debugString.AppendLine();
                     debugString.AppendLine("WORKSHEET: " + worksheet.Name);
@@ -330,7 +335,7 @@ namespace MimeRo.Forms.Help
 
                 // When there is no presentation source, for example with no owner shown on screen,
                 // the WPF DPI lines are left out entirely.
-                var presentationSource = PresentationSource.FromVisual(Owner);
+                var presentationSource = Owner != null ? PresentationSource.FromVisual(Owner) : null;
                 double wpfDpiXx = 0;
                 double wpfDpiYy = 0;
                 if (presentationSource != null)
