@@ -245,16 +245,15 @@ namespace MimeRo.Helpers
                 var range = textFrame.TextRange;
                
                 var font = range.Font as Office.Font2;
-                // Falls back to Calibri 11 when the style has no label font settings. The bold and
-                // italic lines below read labelsFontSettings without a null check, so a style with
-                // null labelsFontSettings fails there.
+                // Falls back to Calibri 11, not bold and not italic, when the style has no label
+                // font settings.
                 font.Name = style.labelsFontSettings?.Font?.Name ?? "Calibri";
                 font.Size = style.labelsFontSettings?.Size ?? 11;
 
                 if (ShouldApplyStyleBoldToLabels(series.Name))
-                    font.Bold = style.labelsFontSettings.IsBold ? MsoTriState.msoTrue : MsoTriState.msoFalse;
+                    font.Bold = style.labelsFontSettings?.IsBold == true ? MsoTriState.msoTrue : MsoTriState.msoFalse;
 
-                font.Italic = style.labelsFontSettings.IsItalic ? MsoTriState.msoTrue : MsoTriState.msoFalse;
+                font.Italic = style.labelsFontSettings?.IsItalic == true ? MsoTriState.msoTrue : MsoTriState.msoFalse;
                 Helpers.ReleaseComObject(font);
                 Helpers.ReleaseComObject(range);
                 Helpers.ReleaseComObject(textFrame);
@@ -475,7 +474,7 @@ namespace MimeRo.Helpers
             {
                 LogHelper.Write(DebugLogger.LogOutput.Other, "Deleting chart data");
                 // Chart events are turned off during the deletion and turned back on afterwards.
-                // If a delete throws, the flag stays false, because the catch does not reset it.
+                // The finally block turns them back on even if a delete throws.
                 AddinModule.CurrentInstance.triggerChartEvents = false;
                 CustomPropertiesHelpers.DeleteCustomProperty("VI" + id);
                 CustomPropertiesHelpers.DeleteCustomProperty("DA" + id);
@@ -492,6 +491,10 @@ namespace MimeRo.Helpers
             catch (Exception ex)
             {
                 LogHelper.Write(DebugLogger.LogOutput.Exceptions, Helpers.FormatExceptionMessage(ex));
+            }
+            finally
+            {
+                AddinModule.CurrentInstance.triggerChartEvents = true;
             }
         }
 
@@ -663,7 +666,7 @@ namespace MimeRo.Helpers
 
         public static void ApplyFontToDataLabels(Series series, Style style)
         {
-            ApplyFontToDataLabels(series, style, style.labelsFontSettings.IsItalic, style.labelsFontSettings.IsBold);
+            ApplyFontToDataLabels(series, style, style.labelsFontSettings?.IsItalic == true, style.labelsFontSettings?.IsBold == true);
         }
 
         public static void ApplyFontToDataLabels(Series series, Style style, bool italic, bool bold)
