@@ -56,7 +56,7 @@ namespace MimeRo.Controller
                 selection = Helpers.Helpers.ExpandSelectionWhenOnlyOneCellSelected();
                 // A single cell that is still a single cell after expansion gives a timeline chart
                 // no series. The finally block still restores state when this returns.
-                if (selection.Count == 1 && chartTask == ChartTask.CreateTimelineChart) return;
+                if (Convert.ToInt64(selection.CountLarge) == 1 && chartTask == ChartTask.CreateTimelineChart) return;
                 Style style = AddinModule.CurrentInstance.DefaultStyle;
                 VisualizationDataOrganizer sourceData = new VisualizationDataOrganizer(chartTask, chartOptions, chartOrientation, style, selection);
                 sourceData.GetData();

@@ -182,9 +182,9 @@ namespace MimeRo.Helpers
             // The loop repeats until the selection no longer touches any pivot table.
             while ((pivotTable = GetPivotTable()) != null)
             {
-                // This jumps 100 columns to the right of the data body's top-left cell, then
-                // probes the eight neighbours and the cell itself.
-                Range cell = pivotTable.DataBodyRange.Offset[0, 100].Cells.Item[1, 1];
+                // This jumps 100 columns past the right edge of the data body, on the row of its
+                // top-left cell, then probes the eight neighbours and the cell itself.
+                Range cell = pivotTable.DataBodyRange.Offset[0, pivotTable.DataBodyRange.Columns.Count + 100].Cells.Item[1, 1];
                 cell.Select();
                 bool found = false;
                 for (int rowOffset = -1; rowOffset <= 1; rowOffset++)
@@ -387,7 +387,7 @@ namespace MimeRo.Helpers
                 throw new InsertionException(Notifications.RangeIsNotSelected);
             // A single cell is widened to its CurrentRegion, the block bounded by empty rows and
             // columns. A multi-cell selection is returned as it is.
-            return selection.Count == 1 ? selection.CurrentRegion : selection;
+            return selection.CountLarge == 1 ? selection.CurrentRegion : selection;
         }
 
         public static string GetVersion()

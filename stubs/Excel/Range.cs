@@ -171,6 +171,9 @@ namespace Microsoft.Office.Interop.Excel
             }
         }
 
+        /// <summary>Count as a 64-bit number, boxed as Excel's Variant is, so a whole sheet's cells fit.</summary>
+        public object CountLarge => Kind == RangeUnit.Cells ? AreaList.Sum(a => (long)(a[2] - a[0] + 1) * (a[3] - a[1] + 1)) : Count;
+
         public Range Cells => new Range(Sheet, AreaList);
         public Range Rows => new Range(Sheet, AreaList, RangeUnit.Rows);
         public Range Columns => new Range(Sheet, AreaList, RangeUnit.Columns);
