@@ -488,6 +488,9 @@ namespace MimeRo.Helpers
             catch(Exception ex)
               {
                 LogHelper.Write(DebugLogger.LogOutput.Exceptions, Helpers.FormatExceptionMessage(ex));
+                if(createdReport != null && AddinModule.CurrentInstance.reports.TryGetValue(createdReport.id, out var registered) && ReferenceEquals(registered, createdReport))
+                    AddinModule.CurrentInstance.reports.Remove(createdReport.id);
+                createdReport = null;
               }
             finally
               {
@@ -659,7 +662,7 @@ namespace MimeRo.Helpers
             try
               {
                 // Only a chart that is both active and in a report counts.
-                if(chart != null && ChartHelpers.GetActiveChart().IsInReport)
+                if(chart != null && ChartHelpers.GetActiveChart()?.IsInReport == true)
                     return true;
                 return false;
               }
