@@ -20,6 +20,10 @@ namespace MimeRo.Helpers.Sorters
                     yval.Add(value);
                 }
             }
+            if (yval.Count == 0)
+            {
+                return 0;
+            }
             // LINEST with only known y-values uses x = 1..n; element 1 of the returned array is
             // the slope, e.g. 2,4,6 gives 2.
             return (double)(((Array)AddinModule.CurrentInstance.ExcelApp.WorksheetFunction.LinEst(yval.ToArray(), Type.Missing, Type.Missing, Type.Missing)).GetValue(1));
