@@ -85,13 +85,6 @@ namespace MimeRo.Helpers
                     Directory.CreateDirectory(localAppDataFolder);
                 }
 
-                // The old file is removed before the new one is written. If the write then fails,
-                // no user styles file is left in local app data.
-                if (File.Exists(stylesFilepath))
-                {
-                    File.Delete(stylesFilepath);
-                }
-
                 XElement stylesList = new XElement("Styles");
                 // The version is written first. ShouldImportStyles later reads it to decide
                 // whether to keep this file or regenerate the defaults.
@@ -100,10 +93,19 @@ namespace MimeRo.Helpers
                 foreach (Style style in AddinModule.CurrentInstance.Styles)
                     stylesList.Add(style.ToXML());
                 // UTF-8 is used without a byte-order mark.
-                using (XmlTextWriter writer = new XmlTextWriter(stylesFilepath, new System.Text.UTF8Encoding(false)))
+                string tempStylesFilepath = stylesFilepath + ".tmp";
+                using (XmlTextWriter writer = new XmlTextWriter(tempStylesFilepath, new System.Text.UTF8Encoding(false)))
                 {
                     stylesList.Save(writer);
                 }
+
+                // The old file is removed only after the new one has been written in full, so a
+                // failed write leaves the previous styles file in place.
+                if (File.Exists(stylesFilepath))
+                {
+                    File.Delete(stylesFilepath);
+                }
+                File.Move(tempStylesFilepath, stylesFilepath);
                 // GetStyleFileLocation prefers a copy in the install folder. Removing that copy
                 // after a save makes the next load read the file just written.
                 DeleteStylesInInstallFolder();
