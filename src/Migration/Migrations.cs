@@ -60,9 +60,10 @@ namespace MimeRo.Migration
             int fromCount = 1;
             int totalCount = workbook.Sheets.Count;
             // UDF calculations are switched off while sheets are changed and switched back on at
-            // the end; an exception escaping the loop would leave them off and the status bar
-            // unrestored.
+            // the end, and the status bar is restored, even when an exception escapes the loop.
             AddinModule.CurrentInstance.disableUdfCalculations = true;
+            try
+            {
 
             for (int i = 1; i <= totalCount; i++)
             {
@@ -140,8 +141,12 @@ namespace MimeRo.Migration
                 }
             }
 
+            }
+            finally
+            {
             AddinModule.CurrentInstance.disableUdfCalculations = false;
             bar.RestoreStatusBar();
+            }
         }
 
         /// <summary>
