@@ -586,17 +586,25 @@ namespace MimeRo.Reporting
                     //Get the space in two steps, from the bottom / left axis of their respective charts
                     try
                     {
-                        xAxis = (Axis)visualization.chart.Axes(XlAxisType.xlCategory, XlAxisGroup.xlPrimary);
                         plotArea = visualization.chart.PlotArea;
-                        if (visualization.IsVerticalChart())
+                        try
                         {
-                            // this is the space from the bottom of the chart to the very bottom of the excel workbook
-                            currentSpace = plotArea.Width - xAxis.Width;
+                            xAxis = (Axis)visualization.chart.Axes(XlAxisType.xlCategory, XlAxisGroup.xlPrimary);
+                            if (visualization.IsVerticalChart())
+                            {
+                                // this is the space from the bottom of the chart to the very bottom of the excel workbook
+                                currentSpace = plotArea.Width - xAxis.Width;
+                            }
+                            else
+                            {
+                                //this is the space from the left of the chart to the very left of the excel workbook
+                                currentSpace = plotArea.Height - xAxis.Height;
+                            }
                         }
-                        else
+                        catch
                         {
-                            //this is the space from the left of the chart to the very left of the excel workbook
-                            currentSpace = plotArea.Height - xAxis.Height;
+                            //if the chart has no axis defined, use the whole plot width or heght for calculations
+                            currentSpace = visualization.IsVerticalChart() ? plotArea.Width : plotArea.Height;
                         }
                     }
                     finally
@@ -998,6 +1006,10 @@ namespace MimeRo.Reporting
             Action<Chart> action = chart =>
             {
                 var d = chart.GetDifferenceHighlightFromPosition(position);
+                if (d == null)
+                {
+                    return;
+                }
                 chart.SetDifferenceHighlightKpiMeaning(kpiMeaning, d.index);
             };
             ApplyReportSetting(action, ChartHelpers.HasDifferenceHighlight, null, false, false);
@@ -1194,7 +1206,7 @@ namespace MimeRo.Reporting
                 var contributionChart = visualization as ContributionChart;
                 if (contributionChart != null)
                 {
-                    var value = contributionChart.GetMinCumulativeValue();
+                    var value = contributionChart.GetContributionCumulative().Max;
                     if (value > max)
                     {
                         max = value;
