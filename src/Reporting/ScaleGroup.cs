@@ -123,7 +123,7 @@ namespace MimeRo.Reporting
                 group.Select();
                 // Selecting the group first makes the selection's shape range the group itself
                 // before ungrouping.
-                AddinModule.CurrentInstance.ExcelApp.Selection.ShapeRange.Ungroup.Select();
+                AddinModule.CurrentInstance.ExcelApp.Selection.ShapeRange.Ungroup().Select();
             }
         }
 
