@@ -517,7 +517,7 @@ namespace MimeRo.Reporting
 
             RemoveTitle();
             group.Select();
-            AddinModule.CurrentInstance.ExcelApp.Selection.ShapeRange.Ungroup.Select();
+            AddinModule.CurrentInstance.ExcelApp.Selection.ShapeRange.Ungroup().Select();
         }
 
         private void RemoveTitle()

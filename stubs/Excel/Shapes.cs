@@ -3,7 +3,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Dynamic;
 using System.Linq;
 using System.Runtime.InteropServices;
 using Microsoft.Office.Core;
@@ -184,8 +183,8 @@ namespace Microsoft.Office.Interop.Excel
         }
     }
 
-    /// <summary>Some shapes of one sheet, 1-based. Late-bound callers also read Ungroup without brackets.</summary>
-    public class ShapeRange : DynamicObject
+    /// <summary>Some shapes of one sheet, 1-based.</summary>
+    public class ShapeRange
     {
         internal readonly List<Shape> Items;
 
@@ -266,13 +265,6 @@ namespace Microsoft.Office.Interop.Excel
                 else shape.Top = at;
                 at += size(shape) + gap;
             }
-        }
-
-        /// <summary>Ungroup read as a property through dynamic ungroups, as the method does.</summary>
-        public override bool TryGetMember(GetMemberBinder binder, out object result)
-        {
-            result = binder.Name == "Ungroup" ? Ungroup() : null;
-            return result != null;
         }
 
         public void Select(object Replace = null)
