@@ -27,6 +27,7 @@ namespace MimeRo.SharePoint
             bool wasTracking = false;
             dynamic app = null;
             var appCanTrack = false;
+            Workbook savedWorkbook = null;
 
             try
             {
@@ -36,6 +37,7 @@ namespace MimeRo.SharePoint
                 
                 //The wookbook needs to be saved before publishing to avoid add-in messages about unsaved charts
                 workbook.Save();
+                savedWorkbook = workbook;
 				
                 // Workaround for Excel 2013 and 2016
                 if (Helpers.Helpers.IsExcel2013() || Helpers.Helpers.IsExcel2016())
@@ -79,20 +81,22 @@ namespace MimeRo.SharePoint
                 }
                 
                 // Close(false) discards the publishing edits that were not saved. After a failed
-                // export the workbook is still closed, with the renames and hidden sheets not
-                // saved.
+                // export, or an exception once the workbook is saved, the workbook is still closed,
+                // with the renames and hidden sheets not saved.
                 workbook.Close(false);
             }
             catch (Exception ex)
             {
                 LogHelper.Write(DebugLogger.LogOutput.Exceptions, Helpers.Helpers.FormatExceptionMessage(ex));
                 new MessageBox(Notifications.ExportUnsuccessful).ShowDialog();
+                savedWorkbook?.Close(false);
             }
             finally
             {
                 // The status bar and screen updating are restored even when publishing throws.
                 statusBar.RestoreStatusBar();
                 state.RestoreScreenUpdating();
+                AddinModule.CurrentInstance.ExcelApp.EnableEvents = true;
             }
         }
 
@@ -132,7 +136,7 @@ namespace MimeRo.SharePoint
             }
 
             // Events are turned off while sheets are activated, added and renamed. A path that
-            // throws leaves them off, because the catch in ExportAndSave does not re-enable them.
+            // throws leaves them off until the finally in ExportAndSave re-enables them.
             AddinModule.CurrentInstance.ExcelApp.EnableEvents = false;
 
             var originalWorksheet = sourceWorkbook.ActiveSheet as Worksheet;
@@ -421,6 +425,10 @@ namespace MimeRo.SharePoint
                     else if (strings[i].Contains("!") && strings[i].Contains(","))
                     {
                         result.Append(strings[i].Replace(",",listSeparator));
+                    }
+                    else if (i % 2 == 0)
+                    {
+                        result.Append(strings[i].Replace(",", listSeparator));
                     }
                     else
                     {
