@@ -54,6 +54,7 @@ namespace MimeRo.Standards
             if (fontSettingsXElement == null)
             {
                 SetDefaultFontSettingsValues();
+                return;
             }
 
             string fontString = XMLHelpers.GetStringValue(fontSettingsXElement, FONT, "");
