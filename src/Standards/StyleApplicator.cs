@@ -79,11 +79,18 @@ namespace MimeRo.Standards
 				}
 			}
 
-			// Fill and pattern both go through the scenario's ApplyToSeries. Uses | so both flags
-			// are evaluated.
+			// With a scenario, fill and pattern both go through the scenario's ApplyToSeries;
+			// without one, a plain solid fill is applied. Uses | so both flags are evaluated.
 			if (applyToFill | applyToPattern)
 			{
-				scenario.StyleApplicator.ApplyToSeries(series, color, scenario, applyToFillBorder);
+				if (scenario == null)
+				{
+					ApplyColorToFill(series, color);
+				}
+				else
+				{
+					scenario.StyleApplicator.ApplyToSeries(series, color, scenario, applyToFillBorder);
+				}
 			}
 		}
 
