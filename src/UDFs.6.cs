@@ -180,9 +180,9 @@ namespace MimeRo
                     {
                         if (negativeBreakValue < 0)
                         {
-                            // Value -50 with break -30 gives |-50 + 30| = 20, the part of the bar
+                            // Value -50 with break -30 gives -30 + 50 = 20, the part of the bar
                             // beyond the break.
-                            return Math.Max(0, Math.Abs(value - negativeBreakValue));
+                            return Math.Max(0, negativeBreakValue - value);
                         }
                         return Math.Abs(value);
                     }
