@@ -244,6 +244,8 @@ namespace MimeRo.VisualizationLogic
             // and name set above.
             ParseProperties(properties);
             LoadChartData(dataProperties);
+            absoluteFormat = absoluteFormat ?? GetDefaultAbsoluteFormat();
+            relativeFormat = relativeFormat ?? GetDefaultRelativeFormat();
             LoadTitle();
             saveProperties = true;
             lastSelectedHighlight = 1;
@@ -376,8 +378,8 @@ namespace MimeRo.VisualizationLogic
                 style = AddinModule.CurrentInstance.DefaultStyle;
             }
 
-            // TryGetValue sets the out field to null when the key is absent, so a missing format
-            // leaves absoluteFormat or relativeFormat null instead of the defaults.
+            // TryGetValue sets the out field to null when the key is absent; the constructor puts
+            // the default format in its place after LoadChartData.
             properties.TryGetValue("AbsoluteFormat", out absoluteFormat);
             properties.TryGetValue("RelativeFormat", out relativeFormat);
 
