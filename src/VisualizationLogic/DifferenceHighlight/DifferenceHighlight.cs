@@ -144,8 +144,9 @@ namespace MimeRo.VisualizationLogic.DifferenceHighlight
         {
             saveProperties = false;
             this.chart = chart;
-            // index is still 0 here, so the copies get names for number 0 and the property name
-            // uses index 0.
+            // index is taken from the source first, so the copied points and the property name use it.
+            this.index = dh.index;
+            this.position = dh.position;
             from = dh.from.Copy(index);
             to = dh.to.Copy(index);
             // Goes through the setters while saveProperties is false, so nothing is saved until
