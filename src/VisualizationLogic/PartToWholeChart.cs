@@ -465,19 +465,19 @@ namespace MimeRo.VisualizationLogic
                 }
             }
 
-            if (IsVerticalChart())
+            if (IsVerticalChart() && (removeLastPointLegend || HasLastPointLegend))
             {
                 // remove space for legends
                 double plotAreaHeight = plotArea.Height;
 
                 // This reverses the 12-point height that AddLegend adds for vertical charts. It is
-                // applied even when no last-point legend had added it.
+                // applied only when a last-point legend is involved.
                 chartArea.Height -= TOP_LEGEND_HEIGHT;
 
                 plotArea.Height = plotAreaHeight;
                 plotArea.Top -= TOP_LEGEND_HEIGHT;
             }
-            else
+            else if (!IsVerticalChart())
             {
                 double plotAreaWidth = plotArea.Width;
                 double plotAreaLeft = plotArea.Left;
