@@ -661,12 +661,13 @@ namespace MimeRo.VisualizationLogic
 
         private void SetDeviation(string scenarioName, Segment segment)
         {
-            constructor.SetDeviation(absolute, segment, scenarioName, data.ComparisonColumn1.scenarioStart, data.ComparisonColumn1.scenarioEnd, "Positive");
-            constructor.SetOutlierNames(data.ComparisonColumn1.scenario.ToString(), "Positive", absolute, data.ComparisonColumn1.scenarioStart,
-                data.ComparisonColumn1.scenarioEnd, segment, data.HasCategoriesClass1);
-            constructor.SetDeviation(absolute, segment, scenarioName, data.ComparisonColumn1.scenarioStart, data.ComparisonColumn1.scenarioEnd, "Negative");
-            constructor.SetOutlierNames(data.ComparisonColumn1.scenario.ToString(), "Negative", absolute, data.ComparisonColumn1.scenarioStart,
-                data.ComparisonColumn1.scenarioEnd, segment, data.HasCategoriesClass1);
+            var column = segment == Segment.Second ? data.ComparisonColumn2 : data.ComparisonColumn1;
+            constructor.SetDeviation(absolute, segment, scenarioName, column.scenarioStart, column.scenarioEnd, "Positive");
+            constructor.SetOutlierNames(column.scenario.ToString(), "Positive", absolute, column.scenarioStart,
+                column.scenarioEnd, segment, data.HasCategoriesClass1);
+            constructor.SetDeviation(absolute, segment, scenarioName, column.scenarioStart, column.scenarioEnd, "Negative");
+            constructor.SetOutlierNames(column.scenario.ToString(), "Negative", absolute, column.scenarioStart,
+                column.scenarioEnd, segment, data.HasCategoriesClass1);
         }
 
         public override void AddToGroup(int reportIdentifier, string reportPrefix)
