@@ -179,7 +179,7 @@ namespace MimeRo.VisualizationLogic
             Series min = ChartHelpers.GetSeries(chart.SeriesCollection(), "Min");
             min.XValues = chartPrefix + "MINX";
             min.Values = chartPrefix + "MINY";
-            min.BubbleSizes = chartPrefix + "MINSize";
+            min.BubbleSizes = chartPrefix + "MAXSize";
         }
 
         public override void ShowFirstPointLegend() { }
@@ -217,12 +217,11 @@ namespace MimeRo.VisualizationLogic
 
             if (data.segments[3] != null)
             {
-                // The column maximum is cast to int, which truncates it; for example, 9.7 becomes
-                // 9.
-                int max = (int)AddinModule.CurrentInstance.ExcelApp.WorksheetFunction.Max(data.segments[3].columnRange);
+                double max = AddinModule.CurrentInstance.ExcelApp.WorksheetFunction.Max(data.segments[3].columnRange);
                 // For a row, TintAndShade = -1 + 1.5 * value / max. With max 10, a value of 0
                 // gives -1 (darkest), 5 gives -0.25 and 10 gives 0.5.
-                bubbleMaxSize = 1.5f / max;
+                if (max != 0)
+                    bubbleMaxSize = (float)(1.5 / max);
             }
 
             SeriesCollection series = chart.SeriesCollection();
@@ -238,7 +237,9 @@ namespace MimeRo.VisualizationLogic
                     {
                         // Row i of the colour column is read for series i, which relies on the
                         // series order set up in Plot.
-                        float colorDecorator = float.Parse(data.segments[3].columnRange.Rows[i].Value2 + "");
+                        string colorText = data.segments[3].columnRange.Rows[i].Value2 + "";
+                        float colorDecorator;
+                        float.TryParse(colorText, out colorDecorator);
                         serie.Format.Fill.ForeColor.TintAndShade = -1 + (bubbleMaxSize * colorDecorator);
                     }
                     else
