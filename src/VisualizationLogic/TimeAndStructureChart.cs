@@ -897,7 +897,7 @@ namespace MimeRo.VisualizationLogic
         {
             if (chartShape == ChartShape.Line)
             {
-                if (ChartOptions == ChartOptions.Multiple)
+                if (ChartOptions == ChartOptions.Multiple || ChartOptions == ChartOptions.MultiplesWithArrows)
                 {
                     StyleApplicator.ApplyToMarkersWithScenarioColor(sc, "LabelsActualUpper", Style.actual, Style, Style.innerMarkerSize);
                     StyleApplicator.ApplyToMarkersWithScenarioColor(sc, "LabelsActualLower", Style.actual, Style, Style.innerMarkerSize);

@@ -468,10 +468,9 @@ namespace MimeRo.VisualizationLogic.SeriesConstructors
             }
             else if (chartShape == ChartShape.Line)
             {
-                // Only Multiple splits line labels into Upper and Lower. MultiplesWithArrows falls
-                // through to a single Labels series, whose name SetLabelsMultipleLine never
-                // registers.
-                if (chartOptions == ChartOptions.Multiple)
+                // Multiple and MultiplesWithArrows split line labels into Upper and Lower, the
+                // names SetLabelsMultipleLine registers. Other options use a single Labels series.
+                if (chartOptions == ChartOptions.Multiple || chartOptions == ChartOptions.MultiplesWithArrows)
                 {
                     series = ChartHelpers.AddSeriesUDF(SeriesCollection, "Labels" + scenario + "Upper", chartPrefix + "Labels" + scenario + "Upper", XlAxisGroup.xlPrimary);
                     series.ChartType = XlChartType.xlXYScatter;
