@@ -765,6 +765,7 @@ namespace MimeRo.VisualizationLogic
             {
                 HasHighlight = false;
                 ChartHelpers.DeleteHighlights(name);
+                highlights.Clear();
             }
         }
 

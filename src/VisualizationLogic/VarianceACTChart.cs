@@ -165,6 +165,7 @@ namespace MimeRo.VisualizationLogic
                 this.HasHighlight = false;
 
                 ChartHelpers.DeleteHighlights(this.name);
+                this.highlights.Clear();
             }
         }
 
