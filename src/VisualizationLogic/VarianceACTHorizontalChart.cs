@@ -399,8 +399,11 @@ namespace MimeRo.VisualizationLogic
             ChartHelpers.ShowOrHideLabels(series, data.ComparisonColumn1.scenario + "Positive", baseSeriesLabels, ChartHelpers.LabelType.Values);
             ChartHelpers.ShowOrHideLabels(series, data.ComparisonColumn1.scenario + "Negative", baseSeriesLabels, ChartHelpers.LabelType.Values);
 
-            ChartHelpers.ShowOrHideLabels(series, data.BaseColumn.scenario + "Positive", baseSeriesLabels, ChartHelpers.LabelType.Values);
-            ChartHelpers.ShowOrHideLabels(series, data.BaseColumn.scenario + "Negative", baseSeriesLabels, ChartHelpers.LabelType.Values);
+            if (data.HasBase)
+            {
+                ChartHelpers.ShowOrHideLabels(series, data.BaseColumn.scenario + "Positive", baseSeriesLabels, ChartHelpers.LabelType.Values);
+                ChartHelpers.ShowOrHideLabels(series, data.BaseColumn.scenario + "Negative", baseSeriesLabels, ChartHelpers.LabelType.Values);
+            }
 
             if(data.HasSecondSegment)
             {

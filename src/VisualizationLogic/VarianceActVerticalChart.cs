@@ -340,10 +340,13 @@ namespace MimeRo.VisualizationLogic
             bool showActualLabels = LabelDensityBaseSeries == LabelDensity.Full;
 
             SetDeviationLabelDisplay(LabelDensityComparisonSeries == LabelDensity.Full);    // this is so that the deviation labels can have a different label density
-            // Value labels are switched for column 1 and the base. Column 2 is switched only when
-            // it exists, and column 3 is never switched here.
+            // Value labels are switched for column 1 and the base. The base and column 2 are
+            // switched only when they exist, and column 3 is never switched here.
             SetActualLabelDisplay(data.ComparisonColumn1.scenario.ToString(), showActualLabels);
-            SetActualLabelDisplay(data.BaseColumn.scenario.ToString(), showActualLabels);
+            if (data.HasBase)
+            {
+                SetActualLabelDisplay(data.BaseColumn.scenario.ToString(), showActualLabels);
+            }
 
             if (data.HasSecondSegment)
             {
