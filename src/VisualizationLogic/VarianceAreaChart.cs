@@ -497,8 +497,9 @@ namespace MimeRo.VisualizationLogic
 
         public override void DeleteHighlight()
         {
-            // This only clears the flag and the stored names. The local highlights list is not
-            // emptied here.
+            // This empties the local highlights list, clears the flag and resets the Highlights
+            // name to -1.
+            highlights.Clear();
             if (HasHighlight)
             {
                 HasHighlight = false;
