@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
 using Microsoft.Office.Core;
 using Microsoft.Office.Interop.Excel;
 using MimeRo.DataParsing;
@@ -12,6 +14,7 @@ using MimeRo.DataParsing.VisualizationData.ChartDataHandlers;
 using MimeRo.ExceptionHandling;
 using MimeRo.Helpers;
 using MimeRo.Localizations;
+using MimeRo.Standards;
 using MimeRo.VisualizationLogic;
 using MimeRo.VisualizationLogic.SeriesConstructors;
 using Xunit;
@@ -280,6 +283,47 @@ namespace MimeRo.Tests
             Assert.True(months.AreCategories(false, -1, previousDataIsEmpty: false, dataAbove: null));
             Assert.True(years.AreCategories(false, -1, previousDataIsEmpty: false, dataAbove: null));
             Assert.False(years.AreCategories(false, -1, previousDataIsEmpty: false, dataAbove: months));
+        }
+
+        [Fact]
+        public void ScenarioHeadersInAnyCaseAndRunsOfYearsInEitherDirectionAreFound()
+        {
+            Assert.Equal(1, Column("Region", "ac", "py").GetFirstScenarioHeaderIndex());
+            Assert.True(Column(2023.0, 2022.0, 2021.0).ContainsARangeOfInts);
+            Assert.False(Column(2023.0, 2022.0, 2020.0).ContainsARangeOfInts);
+        }
+
+        [Fact]
+        public void LabelsAndFillsWithoutLabelFontSettingsOrScenarioTakePlainDefaults()
+        {
+            var sheet = NewSheet();
+            Write(sheet, new[] { new object[] { 1.0, 2.0 } });
+            Microsoft.Office.Interop.Excel.Chart chart = sheet.ChartObjects().Add(0, 0, 300, 200).Chart;
+            Series series = chart.SeriesCollection().NewSeries();
+            series.Values = sheet.Range["A1:B1"];
+
+            series.ApplyDataLabels(new Style());
+            StyleApplicator.ApplyColorToSeries(series, Color.Red);
+
+            dynamic font = series.DataLabels().Format.TextFrame2.TextRange.Font;
+            Assert.Equal("Calibri", font.Name);
+            Assert.Equal(MsoTriState.msoFalse, font.Italic);
+            Assert.Equal(MsoTriState.msoTrue, series.Format.Fill.Visible);
+            Assert.Equal(Color.Red.ToArgb(), series.Format.Fill.ForeColor.RGB);
+        }
+
+        [Fact]
+        public void HidingAFirstPointLegendLeavesTheChartItsHeight()
+        {
+            const BindingFlags instance = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance;
+            var partToWhole = (PartToWholeChart)FormatterServices.GetUninitializedObject(typeof(PartToWholeChart));
+            partToWhole.chart = NewSheet().ChartObjects().Add(0, 0, 300, 200).Chart;
+            typeof(MimeRo.VisualizationLogic.Chart).GetField("chartShape", instance).SetValue(partToWhole, ChartShape.Bar);
+            typeof(MimeRo.VisualizationLogic.Chart).GetField("legendType", instance).SetValue(partToWhole, LegendType.FirstPoint);
+
+            partToWhole.HideFirstPointLegend();
+
+            Assert.Equal(200, partToWhole.chart.ChartArea.Height);
         }
 
         [Fact]

@@ -235,6 +235,14 @@ namespace MimeRo.Tests
             Assert.Equal("=Sales_C!$A$2:$A$5", (string)unwrapped.RefersTo);
         }
 
+        [Fact]
+        public void PublishedFormulasTakeTheListSeparatorOutsideTheirStrings()
+        {
+            MethodInfo replace = typeof(SharePointPublisher).GetMethod("ReplaceSeparatorIfNeeded", Private);
+
+            Assert.Equal("=F(\"a\";5;\"b\")", replace.Invoke(null, new object[] { "=F(\"a\",5,\"b\")", ";" }));
+        }
+
         // ---- Static export ----
 
         [Fact]

@@ -76,6 +76,12 @@ namespace MimeRo.Tests
 
                 new XElement("Styles", new XElement("Version", "1.0.5"), saved.ToXML()).Save(file);
                 Assert.Equal(new[] { "Saved" }, StyleHelpers.LoadStyleFile().Select(s => s.Name));
+
+                // A font missing from the saved style takes the default black Calibri.
+                XElement withoutLabelsFont = saved.ToXML();
+                withoutLabelsFont.Descendants("LabelsFont").Remove();
+                new XElement("Styles", new XElement("Version", "1.0.5"), withoutLabelsFont).Save(file);
+                Assert.Equal(System.Drawing.Color.Black.ToArgb(), StyleHelpers.LoadStyleFile().Single().labelsFontSettings.Color.ToArgb());
             });
         }
 

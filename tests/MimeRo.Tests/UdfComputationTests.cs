@@ -173,6 +173,16 @@ namespace MimeRo.Tests
         }
 
         [Fact]
+        public void AFixedNegativeBarShowsOnlyThePartBeyondTheNegativeBreak()
+        {
+            var dh = DataHandlerFactory.CreateDataHandlerFromValues(Column(-50.0));
+            object[,] positiveBreak = { { 0.0 } }, negativeBreak = { { -30.0 } };
+
+            Assert.Equal(20.0, Body<object>("GetValue", dh, Column("x"), 0, false, -50.0, positiveBreak, negativeBreak));
+            Assert.Equal(0.0, Body<object>("GetValue", dh, Column("x"), 0, false, -10.0, positiveBreak, negativeBreak));
+        }
+
+        [Fact]
         public void ContributionDeviationsAgainstABaseColumnUseTheDifference()
         {
             var baseColumn = Column(100.0, 100.0, 100.0);
