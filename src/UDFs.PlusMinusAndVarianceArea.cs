@@ -18,7 +18,7 @@ namespace MimeRo
                 }
                 else
                 {
-                    return ADXExcelError.xlErrNA;
+                    return ADXExcelError.xlErrorNA;
                 }
             }
 
@@ -45,7 +45,7 @@ namespace MimeRo
 
                 int nrOfDataColumns = dh.NumberOfDataColumns;
 
-                object[,] values = dh.GetArray(ADXExcelError.xlErrNA);
+                object[,] values = dh.GetArray(ADXExcelError.xlErrorNA);
                 for (int i = dh.currentSegmentStart; i < dh.currentSegmentEnd; i++)
                 {
                     double val;
@@ -110,7 +110,7 @@ namespace MimeRo
                 }
                 else
                 {
-                    return ADXExcelError.xlErrNA;
+                    return ADXExcelError.xlErrorNA;
                 }
             }
 
@@ -124,7 +124,7 @@ namespace MimeRo
 
                     int nrOfDataColumns = dh.NumberOfDataColumns;
 
-                    object[,] result = dh.GetArray(ADXExcelError.xlErrNA);
+                    object[,] result = dh.GetArray(ADXExcelError.xlErrorNA);
 
                     for (int i = dh.currentSegmentStart; i < dh.currentSegmentEnd; i++)
                     {
@@ -133,11 +133,11 @@ namespace MimeRo
                         // difference.
                         if (dh.GetValueAt(comparisonValues1, i) == null)
                         {
-                            result[i, 0] = ADXExcelError.xlErrNA;
+                            result[i, 0] = ADXExcelError.xlErrorNA;
                         }
                         else if (nrOfDataColumns != 1 && dh.GetValueAt(baseValues, i) == null)
                         {
-                            result[i, 0] = ADXExcelError.xlErrNA;
+                            result[i, 0] = ADXExcelError.xlErrorNA;
                         }
                         else
                         {
@@ -159,7 +159,7 @@ namespace MimeRo
                             }
                             else
                             {
-                                result[i, 0] = ADXExcelError.xlErrNA;
+                                result[i, 0] = ADXExcelError.xlErrorNA;
                             }
                         }
                     }
@@ -208,7 +208,7 @@ namespace MimeRo
 
                 int nrOfDataColumns = dh.NumberOfDataColumns;
 
-                object[,] values = dh.GetArray(ADXExcelError.xlErrNA);
+                object[,] values = dh.GetArray(ADXExcelError.xlErrorNA);
                 int minIndex = 0;
                 int maxIndex = 0;
                 double minValue = double.MaxValue;
@@ -696,7 +696,7 @@ namespace MimeRo
                     DataParsing.UDFDataHandling.DataHandler dh = DataParsing.UDFDataHandling.DataHandlerFactory.CreateDataHandlerFromValues(comparisonValues1);
                     dh.SetSegments(segmentNumber, segmentStart, segmentEnd, comparisonValues1, comparisonValues2, comparisonValues3, null);
 
-                    object[,] formattedValues = dh.GetArray(ADXExcelError.xlErrNA);
+                    object[,] formattedValues = dh.GetArray(ADXExcelError.xlErrorNA);
 
                     int segmentRealStart = dh.currentSegmentStart;
                     int segmentRealEnd = dh.currentSegmentEnd;
@@ -708,7 +708,7 @@ namespace MimeRo
                         object val = dh.GetValueAt(dh.currentSegment, i);
                         if (val == null)
                         {
-                            formattedValues[i, 0] = ADXExcelError.xlErrNA;
+                            formattedValues[i, 0] = ADXExcelError.xlErrorNA;
                         }
                         else
                         {
@@ -738,7 +738,7 @@ namespace MimeRo
                         maxIndex = dhFormatted.MaxIndex(formattedValues, dh.currentSegmentStart, dh.currentSegmentEnd);
                     }
 
-                    return Helpers.UDFHelpers.LabelsDensity(formattedValues, labelDensity, minIndex, maxIndex, ADXExcelError.xlErrNA, segmentRealStart, segmentRealEnd);
+                    return Helpers.UDFHelpers.LabelsDensity(formattedValues, labelDensity, minIndex, maxIndex, ADXExcelError.xlErrorNA, segmentRealStart, segmentRealEnd);
 
                 }, true /*logExecutionTime*/);
             }

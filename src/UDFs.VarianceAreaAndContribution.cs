@@ -28,7 +28,7 @@ namespace MimeRo
                         baseValues);
                     // With returnNA, rows that aren't highlighted get #N/A so Excel leaves out
                     // those points instead of drawing them at zero.
-                    var array = returnNA ? dataHandler.GetArray(ADXExcelError.xlErrNA) : dataHandler.GetArray();
+                    var array = returnNA ? dataHandler.GetArray(ADXExcelError.xlErrorNA) : dataHandler.GetArray();
 
                     foreach (var highlight in highlights)
                     {
@@ -809,12 +809,12 @@ namespace MimeRo
                         }
                         else
                         {
-                            result[i, 0] = ADXExcelError.xlErrNA;
+                            result[i, 0] = ADXExcelError.xlErrorNA;
                         }
                     }
                     else
                     {
-                        result[i, 0] = ADXExcelError.xlErrNA;
+                        result[i, 0] = ADXExcelError.xlErrorNA;
                     }
                 }
 
@@ -894,7 +894,7 @@ namespace MimeRo
                 }
                 else
                 {
-                    return ADXExcelError.xlErrNA;
+                    return ADXExcelError.xlErrorNA;
                 }
             }
         }

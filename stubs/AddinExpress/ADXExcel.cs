@@ -24,8 +24,7 @@ namespace AddinExpress.MSO
         xlErrorNull,
         xlErrorRef,
         xlErrorName,
-        xlErrorNA,
-        xlErrNA
+        xlErrorNA
     }
 
     public enum ADXCTPDockPosition

@@ -189,7 +189,7 @@ namespace AddinExpress.MSO
     /// </summary>
     public class ADXXLLModule : ADXModuleBase
     {
-        /// <summary>Excel's error codes of the errors a worksheet function sees or returns; xlErrNA is #N/A too.</summary>
+        /// <summary>Excel's error codes of the errors a worksheet function sees or returns.</summary>
         private static readonly Dictionary<ADXExcelError, int> errorCodes = new Dictionary<ADXExcelError, int>
         {
             { ADXExcelError.xlErrorNull, Excel.Formula.ErrorNull }, { ADXExcelError.xlErrorRef, Excel.Formula.ErrorRef },
@@ -321,7 +321,7 @@ namespace AddinExpress.MSO
             }
             if (value is ADXExcelError error)
             {
-                return errorCodes.TryGetValue(error, out int code) ? code : errorCodes[ADXExcelError.xlErrorNA];
+                return errorCodes[error];
             }
             return value is int || value is long || value is short || value is float || value is decimal ? Convert.ToDouble(value) : value;
         }
