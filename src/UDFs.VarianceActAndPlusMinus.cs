@@ -414,7 +414,7 @@ namespace MimeRo
 						{
                             // The deviation stays 0 when the base is zero in relative mode. The
                             // upper/lower decision then depends only on signs being non-zero, so
-                            // that row always goes to the upper label.
+                            // that row always goes to the lower label.
                             double deviation = 0;
                             if (absolute)
                             {
@@ -436,8 +436,8 @@ namespace MimeRo
                             // Each row shows its label in exactly one of the two series. The upper
                             // series clears rows meant for the lower one, and the lower series
                             // clears the rest.
-                            var displayLowerLabel = ShouldDisplayLowerLabels(dh, deviation, comparisonValues, baseValues, i);
-                            if ((upper && !displayLowerLabel)||(!upper && displayLowerLabel))
+                            var displayUpperLabel = ShouldDisplayUpperLabels(dh, deviation, comparisonValues, baseValues, i);
+                            if ((upper && !displayUpperLabel)||(!upper && displayUpperLabel))
                             {
                                 labelValues[i, 0] = null;
                             }
@@ -452,7 +452,7 @@ namespace MimeRo
             /// text or error cells, and such rows return false. A positive deviation with a
             /// positive comparison, or a negative deviation with a positive base, returns true.
             /// </summary>
-            private static bool ShouldDisplayLowerLabels(DataHandler dh, double deviation, object[,] values, object[,] baseValues, int i)
+            private static bool ShouldDisplayUpperLabels(DataHandler dh, double deviation, object[,] values, object[,] baseValues, int i)
             {
                 double? comparisonValue = dh.GetValueAt(values, i) as double?;
                 double? baseValue = dh.GetValueAt(baseValues, i) as double?;
