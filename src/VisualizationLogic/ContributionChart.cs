@@ -1493,11 +1493,9 @@ namespace MimeRo.VisualizationLogic
 
         public override void SetDifferenceHighlightLabel(int number)
         {
-            //if the difference higlight is the second one and shoulShowFormulaLabel
-            //we don't format the label here because the values are not yet properly computed
-            //formatting will be applied in FinishDifferenceHighlightCalculation method
-            bool shouldFormatLabel = number == 2 && ShouldOffsetDifferenceHighlight;
-            constructor.SetDifferenceHighlightLabel(AbsoluteFormat, RelativeFormat, number, shouldFormatLabel);
+            // Only the second difference highlight is offset, and only when offsetting is on.
+            bool shouldOffset = number == 2 && ShouldOffsetDifferenceHighlight;
+            constructor.SetDifferenceHighlightLabel(AbsoluteFormat, RelativeFormat, number, shouldOffset);
         }
 
         internal override string GetDifferenceHighlightValuesColumn()
