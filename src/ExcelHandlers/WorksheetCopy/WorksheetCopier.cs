@@ -165,7 +165,7 @@ namespace MimeRo.ExcelHandlers.WorksheetCopy
             var suffixReportInReference = "!RE" + chart.ReportId + "_";
             SeriesCollection seriesCollection = ((_Chart)chart.chart).SeriesCollection();
             var categories = "VI" + chart.id + "_Categories";
-            bool b = true;
+            bool firstCategories = true;
             bool formulaChanged = false;
             bool changingWorkbook = copyType == CopyType.CopyInADifferentWorkbook;
 
@@ -193,16 +193,16 @@ namespace MimeRo.ExcelHandlers.WorksheetCopy
                         formulaSplit[YVALUES] = ReplaceSheetName(formulaSplit[YVALUES], suffixInReference, destinationNameWithQuoteMarks);
 
                         // When copying to another workbook, the first series whose x values use
-                        // the categories range has that range set aside once (b becomes false) and
+                        // the categories range has that range set aside once (firstCategories becomes false) and
                         // replaced with the constant {0}. It is put back after the formula has
                         // been written.
-                        if (changingWorkbook & b)
+                        if (changingWorkbook & firstCategories)
                         {
                             if (formulaSplit[XVALUES].Contains(categories))
                             {
                                 categories = formulaSplit[XVALUES];
                                 formulaSplit[XVALUES] = "{0}";   ////this will be changed later when x values are set to array
-                                b = false;
+                                firstCategories = false;
                                 formulaChanged = true;
                             }
                         }
@@ -226,9 +226,8 @@ namespace MimeRo.ExcelHandlers.WorksheetCopy
                         {
                             ////this makes the formula point to the values again
                             formulaChanged = false;
-                            // Index 1 is XVALUES; this puts back the categories reference that was
-                            // saved earlier.
-                            formulaSplit[1] = categories;
+                            // This puts back the categories reference that was saved earlier.
+                            formulaSplit[XVALUES] = categories;
                             series.Formula = string.Join(",", formulaSplit);
                         }
 

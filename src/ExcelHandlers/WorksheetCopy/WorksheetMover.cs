@@ -37,17 +37,17 @@ namespace MimeRo.ExcelHandlers.WorksheetCopy
                     {
                         dynamic chartObject = charts.Item(i);
                         dynamic excelChart = chartObject.Chart;
-                        dynamic reportID = ChartHelpers.GetChartId(excelChart);
+                        dynamic chartId = ChartHelpers.GetChartId(excelChart);
 
                         // A chart that is not a Zebra chart ends the whole update, not only this
                         // chart. The charts after it are left unchanged.
-                        if (!IsZebraChart(reportID)) return;
+                        if (!IsZebraChart(chartId)) return;
 
-                        VisualizationLogic.Chart chart = ChartHelpers.LoadChart(reportID, excelChart, false, newWorksheet);
+                        VisualizationLogic.Chart chart = ChartHelpers.LoadChart(chartId, excelChart, false, newWorksheet);
 
                         Excel.SeriesCollection seriesCollection = excelChart.SeriesCollection();
-                        dynamic categoriesName = "VI" + reportID + "_" + "Categories";
-                        dynamic chartName = "!VI" + reportID + "_";
+                        dynamic categoriesName = "VI" + chartId + "_" + "Categories";
+                        dynamic suffixInReference = "!VI" + chartId + "_";
                         string reportName = "!RE" + chart.ReportId + "_";
                         bool firstCategories = true;
                         bool categoriesReplaced = false;
@@ -63,30 +63,30 @@ namespace MimeRo.ExcelHandlers.WorksheetCopy
                                 // indexes 0 to 3. A reference that itself contains a comma would
                                 // split into more parts.
                                 string[] args = series.Formula.Split(',');
-                                if (args[0].Contains(chartName))
+                                if (args[SERIESNAME].Contains(suffixInReference))
                                 {
                                     series.Name = "SeriesName";
-                                    args[0] = "=SERIES(" + this.ReplaceSheetName(args[0], chartName, destination);
+                                    args[SERIESNAME] = "=SERIES(" + this.ReplaceSheetName(args[SERIESNAME], suffixInReference, destination);
                                 }
 
-                                args[1] = this.ReplaceSheetName(args[1], chartName, destination);
-                                args[2] = this.ReplaceSheetName(args[2], chartName, destination);
+                                args[XVALUES] = this.ReplaceSheetName(args[XVALUES], suffixInReference, destination);
+                                args[YVALUES] = this.ReplaceSheetName(args[YVALUES], suffixInReference, destination);
 
                                 // Only the first series whose categories use the VI categories
                                 // name is handled this way. firstCategories stays false for the
                                 // rest of this chart.
-                                if (firstCategories && args[1].Contains(categoriesName))
+                                if (firstCategories && args[XVALUES].Contains(categoriesName))
                                 {
-                                    categoriesName = args[1];
-                                    args[1] = "{0}";
+                                    categoriesName = args[XVALUES];
+                                    args[XVALUES] = "{0}";
                                     firstCategories = false;
                                     categoriesReplaced = true;
                                 }
 
                                 if (chart.IsInReport)
                                 {
-                                    args[1] = ReplaceSheetName(args[1], reportName, destination);
-                                    args[2] = ReplaceSheetName(args[2], reportName, destination);
+                                    args[XVALUES] = ReplaceSheetName(args[XVALUES], reportName, destination);
+                                    args[YVALUES] = ReplaceSheetName(args[YVALUES], reportName, destination);
                                 }
 
                                 // Both ranges are first set to the literal {1} so the formula
@@ -103,7 +103,7 @@ namespace MimeRo.ExcelHandlers.WorksheetCopy
                                 if (categoriesReplaced)
                                 {
                                     categoriesReplaced = false;
-                                    args[1] = categoriesName;
+                                    args[XVALUES] = categoriesName;
                                     series.Formula = string.Join(",", args);
                                 }
 
