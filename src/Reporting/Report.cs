@@ -186,11 +186,11 @@ namespace MimeRo.Reporting
             // COM collections are 1-based.
             for (int i = 1; i <= groupShapes.Count; i++)
             {
-                Microsoft.Office.Interop.Excel.Shape object_clicked_on = null;
+                Microsoft.Office.Interop.Excel.Shape groupItem = null;
                 try
                 {
-                    object_clicked_on = groupShapes.Item(i);
-                    var chart = ChartHelpers.GetChartFromChartObject(object_clicked_on);
+                    groupItem = groupShapes.Item(i);
+                    var chart = ChartHelpers.GetChartFromChartObject(groupItem);
                     if (chart != null)
                     {
                         charts.Add(chart);
@@ -206,7 +206,7 @@ namespace MimeRo.Reporting
                 }
                 finally
                 {
-                    Helpers.Helpers.ReleaseComObject(object_clicked_on);
+                    Helpers.Helpers.ReleaseComObject(groupItem);
                 }
             }
             return charts;
@@ -263,10 +263,10 @@ namespace MimeRo.Reporting
             var anyWithNegativeBreak = false;
             foreach (var chart in visualizations)
             {
-                var chartWithBreakcs = chart as ContributionChart;
-                if (chartWithBreakcs != null)
+                var contributionChart = chart as ContributionChart;
+                if (contributionChart != null)
                 {
-                    if (chartWithBreakcs.HasPositiveBreak && chartWithBreakcs.UseBreakInReport)
+                    if (contributionChart.HasPositiveBreak && contributionChart.UseBreakInReport)
                     {
                         var currentMax = WorksheetHelpers.GetValueFromNamedRange(chart.name, "MaxAllowedPositiveBreak");
                         if (currentMax < maxAllowedPositiveBreak)
@@ -275,7 +275,7 @@ namespace MimeRo.Reporting
                             maxAllowedPositiveBreak = currentMax;
                         }
                     }
-                    if (chartWithBreakcs.HasNegativeBreak && chartWithBreakcs.UseBreakInReport)
+                    if (contributionChart.HasNegativeBreak && contributionChart.UseBreakInReport)
                     {
                         var currentMin = WorksheetHelpers.GetValueFromNamedRange(chart.name, "MaxAllowedNegativeBreak");
                         if (currentMin > maxAllowedNegativeBreak)
@@ -497,20 +497,20 @@ namespace MimeRo.Reporting
             var listSeparator = Helpers.Helpers.GetListSeparator();
             foreach (var chart in visualizations)
             {
-                var chartWithBreakcs = chart as ContributionChart;
-                if (chartWithBreakcs != null)
+                var contributionChart = chart as ContributionChart;
+                if (contributionChart != null)
                 {
                     anyContributionChart = true;
-                    if (chartWithBreakcs.HasPositiveBreak && chartWithBreakcs.UseBreakInReport)
+                    if (contributionChart.HasPositiveBreak && contributionChart.UseBreakInReport)
                     {
                         formulaMin = formulaMin
-                            + chartWithBreakcs.MaxAllowedPositiveBreak + listSeparator;
+                            + contributionChart.MaxAllowedPositiveBreak + listSeparator;
                         anyWithPositiveBreak = true;
                     }
-                    if (chartWithBreakcs.HasNegativeBreak && chartWithBreakcs.UseBreakInReport)
+                    if (contributionChart.HasNegativeBreak && contributionChart.UseBreakInReport)
                     {
                         formulaMax = formulaMax
-                            + chartWithBreakcs.MaxAllowedNegativeBreak + listSeparator;
+                            + contributionChart.MaxAllowedNegativeBreak + listSeparator;
                         anyWithNegativeBreak = true;
                     }
                 }
@@ -625,14 +625,14 @@ namespace MimeRo.Reporting
                 // early, so they are stored as "|" and turned back into quotes in
                 // ReturnVerticalLabelOffset.
                 var quotedFormat = "\"" + format.Replace("\"", "|") + "\"";
-                var minimumMax = ReportPrefix + "Max";
-                var maximumMin = ReportPrefix + "Min";
+                var maxName = ReportPrefix + "Max";
+                var minName = ReportPrefix + "Min";
                 // Label font size passed to the formula, the same 10 that is used in
                 // GetLabelOffset.
                 var sizeOfLabel = 10.ToString(CultureInfo.InvariantCulture);
-                var parametersMax = new List<string>
-                {   maximumMin,
-                    minimumMax,
+                var labelOffsetParameters = new List<string>
+                {   minName,
+                    maxName,
                     ((int)spaceInPoints).ToString(CultureInfo.InvariantCulture),
                     sizeOfLabel,
                     quotedFormat,
@@ -640,16 +640,15 @@ namespace MimeRo.Reporting
                     Convert.ToInt16(verticalChart).ToString(CultureInfo.InvariantCulture),
                     maxFactor.ToString(CultureInfo.InvariantCulture)
                 };
-                WorksheetHelpers.AddUdfNameOnActiveWorksheet(ReportPrefix + "LabelOffsetMax", "LabelOffset", parametersMax, "");
-                // This is the same list object, not a copy, so the LabelOffsetMax name has to be
-                // added before entries 5 and 7 are overwritten for the minimum.
-                var parametersMin = parametersMax;
+                WorksheetHelpers.AddUdfNameOnActiveWorksheet(ReportPrefix + "LabelOffsetMax", "LabelOffset", labelOffsetParameters, "");
+                // The same list is reused, so the LabelOffsetMax name has to be added before
+                // entries 5 and 7 are overwritten for the minimum.
                 // Entry 5 is the flag that selects the maximum (1) or minimum (0) offset, and
                 // entry 7 is that side's factor; the order must match the LabelOffset function's
                 // parameters.
-                parametersMin[5] = Convert.ToInt16(false).ToString(CultureInfo.InvariantCulture);
-                parametersMin[7] = minFactor.ToString(CultureInfo.InvariantCulture);
-                WorksheetHelpers.AddUdfNameOnActiveWorksheet(ReportPrefix + "LabelOffsetMin", "LabelOffset", parametersMin, "");
+                labelOffsetParameters[5] = Convert.ToInt16(false).ToString(CultureInfo.InvariantCulture);
+                labelOffsetParameters[7] = minFactor.ToString(CultureInfo.InvariantCulture);
+                WorksheetHelpers.AddUdfNameOnActiveWorksheet(ReportPrefix + "LabelOffsetMin", "LabelOffset", labelOffsetParameters, "");
             }
             else
             {
@@ -784,12 +783,12 @@ namespace MimeRo.Reporting
                 groupShapes = group.GroupItems;
                 for (int i = 1; i <= groupShapes.Count; i++)
                 {
-                    Microsoft.Office.Interop.Excel.Shape object_clicked_on = groupShapes.Item(i);
+                    Microsoft.Office.Interop.Excel.Shape groupItem = groupShapes.Item(i);
                     try
                     {
                         // A chart is reached by selecting its shape and reading the active chart.
                         // Shapes that cannot be selected are skipped.
-                        object_clicked_on.Select();
+                        groupItem.Select();
                     }
                     catch (Exception)
                     {
@@ -797,7 +796,7 @@ namespace MimeRo.Reporting
                     }
                     finally
                     {
-                        Helpers.Helpers.ReleaseComObject(object_clicked_on);
+                        Helpers.Helpers.ReleaseComObject(groupItem);
                     }
                     Chart chart = ChartHelpers.GetActiveChart();
                     if (chart != null)
