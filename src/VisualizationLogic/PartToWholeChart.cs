@@ -756,28 +756,28 @@ namespace MimeRo.VisualizationLogic
                 string unsuppressedFormat = AbsoluteFormat + ";-" + AbsoluteFormat + ";;";
                 SetSumNumberFormat(sumSeries);
 
-                string notSupressedFormat;
+                string seriesNumberFormat;
                 if (AddinModule.CurrentInstance.triggerChartEvents)
                 {
                     // Toggling ScreenUpdating on and back to its previous value appears intended
                     // to let Excel redraw before the conditional format is read from the sum
                     // labels.
-                    bool sc = AddinModule.CurrentInstance.ExcelApp.ScreenUpdating;
+                    bool screenUpdating = AddinModule.CurrentInstance.ExcelApp.ScreenUpdating;
                     AddinModule.CurrentInstance.ExcelApp.ScreenUpdating = true;
-                    AddinModule.CurrentInstance.ExcelApp.ScreenUpdating = sc;
+                    AddinModule.CurrentInstance.ExcelApp.ScreenUpdating = screenUpdating;
                 }
 
                 if (SupressLabels)
-                    notSupressedFormat = FormatHelpers.SetConditionalFormat(sumSeries, chart, ChartOrientation, AbsoluteFormat, GetPrefix(IsInReport));
+                    seriesNumberFormat = FormatHelpers.SetConditionalFormat(sumSeries, chart, ChartOrientation, AbsoluteFormat, GetPrefix(IsInReport));
                 else
-                    notSupressedFormat = unsuppressedFormat;
+                    seriesNumberFormat = unsuppressedFormat;
                 for (int i = 1; i <= seriesCollection.Count; i++)
                 {
                     Series series = null;
                     try
                     {
                         series = seriesCollection.Item(i);
-                        SetSeriesNumberFormat(series, notSupressedFormat);
+                        SetSeriesNumberFormat(series, seriesNumberFormat);
                     }
                     finally
                     {
