@@ -288,8 +288,7 @@ namespace MimeRo.Helpers
             dynamic pane = Helpers.GetActivePane(selection);
 
             // The visible range is determined by the left top cell.
-            Range visibleRange = pane.VisibleRange;
-            return visibleRange;
+            return pane.VisibleRange;
         }
 
         /// <summary>
@@ -306,38 +305,38 @@ namespace MimeRo.Helpers
             Window activeWindow = AddinModule.CurrentInstance.ExcelApp.ActiveWindow;
             // Panes is 1-based. With four panes the order is top-left, top-right, bottom-left,
             // bottom-right.
-            Pane panel1 = activeWindow.Panes[1]; // NOT 0 based
+            Pane pane1 = activeWindow.Panes[1]; // NOT 0 based
 
             if (MultiplePanes())
             {
-                Pane panel2 = activeWindow.Panes[2];
-                Pane panel4 = activeWindow.Panes[3];
+                Pane pane2 = activeWindow.Panes[2];
+                Pane pane3 = activeWindow.Panes[3];
 
                 // Selection Left and Top are in points, and so are the pane VisibleRange
                 // coordinates, so the comparison places the selection into a quadrant. Pane 2
                 // gives the vertical split line and pane 3 gives the horizontal one.
-                if (selection.Left >= panel2.VisibleRange.Left)
+                if (selection.Left >= pane2.VisibleRange.Left)
                 {
                     // intersection with the upper right or lower right screen
-                    if (selection.Top >= panel4.VisibleRange.Top)
+                    if (selection.Top >= pane3.VisibleRange.Top)
                     {
                         return activeWindow.Panes[4]; //  NOT 0 based
                     }
                     else
                     {
-                        return panel2;
+                        return pane2;
                     }
                 }
                 else
                 {
                     // intersection with the Top left or bottom left screens
-                    if (selection.Top >= panel4.VisibleRange.Top)
+                    if (selection.Top >= pane3.VisibleRange.Top)
                     {
-                        return panel4;
+                        return pane3;
                     }
                     else
                     {
-                        return panel1;
+                        return pane1;
                     }
                 }
             }
@@ -345,36 +344,36 @@ namespace MimeRo.Helpers
             // enough.
             if (TwoHorizontalPanes())
             {
-                Pane panel2 = activeWindow.Panes[2];
+                Pane pane2 = activeWindow.Panes[2];
 
-                if (selection.Left >= panel2.VisibleRange.Left)
+                if (selection.Left >= pane2.VisibleRange.Left)
                 {
                     // intersection with the right screen
-                    return panel2;
+                    return pane2;
                 }
                 else
                 {
-                    return panel1;
+                    return pane1;
                 }
             }
             if (TwoVerticalPanes())
             {
-                Pane panel2 = activeWindow.Panes[2];
+                Pane pane2 = activeWindow.Panes[2];
 
-                if (selection.Top >= panel2.VisibleRange.Top)
+                if (selection.Top >= pane2.VisibleRange.Top)
                 {
                     // intersection with the lower screen
-                    return panel2;
+                    return pane2;
                 }
                 else
                 {
-                    return panel1;
+                    return pane1;
                 }
             }
 
             // With no split, and also when no branch above applies, the first pane is the whole
             // window.
-            return panel1;
+            return pane1;
         }
 
         // when a user selects 1 cell in the worksheet,
@@ -393,8 +392,8 @@ namespace MimeRo.Helpers
         public static string GetVersion()
         {
             // FileVersion comes from the add-in assembly's file version resource.
-            var ss = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location).FileVersion;
-            return ss.Remove(ss.Length - 2);
+            var fileVersion = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location).FileVersion;
+            return fileVersion.Remove(fileVersion.Length - 2);
         }
 
         public static void CheckIfSeparatorsAreTheSame()
@@ -733,15 +732,15 @@ namespace MimeRo.Helpers
                 return null;
             }
 
-            var us = internationalLocalSetting.Cast<object>().ToArray();
+            var settingValues = internationalLocalSetting.Cast<object>().ToArray();
             // An index past the end gives null instead of throwing.
-            if ((int) property > us.Length)
+            if ((int) property > settingValues.Length)
             {
                 return null;
             }
 
             // This shifts the 1-based enum value to the 0-based managed array.
-            return us[(int) property - 1].ToString();
+            return settingValues[(int) property - 1].ToString();
         }
 
         public static string GetExcelRowSeparator()
