@@ -142,8 +142,7 @@ namespace MimeRo.Exporting
 						+ (!String.IsNullOrEmpty(updatingStatusError) ? (Environment.NewLine + Notifications.ExportStaticSnapshotError) : String.Empty);
 					// A non-empty snapshot error still counts as a successful export; the user is
 					// only told that the snapshot step failed on some sheets.
-					var batchFinishedRejectedWin = new ExportSuccessful(Notifications.ExportStaticExcel, additionalInfoText, newFileName);
-					batchFinishedRejectedWin.ShowDialog();
+					new ExportSuccessful(Notifications.ExportStaticExcel, additionalInfoText, newFileName).ShowDialog();
 				}
 				return;
 			}
@@ -153,8 +152,7 @@ namespace MimeRo.Exporting
 				// nothing is rethrown.
 				LogHelper.Write(DebugLogger.LogOutput.Exceptions, Helpers.Helpers.FormatExceptionMessage(ex));
 				// notify user about unsuccessful export
-				var unsuccessfulReport = new MessageBox(Notifications.ExportUnsuccessful);
-				unsuccessfulReport.ShowDialog();
+				new MessageBox(Notifications.ExportUnsuccessful).ShowDialog();
 			}
 			finally
 			{
