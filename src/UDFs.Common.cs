@@ -108,12 +108,12 @@ namespace MimeRo
                 }
             }
 
-            private static bool Max(double value, double currentMax)
+            private static bool IsGreater(double value, double currentMax)
             {
                 return value > currentMax;
             }
 
-            private static bool Min(double value, double currentMin)
+            private static bool IsLess(double value, double currentMin)
             {
                 return value < currentMin;
             }
@@ -366,7 +366,7 @@ namespace MimeRo
             {
                 return UDFWrapper.SafelyRunUdf(() =>
                 {
-                    return GetExtreme(Max, py, act, fc, tgt, pyOutliers, pyInvOutliers, actOutliers, actInvOutliers, fcOutliers,
+                    return GetExtreme(IsGreater, py, act, fc, tgt, pyOutliers, pyInvOutliers, actOutliers, actInvOutliers, fcOutliers,
                         fcInvOutliers, tgtOutliers, tgtInvOutliers);
                 }, true);
             }
@@ -375,7 +375,7 @@ namespace MimeRo
             {
                 return UDFWrapper.SafelyRunUdf(() =>
                 {
-                    return GetExtreme(Min, py, act, fc, tgt, pyOutliers, pyInvOutliers, actOutliers, actInvOutliers, fcOutliers,
+                    return GetExtreme(IsLess, py, act, fc, tgt, pyOutliers, pyInvOutliers, actOutliers, actInvOutliers, fcOutliers,
                         fcInvOutliers, tgtOutliers, tgtInvOutliers);
                 }, true);
             }
@@ -421,7 +421,7 @@ namespace MimeRo
             {
                 return UDFWrapper.SafelyRunUdf(() =>
                 {
-                    return GetExtreme(ValueIsPositive, Max, baseValues, comparisonValues1, comparisonValues2, comparisonValues3,
+                    return GetExtreme(ValueIsPositive, IsGreater, baseValues, comparisonValues1, comparisonValues2, comparisonValues3,
                         absolute, maxLimit);
                 }, true);
             }
@@ -431,7 +431,7 @@ namespace MimeRo
             {
                 return UDFWrapper.SafelyRunUdf(() =>
                 {
-                    return GetExtreme(ValueIsNegative, Min, baseValues, comparisonValues1, comparisonValues2, comparisonValues3,
+                    return GetExtreme(ValueIsNegative, IsLess, baseValues, comparisonValues1, comparisonValues2, comparisonValues3,
                         absolute, minLimit);
                 }, true);
             }

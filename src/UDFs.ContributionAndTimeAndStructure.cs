@@ -667,7 +667,7 @@ namespace MimeRo
                     int max = 0;
                     DataHandler dh = null;
 
-                    var density_enm = (LabelDensity)density;
+                    var labelDensity = (LabelDensity)density;
 
                     var list = new List<object[,]>();
                     list.Add(py);
@@ -690,13 +690,13 @@ namespace MimeRo
                                 result = dh.GetArray(string.Empty);
                             }
 
-                            if (density_enm == LabelDensity.FirstLastAndMinMax || density_enm == LabelDensity.MinMax)
+                            if (labelDensity == LabelDensity.FirstLastAndMinMax || labelDensity == LabelDensity.MinMax)
                             {
                                 min = dh.MinIndex(item);
                                 max = dh.MaxIndex(item);
                             }
 
-                            var arr = UDFHelpers.LabelsDensity(item, density_enm, min, max, string.Empty, -1, -1);
+                            var arr = UDFHelpers.LabelsDensity(item, labelDensity, min, max, string.Empty, -1, -1);
                             for (int i = 0; i < arr.GetLength(0); i++)
                             {
                                 for (int j = 0; j < arr.GetLength(1); j++)
@@ -742,17 +742,17 @@ namespace MimeRo
                     // A handler is rebuilt over the filtered array, so min and max are found among
                     // the current segment's values only.
                     dh = DataHandlerFactory.CreateDataHandlerFromValues(array);
-                    var density_enm = (LabelDensity)density;
+                    var labelDensity = (LabelDensity)density;
 
                     var min = 0;
                     var max = 0;
-                    if (density_enm == LabelDensity.FirstLastAndMinMax || density_enm == LabelDensity.MinMax)
+                    if (labelDensity == LabelDensity.FirstLastAndMinMax || labelDensity == LabelDensity.MinMax)
                     {
                         min = dh.MinIndex(array);
                         max = dh.MaxIndex(array);
                     }
 
-                    return UDFHelpers.LabelsDensity(array, density_enm, min, max, ADXExcelError.xlErrorNA, start, end);
+                    return UDFHelpers.LabelsDensity(array, labelDensity, min, max, ADXExcelError.xlErrorNA, start, end);
                 }, true);
             }
 
@@ -763,10 +763,10 @@ namespace MimeRo
                     int min = 0;
                     int max = 0;
 
-                    var density_enm = (LabelDensity)density;
+                    var labelDensity = (LabelDensity)density;
 
                     DataHandler dh = DataHandlerFactory.CreateDataHandlerFromValues(values);
-                    if (density_enm == LabelDensity.FirstLastAndMinMax || density_enm == LabelDensity.MinMax)
+                    if (labelDensity == LabelDensity.FirstLastAndMinMax || labelDensity == LabelDensity.MinMax)
                     {
                         min = dh.MinIndex(values);
                         max = dh.MaxIndex(values);
@@ -780,7 +780,7 @@ namespace MimeRo
                         result[i, 0] = value;
                     }
 
-                    return UDFHelpers.LabelsDensity(result, density_enm, min, max, string.Empty, -1, -1);
+                    return UDFHelpers.LabelsDensity(result, labelDensity, min, max, string.Empty, -1, -1);
                 }, true);
             }
 
@@ -807,11 +807,11 @@ namespace MimeRo
                         }
                     }
 
-                    var density_enm = (LabelDensity)density;
+                    var labelDensity = (LabelDensity)density;
 
                     var min = 0;
                     var max = 0;
-                    if (density_enm == LabelDensity.FirstLastAndMinMax || density_enm == LabelDensity.MinMax)
+                    if (labelDensity == LabelDensity.FirstLastAndMinMax || labelDensity == LabelDensity.MinMax)
                     {
                         // Min and max come from the whole segment range, not just the labels that
                         // passed ShouldShowLabel, so a hidden extreme can still be picked.
@@ -819,7 +819,7 @@ namespace MimeRo
                         max = dh.MaxIndex(dh.currentSegment, start, end);
                     }
 
-                    return UDFHelpers.LabelsDensity(array, density_enm, min, max, ADXExcelError.xlErrorNA, start, end);
+                    return UDFHelpers.LabelsDensity(array, labelDensity, min, max, ADXExcelError.xlErrorNA, start, end);
                 }, true);
             }
 
@@ -863,15 +863,15 @@ namespace MimeRo
 
                     var min = 0;
                     var max = 0;
-                    var density_enm = (LabelDensity)density;
+                    var labelDensity = (LabelDensity)density;
 
-                    if (density_enm == LabelDensity.FirstLastAndMinMax || density_enm == LabelDensity.MinMax)
+                    if (labelDensity == LabelDensity.FirstLastAndMinMax || labelDensity == LabelDensity.MinMax)
                     {
                         min = dh.MinIndex(array);
                         max = dh.MaxIndex(array);
                     }
 
-                    return UDFHelpers.LabelsDensity(array, density_enm, min, max, string.Empty, -1, -1);
+                    return UDFHelpers.LabelsDensity(array, labelDensity, min, max, string.Empty, -1, -1);
                 }, true);
             }
         }
