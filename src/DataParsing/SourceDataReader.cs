@@ -126,13 +126,13 @@ namespace MimeRo.DataParsing
     {
       // For a selection of several areas, Rows refers to the first area only, so every other area
       // is compared with that one's height.
-      var firstArea = selection.Rows.Count;
+      var firstAreaRowCount = selection.Rows.Count;
       // A first area of a single row never counts as side by side, so such selections are left to
       // the stacking check below.
-      if (firstArea == 1) return false;
+      if (firstAreaRowCount == 1) return false;
       foreach (Excel.Range area in selection.Areas)
       {
-        if (area.Rows.Count != firstArea) return false;
+        if (area.Rows.Count != firstAreaRowCount) return false;
       }
       return true;
     }
@@ -142,10 +142,10 @@ namespace MimeRo.DataParsing
     /// </summary>
     private static bool ValidRowsSelected(Excel.Range selection)
     {
-      var firstArea = selection.Columns.Count;
+      var firstAreaColumnCount = selection.Columns.Count;
       foreach (Excel.Range area in selection.Areas)
       {
-        if (area.Columns.Count != firstArea) return false;
+        if (area.Columns.Count != firstAreaColumnCount) return false;
       }
       return true;
     }

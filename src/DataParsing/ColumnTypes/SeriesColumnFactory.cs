@@ -181,8 +181,7 @@ namespace MimeRo.DataParsing.ColumnTypes
 
         private bool HeaderValuePresentAndNotScenarioAliases(Range header)
         {
-            var headerValuePresentAndMappedTolerantly = header.Value2 != null && !aliases.Contains(header.Value2.ToString().ToUpper());
-            return headerValuePresentAndMappedTolerantly;
+            return header.Value2 != null && !aliases.Contains(header.Value2.ToString().ToUpper());
         }
 
         private bool StructureChart()

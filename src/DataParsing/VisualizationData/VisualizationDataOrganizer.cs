@@ -340,7 +340,7 @@ namespace MimeRo.DataParsing.VisualizationData
 
             // The title found outside the series columns is used only when exactly one chart is
             // drawn.
-            bool useGivenTitleTitle = (numberOfCharts == 1 && rowsAndColumnsHandler.titlePresentOutsideOfSeriesColumn);
+            bool titleOutsideOfSeriesColumn = (numberOfCharts == 1 && rowsAndColumnsHandler.titlePresentOutsideOfSeriesColumn);
 
             for (int chartNumberCounter = 0; chartNumberCounter < numberOfCharts; chartNumberCounter++)
             {
@@ -348,7 +348,7 @@ namespace MimeRo.DataParsing.VisualizationData
 
                 // The returned index is passed to the next chart, so each chart takes up the
                 // series that follow the previous chart's series.
-                currentSerieColumn = data.SetCurrentVisualizationData(categories, categoryClass1, categoryClass2, currentSerieColumn, series, useGivenTitleTitle);
+                currentSerieColumn = data.SetCurrentVisualizationData(categories, categoryClass1, categoryClass2, currentSerieColumn, series, titleOutsideOfSeriesColumn);
 
                 visualizationsData.Add(data);
             }
