@@ -47,7 +47,7 @@ namespace MimeRo.Forms.Export
 
                 //Only a chart, a range of several cells or a group can be exported as selection
                 if (!(selectedShape is Microsoft.Office.Interop.Excel.Chart ||
-                    selectedShape is Microsoft.Office.Interop.Excel.Range rslectedRange && rslectedRange.Cells.Count > 1 ||
+                    selectedShape is Microsoft.Office.Interop.Excel.Range selectedRange && selectedRange.Cells.Count > 1 ||
                     selectedShape is Microsoft.Office.Interop.Excel.GroupObject))
                 {
                     new MessageBox(PdfExportOptions.PdfExportSelectionWarning, this).ShowDialog();
@@ -97,7 +97,7 @@ namespace MimeRo.Forms.Export
         private void PreviewTextInputIsInteger(object sender, TextCompositionEventArgs e)
         {
             // Each typed chunk must parse as an int. Pasted text is not filtered by this event.
-            if (!int.TryParse(e.Text, out var a))
+            if (!int.TryParse(e.Text, out _))
             {
                 e.Handled = true;
             }

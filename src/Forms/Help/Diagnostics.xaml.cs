@@ -336,16 +336,16 @@ namespace MimeRo.Forms.Help
                 // When there is no presentation source, for example with no owner shown on screen,
                 // the WPF DPI lines are left out entirely.
                 var presentationSource = Owner != null ? PresentationSource.FromVisual(Owner) : null;
-                double wpfDpiXx = 0;
-                double wpfDpiYy = 0;
+                double wpfDpiX = 0;
+                double wpfDpiY = 0;
                 if (presentationSource != null)
                 {
                     // TransformToDevice holds the scale against 96 DPI. For example, M11 = 1.25
                     // gives 120.
-                    wpfDpiXx = 96 * presentationSource.CompositionTarget.TransformToDevice.M11;
-                    wpfDpiYy = 96 * presentationSource.CompositionTarget.TransformToDevice.M22;
-                    debugString.AppendLine("WPF dpiX: " + wpfDpiXx);
-                    debugString.AppendLine("WPF dpiY: " + wpfDpiYy);
+                    wpfDpiX = 96 * presentationSource.CompositionTarget.TransformToDevice.M11;
+                    wpfDpiY = 96 * presentationSource.CompositionTarget.TransformToDevice.M22;
+                    debugString.AppendLine("WPF dpiX: " + wpfDpiX);
+                    debugString.AppendLine("WPF dpiY: " + wpfDpiY);
                 }
 
                 debugString.AppendLine("PrimaryScreenHeight: " + SystemParameters.PrimaryScreenHeight);
