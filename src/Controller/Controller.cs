@@ -60,18 +60,18 @@ namespace MimeRo.Controller
                 Style style = AddinModule.CurrentInstance.DefaultStyle;
                 VisualizationDataOrganizer sourceData = new VisualizationDataOrganizer(chartTask, chartOptions, chartOrientation, style, selection);
                 sourceData.GetData();
-                bool isInertionOk = true;
+                bool isInsertionOk = true;
                 // Stops at the first data set that fails to parse. The charts already inserted
                 // stay, but no report is made from them.
                 foreach (var visualizationData in sourceData.visualizationsData)
                 {
-                    isInertionOk = InsertAChart(chartTask, chartShape, chartOrientation, absolute, chartOptions, visualizationData, style, selection, chartNames);
-                    if (!isInertionOk) break;
+                    isInsertionOk = InsertAChart(chartTask, chartShape, chartOrientation, absolute, chartOptions, visualizationData, style, selection, chartNames);
+                    if (!isInsertionOk) break;
                 }
                 // Inserting charts changes the selection, so the user's selection is restored
                 // before a report is made or a chart is selected.
                 fullSelection?.Select();
-                if (ShouldProduceAReport(sourceData, isInertionOk))
+                if (ShouldProduceAReport(sourceData, isInsertionOk))
                 {
                     LogHelper.Write(DebugLogger.LogOutput.Events, "Create report from inserted charts.");
                     smallMultiples = ProduceAReport(chartNames, selection);

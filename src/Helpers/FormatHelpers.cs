@@ -281,9 +281,9 @@ namespace MimeRo.Helpers
                 maximum = minimum + 1;
             }
 
-            Axis ca = (Axis)chart.Axes(XlAxisType.xlCategory, XlAxisGroup.xlPrimary);
+            Axis categoryAxis = (Axis)chart.Axes(XlAxisType.xlCategory, XlAxisGroup.xlPrimary);
             double reservedSize = orientation == VisualizationLogic.ChartOrientation.Vertical ?
-                chart.PlotArea.Width - ca.Width : chart.PlotArea.Height - ca.Height;
+                chart.PlotArea.Width - categoryAxis.Width : chart.PlotArea.Height - categoryAxis.Height;
             // This gives the number of chart points per data unit along the value axis. When both
             // named ranges read the same value, maximum is set one above it so the divisor is not zero.
             return reservedSize / (maximum - minimum);

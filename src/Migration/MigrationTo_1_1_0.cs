@@ -151,11 +151,11 @@ namespace MimeRo.Migration
 
 			//value axes
 			chart[XlAxisType.xlValue, XlAxisGroup.xlSecondary] = true;
-			Axis secondarValueAxis = chart.Axes(XlAxisType.xlValue, XlAxisGroup.xlSecondary);
-			secondarValueAxis.ReversePlotOrder = true;
-			secondarValueAxis.ScaleType = XlScaleType.xlScaleLogarithmic;
-			secondarValueAxis.LogBase = 2;
-			secondarValueAxis.Delete(); // no need for secondarValueAxis
+			Axis secondaryValueAxis = chart.Axes(XlAxisType.xlValue, XlAxisGroup.xlSecondary);
+			secondaryValueAxis.ReversePlotOrder = true;
+			secondaryValueAxis.ScaleType = XlScaleType.xlScaleLogarithmic;
+			secondaryValueAxis.LogBase = 2;
+			secondaryValueAxis.Delete(); // no need for secondaryValueAxis
 		}
 
 		private void UpdateStructureDotCharts(Dictionary<int, Chart> charts)
