@@ -42,12 +42,12 @@ namespace MimeRo.DataParsing.UDFDataHandling
         {
             return new object[Count, 1];
         }
-        public object[,] GetArray(ADXExcelError xlErrorNa)
+        public object[,] GetArray(ADXExcelError error)
         {
             var newArray = GetArray();
             for (var i = 0; i < Count; i++)
             {
-                newArray[i, 0] = xlErrorNa;
+                newArray[i, 0] = error;
             }
             return newArray;
         }
