@@ -76,7 +76,7 @@ namespace MimeRo.Helpers
             {
                 // The active chart is released in finally, including when it was null or the
                 // lookup failed.
-                Helpers.ReleaseComObject((object)activeChart);
+                Helpers.ReleaseComObject(activeChart);
             }
 
             return -1;
@@ -104,7 +104,7 @@ namespace MimeRo.Helpers
             }
             finally
             {
-                Helpers.ReleaseComObject((object)shape);
+                Helpers.ReleaseComObject(shape);
             }
 
             return -1;
@@ -146,7 +146,7 @@ namespace MimeRo.Helpers
             }
             finally
             {
-                Helpers.ReleaseComObject((object)chart);
+                Helpers.ReleaseComObject(chart);
             }
         }
 
@@ -170,7 +170,7 @@ namespace MimeRo.Helpers
                     }
                     catch (Exception)
                     {
-                        Helpers.ReleaseComObject((object)shape);
+                        Helpers.ReleaseComObject(shape);
                         continue;
                     }
                     
@@ -179,12 +179,12 @@ namespace MimeRo.Helpers
                         return shape;
                     }
 
-                    Helpers.ReleaseComObject((object)shape);
+                    Helpers.ReleaseComObject(shape);
                 }
             }
             finally
             {
-                Helpers.ReleaseComObject((object)shapes);
+                Helpers.ReleaseComObject(shapes);
             }
 
             return null;

@@ -203,7 +203,7 @@ namespace MimeRo.Helpers {
             // "#,##". For example "#,##0,," has 3 commas, less 1, giving 1000^2 = 1,000,000, and
             // "0," gives 1000.
             int num = format.Count((char c) => c == ',') - (flag ? 1 : 0);
-            return (int)Math.Pow(1000.0, (double)num);
+            return (int)Math.Pow(1000.0, num);
         }
 
         private static bool IsAbsoluteFormat(string format) {

@@ -142,7 +142,7 @@ namespace MimeRo.Migration
 			bottomAxis.ReversePlotOrder = true;
 			bottomAxis.TickLabelPosition = XlTickLabelPosition.xlTickLabelPositionLow;
 			chart.SetElement(Microsoft.Office.Core.MsoChartElementType.msoElementSecondaryCategoryAxisReverse);
-			((ChartGroup)((Microsoft.Office.Interop.Excel._Chart)chart).ChartGroups((object)2)).Overlap = 100;
+			((ChartGroup)((Microsoft.Office.Interop.Excel._Chart)chart).ChartGroups(2)).Overlap = 100;
 			if (!partWholeChart.data.HasCategories)
 				bottomAxis.TickLabelPosition = XlTickLabelPosition.xlTickLabelPositionNone;
 

@@ -30,10 +30,9 @@ namespace MimeRo.VisualizationLogic {
             ChartOrientation chartOrientation, ChartOptions chartOptions, bool absolute, VisualizationData data, Style style,
             Range fullSelection)
             : base(chartTask, chartShape, chartOrientation, chartOptions, absolute, data, style, fullSelection) {
-            // The comparison column is drawn on the left and the base column on the right; both
-            // casts throw if the data holds another column type.
-            LeftColumn = (SeriesColumn)this.data.ComparisonColumn1;
-            RightColumn = (SeriesColumn)this.data.BaseColumn;
+            // The comparison column is drawn on the left and the base column on the right.
+            LeftColumn = this.data.ComparisonColumn1;
+            RightColumn = this.data.BaseColumn;
             LeftColumnName = ComparisonColumn1;
             RightColumnName = BaseColumn;
         }
@@ -44,8 +43,8 @@ namespace MimeRo.VisualizationLogic {
             // turned back on at the end.
             saveProperties = false;
 
-            LeftColumn = (SeriesColumn)data.ComparisonColumn1;
-            RightColumn = (SeriesColumn)data.BaseColumn;
+            LeftColumn = data.ComparisonColumn1;
+            RightColumn = data.BaseColumn;
             LeftColumnName = ComparisonColumn1;
             RightColumnName = BaseColumn;
             if (hookEvents) {

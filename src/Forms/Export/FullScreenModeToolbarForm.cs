@@ -292,7 +292,7 @@ namespace MimeRo.Forms.Export
 
             }
 
-            CurrentWorksheet.Text = (String)(index + "/" + count);
+            CurrentWorksheet.Text = index + "/" + count;
         }
 
         /// <summary>

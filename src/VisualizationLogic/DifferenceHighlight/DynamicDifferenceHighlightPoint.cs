@@ -47,7 +47,7 @@ namespace MimeRo.VisualizationLogic.DifferenceHighlight
             // matches, it ends at series.Count + 1. Example: with scenarios A, B, C and a match on
             // B, the value is 2.
             var seriesToRead = 1;
-            if ((int)dataColumn != 0)
+            if (dataColumn != ChartConstant.DataColumn.None)
             {
                 foreach (var serie in series)
                 {

@@ -481,7 +481,7 @@ namespace MimeRo.VisualizationLogic.SeriesConstructors
                 return;
             }
 
-            var seriesFormula = (string)series.Formula;
+            var seriesFormula = series.Formula;
             var labels = (DataLabels)series.DataLabels();
             // A dollar sign becomes a quoted "$ " literal inside the number format.
             var symbol = FormatHelpers.GetSymbol(format).Replace("$", "\"$ \"");
