@@ -821,8 +821,7 @@ namespace MimeRo
                         }
                         else
                         {
-                            var s = baseVal;
-                            values[i, 0] = s.ToString(format, numberFormat);
+                            values[i, 0] = baseVal.ToString(format, numberFormat);
                         }
                     }
                     else

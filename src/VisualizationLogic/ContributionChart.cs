@@ -518,8 +518,7 @@ namespace MimeRo.VisualizationLogic
                     }
                 }
                 // Rows with neither value stay null for the sorter.
-                var value = sorter.GetValue(fixNegative, 1, fixNegativeCount);
-                return value;
+                return sorter.GetValue(fixNegative, 1, fixNegativeCount);
             }
 
             if (column == "Contributions")
@@ -559,8 +558,7 @@ namespace MimeRo.VisualizationLogic
                         }
                     }
                 }
-                var value = sorter.GetValue(positive, 1, length);
-                return value;
+                return sorter.GetValue(positive, 1, length);
             }
 
             // by deafult all values are zeros

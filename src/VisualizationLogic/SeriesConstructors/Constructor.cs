@@ -39,8 +39,7 @@ namespace MimeRo.VisualizationLogic.SeriesConstructors
             {
                 // The sheet name is quoted so names on sheets with spaces or special characters
                 // still resolve, e.g. sheet "Q1 Data" and chart "VI3_" give "'Q1 Data'!VI3_".
-                string name = "'" + WorksheetHelpers.GetActiveWorksheetName() + "'!" + Name;
-                return name;
+                return "'" + WorksheetHelpers.GetActiveWorksheetName() + "'!" + Name;
             }
         }
 
