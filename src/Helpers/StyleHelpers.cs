@@ -378,7 +378,7 @@ namespace MimeRo.Helpers
             ibcsTemplate.target.StyleApplicator =
                 PatternFactory.GetPattern(ibcsTemplate.target);
             // Arial 10 is used with section titles and labels at 11 and report titles at 16.
-            SetDefaultFontSettings(ibcsTemplate,new Font("Arial", 10), 11, 11, 16);
+            SetDefaultFontSettings(ibcsTemplate,new Font("Arial", 10), Style.DEFAULT_CHART_TITLE_FONT_SIZE, Style.DEFAULT_LABELS_FONT_SIZE, Style.DEFAULT_REPORT_TITLE_FONT_SIZE);
             return ibcsTemplate;
         }
 
@@ -435,7 +435,7 @@ namespace MimeRo.Helpers
             zebraDarkTemplate.previousYear.markerShape = Shape.Circle;
             zebraDarkTemplate.deviationShape = DeviationShapes.PentagonArrow;
             zebraDarkTemplate.differenceDeviationShape = DifferenceDeviationShape.ArrowOpen;
-            SetDefaultFontSettings(zebraDarkTemplate,new Font("Calibri", 10), 11, 11, 16);
+            SetDefaultFontSettings(zebraDarkTemplate,new Font(Style.DEFAULT_FONT_NAME, 10), Style.DEFAULT_CHART_TITLE_FONT_SIZE, Style.DEFAULT_LABELS_FONT_SIZE, Style.DEFAULT_REPORT_TITLE_FONT_SIZE);
             // This must come after actual.color is changed above, or the line and marker keep the
             // IBCS black.
             zebraDarkTemplate.lineColor = zebraDarkTemplate.actual.color;
@@ -473,7 +473,7 @@ namespace MimeRo.Helpers
             zebraTemplate.previousYear.markerShape = Shape.Circle;
             zebraTemplate.deviationShape = DeviationShapes.PentagonArrow;
             zebraTemplate.differenceDeviationShape = DifferenceDeviationShape.ArrowOpen;
-            SetDefaultFontSettings(zebraTemplate,new Font("Calibri", 10), 11, 11, 16);
+            SetDefaultFontSettings(zebraTemplate,new Font(Style.DEFAULT_FONT_NAME, 10), Style.DEFAULT_CHART_TITLE_FONT_SIZE, Style.DEFAULT_LABELS_FONT_SIZE, Style.DEFAULT_REPORT_TITLE_FONT_SIZE);
             zebraTemplate.lineColor = zebraTemplate.actual.color;
             zebraTemplate.markerColor = zebraTemplate.actual.color;
             zebraTemplate.innerMarkerSize = 5;
@@ -511,7 +511,7 @@ namespace MimeRo.Helpers
             ecoTemplate.previousYear.border = 0.25f;
             ecoTemplate.deviationShape = DeviationShapes.PentagonArrow;
             ecoTemplate.differenceDeviationShape = DifferenceDeviationShape.ArrowOpen;
-            SetDefaultFontSettings(ecoTemplate,new Font("Calibri", 10), 11, 11, 16);
+            SetDefaultFontSettings(ecoTemplate,new Font(Style.DEFAULT_FONT_NAME, 10), Style.DEFAULT_CHART_TITLE_FONT_SIZE, Style.DEFAULT_LABELS_FONT_SIZE, Style.DEFAULT_REPORT_TITLE_FONT_SIZE);
             ecoTemplate.lineColor = ecoTemplate.actual.color;
             ecoTemplate.markerColor = ecoTemplate.actual.color;
             ecoTemplate.innerMarkerSize = 5;
@@ -547,7 +547,7 @@ namespace MimeRo.Helpers
             colorblindTemplate.previousYear.markerShape = Shape.Circle;
             colorblindTemplate.deviationShape = DeviationShapes.PentagonArrow;
             colorblindTemplate.differenceDeviationShape = DifferenceDeviationShape.ArrowOpen;
-            SetDefaultFontSettings(colorblindTemplate,new Font("Calibri", 10), 11, 11, 16);
+            SetDefaultFontSettings(colorblindTemplate,new Font(Style.DEFAULT_FONT_NAME, 10), Style.DEFAULT_CHART_TITLE_FONT_SIZE, Style.DEFAULT_LABELS_FONT_SIZE, Style.DEFAULT_REPORT_TITLE_FONT_SIZE);
             colorblindTemplate.lineColor = colorblindTemplate.actual.color;
             colorblindTemplate.markerColor = colorblindTemplate.actual.color;
             colorblindTemplate.innerMarkerSize = 5;
@@ -584,7 +584,7 @@ namespace MimeRo.Helpers
             bwTemplate.previousYear.border = 0.25f;
             bwTemplate.deviationShape = DeviationShapes.PentagonArrow;
             bwTemplate.differenceDeviationShape = DifferenceDeviationShape.ArrowOpen;
-            SetDefaultFontSettings(bwTemplate,new Font("Calibri", 10), 11, 11, 16);
+            SetDefaultFontSettings(bwTemplate,new Font(Style.DEFAULT_FONT_NAME, 10), Style.DEFAULT_CHART_TITLE_FONT_SIZE, Style.DEFAULT_LABELS_FONT_SIZE, Style.DEFAULT_REPORT_TITLE_FONT_SIZE);
             bwTemplate.lineColor = bwTemplate.actual.color;
             bwTemplate.markerColor = bwTemplate.actual.color;
             bwTemplate.innerMarkerSize = 5;
@@ -619,7 +619,7 @@ namespace MimeRo.Helpers
             orangeBlueTemplate.previousYear.markerShape = Shape.Circle;
             orangeBlueTemplate.deviationShape = DeviationShapes.HalfBlock;
             orangeBlueTemplate.differenceDeviationShape = DifferenceDeviationShape.ArrowOpen;
-            SetDefaultFontSettings(orangeBlueTemplate,new Font("Calibri", 10), 11, 11, 16);
+            SetDefaultFontSettings(orangeBlueTemplate,new Font(Style.DEFAULT_FONT_NAME, 10), Style.DEFAULT_CHART_TITLE_FONT_SIZE, Style.DEFAULT_LABELS_FONT_SIZE, Style.DEFAULT_REPORT_TITLE_FONT_SIZE);
             return orangeBlueTemplate;
         }
 
@@ -643,7 +643,7 @@ namespace MimeRo.Helpers
             warmTemplate.previousYear.markerShape = Shape.Circle;
             warmTemplate.deviationShape = DeviationShapes.PentagonArrow;
             warmTemplate.differenceDeviationShape = DifferenceDeviationShape.ArrowOpen;
-            SetDefaultFontSettings(warmTemplate,new Font("Calibri", 10), 11, 11, 16);
+            SetDefaultFontSettings(warmTemplate,new Font(Style.DEFAULT_FONT_NAME, 10), Style.DEFAULT_CHART_TITLE_FONT_SIZE, Style.DEFAULT_LABELS_FONT_SIZE, Style.DEFAULT_REPORT_TITLE_FONT_SIZE);
             return warmTemplate;
         }
 
@@ -667,7 +667,7 @@ namespace MimeRo.Helpers
             coolTemplate.previousYear.markerShape = Shape.Circle;
             coolTemplate.deviationShape = DeviationShapes.PentagonArrow;
             coolTemplate.differenceDeviationShape = DifferenceDeviationShape.ArrowOpen;
-            SetDefaultFontSettings(coolTemplate,new Font("Calibri", 10), 11, 11, 16);
+            SetDefaultFontSettings(coolTemplate,new Font(Style.DEFAULT_FONT_NAME, 10), Style.DEFAULT_CHART_TITLE_FONT_SIZE, Style.DEFAULT_LABELS_FONT_SIZE, Style.DEFAULT_REPORT_TITLE_FONT_SIZE);
             return coolTemplate;
         }
 
