@@ -997,7 +997,6 @@ namespace MimeRo.VisualizationLogic
                     // If we have a forecast segment
                     Series forecastSegment = null;
 
-                    // Triangle overlay weirdness (bug 303038)
                     if (data.HasThirdSegment)
                     {
                         sc.TryGetValue(data.ComparisonColumn3.scenario.ToString(), out forecastSegment);
