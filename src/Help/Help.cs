@@ -4,7 +4,6 @@ using System.Reflection;
 using System.Windows.Forms;
 using MimeRo.Forms;
 using MimeRo.Localizations;
-using ForMessageBox = System.Windows.Forms.MessageBox; 
 
 namespace MimeRo.Help
 {
