@@ -58,9 +58,9 @@ namespace MimeRo.Helpers
         /// </summary>
         public static System.Drawing.Color ConvertBrushToColor2(System.Windows.Media.Brush brush)
         {
-            if ((object)brush is SolidColorBrush)
+            if (brush is SolidColorBrush)
             {
-                SolidColorBrush solidBrush = (SolidColorBrush)brush as SolidColorBrush;
+                SolidColorBrush solidBrush = (SolidColorBrush)brush;
                 return System.Drawing.Color.FromArgb(solidBrush.Color.A, solidBrush.Color.R, solidBrush.Color.G, solidBrush.Color.B);
             }
 
