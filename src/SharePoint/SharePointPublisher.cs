@@ -412,7 +412,8 @@ namespace MimeRo.SharePoint
             {
                 // Splitting on quotes makes the odd indices the text inside strings. Commas there
                 // are kept, except a lone "," or an item containing "!", which is treated as
-                // argument text, so commas used as argument separators become the local separator.
+                // argument text like the even indices between strings, so commas used as argument
+                // separators become the local separator.
                 var strings = value.Split('"');
                 var result = new StringBuilder(strings[0].Replace(",", listSeparator));
                 for (var i = 1; i < strings.Length-1; i++)
@@ -422,13 +423,9 @@ namespace MimeRo.SharePoint
                         result.Append(listSeparator);
                     }
                     // If there is a reference to sheet than a comma is the argument separator
-                    else if (strings[i].Contains("!") && strings[i].Contains(","))
+                    else if (strings[i].Contains("!") && strings[i].Contains(",") || i % 2 == 0)
                     {
                         result.Append(strings[i].Replace(",",listSeparator));
-                    }
-                    else if (i % 2 == 0)
-                    {
-                        result.Append(strings[i].Replace(",", listSeparator));
                     }
                     else
                     {

@@ -238,8 +238,7 @@ namespace MimeRo.VisualizationLogic
                         // Row i of the colour column is read for series i, which relies on the
                         // series order set up in Plot.
                         string colorText = data.segments[3].columnRange.Rows[i].Value2 + "";
-                        float colorDecorator;
-                        float.TryParse(colorText, out colorDecorator);
+                        float.TryParse(colorText, out float colorDecorator);
                         serie.Format.Fill.ForeColor.TintAndShade = -1 + (bubbleMaxSize * colorDecorator);
                     }
                     else
