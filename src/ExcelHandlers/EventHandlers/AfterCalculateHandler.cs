@@ -30,22 +30,28 @@ namespace MimeRo.ExcelHandlers.EventHandlers
             }
             
             // Events are turned off so that recalculating reports does not trigger this handler
-            // again.
+            // again. They are turned back on even when a report fails.
             AddinModule.CurrentInstance.ExcelApp.EnableEvents = false;
-            Dictionary<int, Chart> excelCharts = ChartHelpers.LoadExcelCharts(WorksheetHelpers.GetActiveWorksheet());
-
-            foreach (var report in AddinModule.CurrentInstance.reports.Values)
+            Dictionary<int, Chart> excelCharts = new Dictionary<int, Chart>();
+            try
             {
-                report.RedoCalculations(excelCharts);
-            }
+                excelCharts = ChartHelpers.LoadExcelCharts(WorksheetHelpers.GetActiveWorksheet());
 
-            ////this needs to run after we redone calculations (otherwise it can crashe because the report fails)
-            foreach (var excelChart in excelCharts)
+                foreach (var report in AddinModule.CurrentInstance.reports.Values)
+                {
+                    report.RedoCalculations(excelCharts);
+                }
+            }
+            finally
             {
-                Helpers.Helpers.ReleaseComObject(excelChart.Value);
-            }
+                ////this needs to run after we redone calculations (otherwise it can crashe because the report fails)
+                foreach (var excelChart in excelCharts)
+                {
+                    Helpers.Helpers.ReleaseComObject(excelChart.Value);
+                }
 
-            AddinModule.CurrentInstance.ExcelApp.EnableEvents = true;
+                AddinModule.CurrentInstance.ExcelApp.EnableEvents = true;
+            }
         }
     }
 }
