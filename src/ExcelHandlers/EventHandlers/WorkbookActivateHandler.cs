@@ -38,15 +38,12 @@ namespace MimeRo.ExcelHandlers.EventHandlers
                     SharePoint.SharePointImporter.ImportWorkbook();
                 }
 
+                // An inactive add-in skips this block only, so events are still turned back on
+                // and the panes set up below.
                 if (!AddinModule.CurrentInstance.IsNewerDocument &&
-                    !AddinModule.CurrentInstance.IsStaticExportDocument)
+                    !AddinModule.CurrentInstance.IsStaticExportDocument &&
+                    !Helpers.Helpers.ZebraInactive())
                 {
-                    // This return skips re-enabling events and setting up the panes, so Excel
-                    // events stay off for this activation.
-                    if (Helpers.Helpers.ZebraInactive())
-                    {
-                        return;
-                    }
                     DifferentWorkbookCopy differentWorkbookCopy = new DifferentWorkbookCopy();
                     if (differentWorkbookCopy.WasWorksheetCopied())
                     {
