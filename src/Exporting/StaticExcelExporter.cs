@@ -63,8 +63,8 @@ namespace MimeRo.Exporting
                     for snapshot export: activeWBname + ”_snapshot.xlsx”                     
 				*/
 				string newFileName = Path.GetFileNameWithoutExtension(workbook.Name) + (snapshotExport ? "_snapshot.xlsx" : "_static.xlsx");
-				// The source extension is read before the dialog, so an .xlsb source is written
-				// back as .xlsb whatever extension the user picks.
+				// The source extension is read before the dialog, so an .xlsb or .xlsm source is
+				// copied in its own format whatever extension the user picks.
 				string sourceFileExtension = Path.GetExtension(workbook.Name);
 
 				SaveFileDialog dialog = new SaveFileDialog();
@@ -88,14 +88,17 @@ namespace MimeRo.Exporting
 					// changin extension from xls to xlsx 
 					string fileNameXlsx = newFileExtension == ".xls" ? newFileName.Replace(".xls", ".xlsx") : newFileName;
 
-					//in case of xlsb - converting: changing 'fileNameXlsx' file name extension from xlsx to xlsb in order to save the file as binary
-					if (sourceFileExtension == ".xlsb")
+					//in case of xlsb or xlsm - converting: changing 'fileNameXlsx' file name extension from xlsx to the source's in order to save the file in its format
+					if (sourceFileExtension == ".xlsb" || sourceFileExtension == ".xlsm")
 					{
-                        // For an .xlsb source the chosen name is rewritten to .xlsb, so the .xls
-                        // branch below is not reached unless the user typed .xls, and the copy
-                        // keeps the binary format.
-                        fileNameXlsx = Path.ChangeExtension(fileNameXlsx, ".xlsb");
-						newFileName = fileNameXlsx;							
+                        // SaveCopyAs keeps the source's format, so the copy takes the source's
+                        // extension. A chosen .xls name stays for the conversion below, which
+                        // then deletes the copy.
+                        fileNameXlsx = Path.ChangeExtension(fileNameXlsx, sourceFileExtension);
+						if (newFileExtension != ".xls")
+						{
+							newFileName = fileNameXlsx;
+						}
 					}          
 
 					// save the active workbook copy with new name and include its extension. save as currently opened format.
@@ -197,17 +200,20 @@ namespace MimeRo.Exporting
 										// this needs to start from 1, because excel arrays start from 1
 										for (int i = 1; i <= valueAsArray.GetUpperBound(0); i++)
 										{
-											object element = valueAsArray.GetValue(i, 1);
-											if (element == null)
+											for (int j = 1; j <= valueAsArray.GetUpperBound(1); j++)
 											{
-												// Nulls are replaced with empty strings before the
-												// array is written back into RefersTo.
-												valueAsArray.SetValue(string.Empty, i, 1);
-											}
-											else if (IsErrorCode(element))
-											{
-												// Set the same Excel-error (#N/A)												
-												valueAsArray.SetValue(GetCVErr(CVErrEnum.ErrNA), i, 1);
+												object element = valueAsArray.GetValue(i, j);
+												if (element == null)
+												{
+													// Nulls are replaced with empty strings before the
+													// array is written back into RefersTo.
+													valueAsArray.SetValue(string.Empty, i, j);
+												}
+												else if (IsErrorCode(element))
+												{
+													// Set the same Excel-error (#N/A)												
+													valueAsArray.SetValue(GetCVErr(CVErrEnum.ErrNA), i, j);
+												}
 											}
 										}
 									}
