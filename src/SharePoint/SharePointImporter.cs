@@ -58,7 +58,7 @@ namespace MimeRo.SharePoint
                 // The publisher marks each published worksheet.
                 if (WorksheetHelpers.GetName(worksheet, "ZBI_SharePoint") != null)
                 {
-                    ImportWorksheet(workbook, worksheet);
+                    ImportWorksheet(worksheet);
                 }
             }
         }
@@ -66,14 +66,12 @@ namespace MimeRo.SharePoint
         /// <summary>
         /// Every add-in name that the publisher pointed at the export sheet gets back the formula
         /// kept in its comment: the shortened parts are expanded, the scenario names point at their
-        /// wrapped variants again, and the temporary sheet name, kept on the export sheet (named
-        /// after the worksheet with "_C"), becomes the worksheet's own name again.
+        /// wrapped variants again, and the temporary sheet name, kept on the worksheet, becomes
+        /// the worksheet's own name again.
         /// </summary>
-        private static void ImportWorksheet(Excel.Workbook workbook, Excel.Worksheet worksheet)
+        private static void ImportWorksheet(Excel.Worksheet worksheet)
         {
-            string exportSheetName = worksheet.Name.Substring(0, System.Math.Min(29, worksheet.Name.Length)) + "_C";
-            Excel.Worksheet exportSheet = workbook.Worksheets.OfType<Excel.Worksheet>().FirstOrDefault(ws => ws.Name == exportSheetName);
-            Excel.Name publishedName = WorksheetHelpers.GetName(exportSheet, "ZBI_SharePoint_WorksheetName");
+            Excel.Name publishedName = WorksheetHelpers.GetName(worksheet, "ZBI_SharePoint_WorksheetName");
             string publishedPrefix = publishedName == null ? null : publishedName.Value.Substring(1) + "!";
 
             foreach (Excel.Name name in worksheet.Names)

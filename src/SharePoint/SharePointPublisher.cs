@@ -206,7 +206,8 @@ namespace MimeRo.SharePoint
             // The sheet is renamed while its names are processed, so the stored header text has
             // the new sheet prefix stripped. It is restored near the end.
             string newName = WorksheetHelpers.GetUniqueWorksheetName(); // The name should not collide with potential user defined names 
-            WorksheetHelpers.AddNameToActiveWorksheet("ZBI_SharePoint_WorksheetName", newName, true);
+            // The export sheet is active now, so the name is added to the report sheet itself.
+            WorksheetHelpers.AddName(worksheet, "ZBI_SharePoint_WorksheetName", newName, true);
             worksheet.Name = newName;
 
             //Change name of exportWorksheet

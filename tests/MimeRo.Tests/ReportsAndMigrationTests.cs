@@ -221,14 +221,13 @@ namespace MimeRo.Tests
         {
             Excel.Workbook workbook = NewWorkbook(new Excel.Application(), "Sales", "Sales_C");
             Excel.Worksheet sheet = workbook.Sheets[1];
-            Excel.Worksheet exportSheet = workbook.Sheets[2];
-            exportSheet.Names.Add("ZBI_SharePoint_WorksheetName", "=A", false);
+            sheet.Names.Add("ZBI_SharePoint_WorksheetName", "=A", false);
             sheet.Names.Add("ZBI_SharePoint", "=\"True\"", false);
             Excel.Name published = sheet.Names.Add("VI1_Labels", "=Sales_C!$B$2:$B$5", false);
             published.Comment = "=DifferenceY(A!VI1_CmpCol_1,A!VI1_ActualNW,A!VI1_Diff_Label)";
             Excel.Name unwrapped = sheet.Names.Add("VI1_ActualNW", "=Sales_C!$A$2:$A$5", false);
 
-            typeof(SharePointImporter).GetMethod("ImportWorksheet", Private).Invoke(null, new object[] { workbook, sheet });
+            typeof(SharePointImporter).GetMethod("ImportWorksheet", Private).Invoke(null, new object[] { sheet });
 
             Assert.Equal("=DifferenceY('Sales'!VI1_ComparisonColumn1,'Sales'!VI1_Actual,'Sales'!VI1_DifferenceLabel)",
                 (string)published.RefersTo);
