@@ -113,7 +113,7 @@ namespace MimeRo.VisualizationLogic
                 string seriesName = data.categories.columnRange.Rows[i].Value2 + "";
                 Range xValues = data.segments[0].columnRange.Rows[i];
                 Range yValues = data.segments[1].columnRange.Rows[i];
-                Range bubbleSize = data.segments[2].columnRange.Rows[i];
+                Range bubbleSize = data.segments[2]?.columnRange.Rows[i];
                 constructor.AddSeries(seriesName, xValues, yValues, bubbleSize, Style.neutralColor);
             }
 

@@ -16,7 +16,11 @@ namespace MimeRo.VisualizationLogic.SeriesConstructors
             serie.Name = seriesName;
             serie.XValues = xValue;
             serie.Values = value;
-            serie.BubbleSizes = bubbleSize;
+            // Without a Size column the series keeps the bubble size the new series starts with.
+            if (bubbleSize != null)
+            {
+                serie.BubbleSizes = bubbleSize;
+            }
             serie.Format.Fill.ForeColor.RGB = color.ToArgb();
             // A visible white outline separates overlapping bubbles; tint and transparency are
             // reset so the outline is solid white.
