@@ -292,15 +292,16 @@ namespace MimeRo.Helpers
         private static string CalculateFormat(double minimum, string AbsoluteFormat)
         {
             string result;
-            // Mult is the leading digit of the threshold, worked out before any sign change, so it
-            // is between 1 and 9 for a positive input. Example: 0.37 gives Floor(Log10) = -1, so
-            // 0.37 / 0.1 = 3.7 and mult = 3.
-            int mult = (int)(minimum / Math.Pow(10, (int)Math.Floor(Math.Log10(minimum)))); //makes number in form x * 10^n where x is mult; x > 0, x < 10
             if (minimum < 0)
             {
                 minimum = Math.Abs(minimum);
             }
             
+            // Mult is the leading digit of the threshold, worked out after the sign change, so it
+            // is between 1 and 9. Example: 0.37 gives Floor(Log10) = -1, so 0.37 / 0.1 = 3.7 and
+            // mult = 3.
+            int mult = (int)(minimum / Math.Pow(10, (int)Math.Floor(Math.Log10(minimum)))); //makes number in form x * 10^n where x is mult; x > 0, x < 10
+
             if (minimum >= 1)
             {
                 int counter1 = -1;

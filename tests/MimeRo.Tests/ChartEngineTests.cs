@@ -313,6 +313,14 @@ namespace MimeRo.Tests
         }
 
         [Fact]
+        public void ALabelThresholdBelowZeroHidesLabelsByItsMagnitude()
+        {
+            MethodInfo calculateFormat = typeof(FormatHelpers).GetMethod("CalculateFormat", BindingFlags.NonPublic | BindingFlags.Static);
+
+            Assert.Equal("[>=6]0;[<=-6]-0", calculateFormat.Invoke(null, new object[] { -3.7, "0" }));
+        }
+
+        [Fact]
         public void HidingAFirstPointLegendLeavesTheChartItsHeight()
         {
             const BindingFlags instance = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance;
